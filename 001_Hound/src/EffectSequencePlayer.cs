@@ -41,7 +41,7 @@ namespace Hound
 			// Has no effect once the check above has passed, since time is already below the
 			// total.
 			time %= sequence.FrameList[sequence.FrameList.Count - 1].Time;
-			for (int i = 0; i < sequence.FrameList.Count - 1; i++)
+			for (int i = 0; i < sequence.FrameList.Count; i++)
 			{
 				// start is reset to 0 on every pass, so the test reduces to time <
 				// FrameList[i].Time and picks the first frame whose end time lies beyond the
@@ -75,9 +75,7 @@ namespace Hound
 				element.Texture = asset.Texture;
 				element.TextureHash = asset.Texture.GetHashCode();
 				element.Life = seqFrame.Time - time;
-				// Normalizes the pixel rectangle to 0..1 as (left, top, right, bottom). Whether
-				// this uses float or integer division depends on the member types, which are not
-				// shown.
+				// Normalizes the pixel rectangle to 0..1 as (left, top, right, bottom).
 				element.Cut = new Vector4(partsFrame.X / asset.Texture.Width, partsFrame.Y / asset.Texture.Height, (partsFrame.X / asset.Texture.Width) + (partsFrame.Width / asset.Texture.Width), (partsFrame.Y / asset.Texture.Height) + (partsFrame.Height / asset.Texture.Height));
 				effectManager.AddEffectElement(element);
 			}

@@ -8,10 +8,6 @@ namespace Calterex
 	using Sce.PlayStation.HighLevel.GameEngine2D.Base;
 	using Sce.PlayStation.HighLevel.UI;
 	
-	using Sony.GC.DebugUtility;
-	using Sony.GC.Network;
-	using Hound.PSM;
-	
 	//
 	//  SpriteObj
 	//
@@ -23,6 +19,7 @@ namespace Calterex
 		private class SpriteImpl : SpriteUV
 		{
 			private WrpColor				color;
+			public int						Blend;
 			
 			public WrpColor	Color
 			{
@@ -42,7 +39,10 @@ namespace Calterex
 				// 0x80 gives about 0.502.
 				base.Color = new Vector4( (float)color.R() / (float)0xff, (float)color.G() / (float)0xff, (float)color.B() / (float)0xff, (float)color.A() / (float)0xff );
 				
+				// Blend 1 is additive for this sprite only; normal alpha blending is put back after.
+				if( this.Blend == 1 ) Director.Instance.GL.Context.SetBlendFunc( BlendFuncMode.Add, BlendFuncFactor.SrcAlpha, BlendFuncFactor.One );
 				base.Draw();
+				if( this.Blend == 1 ) Director.Instance.GL.Context.SetBlendFunc( BlendFuncMode.Add, BlendFuncFactor.SrcAlpha, BlendFuncFactor.OneMinusSrcAlpha );
 			}
 		}
 	
@@ -70,7 +70,7 @@ namespace Calterex
 		public bool		FlipH { get{ return this.flipH; } set{ this.flipH = value; this.MakeUV(); } }
 		private bool					flipH;
 		
-		public int		Blend{ get{ return this.blend; } }
+		public int		Blend{ get{ return this.blend; } set{ this.blend = value; this.sprite.Blend = value; } }
 		private int						blend;
 		
 		public Texture2D	Texture{ get{ return this.sprite.TextureInfo.Texture; } set{ this.sprite.TextureInfo.Texture = value; } }

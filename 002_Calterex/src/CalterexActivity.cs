@@ -148,52 +148,52 @@ namespace Calterex
 					
 					m_SceneManager = new SceneManager();
 					m_SceneManager.Initialize(this, this.VirtualScreenSize);
-					m_SceneManager.EntryScene((int)CalterexTypes.SceneNo.SCN_LOGO, typeof(SceneLogo));
-					m_SceneManager.EntryScene((int)CalterexTypes.SceneNo.SCN_INIT, typeof(SceneInitialize));
-					m_SceneManager.EntryScene((int)CalterexTypes.SceneNo.SCN_TITLE, typeof(SceneTitle));
-					m_SceneManager.EntryScene((int)CalterexTypes.SceneNo.SCN_LINK, typeof(SceneLink));
-					m_SceneManager.EntryScene((int)CalterexTypes.SceneNo.SCN_MODE, typeof(SceneMode));
-					m_SceneManager.EntryScene((int)CalterexTypes.SceneNo.SCN_SHOP, typeof(SceneShop));
-					m_SceneManager.EntryScene((int)CalterexTypes.SceneNo.SCN_MYROOM, typeof(SceneMyroom));
-					m_SceneManager.EntryScene((int)CalterexTypes.SceneNo.SCN_NEWS, typeof(SceneNews));
-					m_SceneManager.EntryScene((int)CalterexTypes.SceneNo.SCN_INFO, typeof(SceneInfomation));
-					m_SceneManager.EntryScene((int)CalterexTypes.SceneNo.SCN_INFOSUB, typeof(SceneInfoSub));
-					m_SceneManager.EntryScene((int)CalterexTypes.SceneNo.SCN_COPY, typeof(SceneCopylight));
-					m_SceneManager.EntryScene((int)CalterexTypes.SceneNo.SCN_EVENT, typeof(SceneEvent));
-					m_SceneManager.EntryScene((int)CalterexTypes.SceneNo.SCN_HISTORY, typeof(SceneEventHistory));
-					m_SceneManager.EntryScene((int)CalterexTypes.SceneNo.SCN_PRESENT, typeof(ScenePresent));
-					m_SceneManager.EntryScene((int)CalterexTypes.SceneNo.SCN_HELP, typeof(SceneHelp));
-					m_SceneManager.EntryScene((int)CalterexTypes.SceneNo.SCN_HELPSUB, typeof(SceneHelpSub));
-					m_SceneManager.EntryScene((int)CalterexTypes.SceneNo.SCN_OPTION, typeof(SceneOption));
-					m_SceneManager.EntryScene((int)CalterexTypes.SceneNo.SCN_CREDIT, typeof(SceneCredit));
-					m_SceneManager.EntryScene((int)CalterexTypes.SceneNo.SCN_MATCH, typeof(SceneMatching));
-					m_SceneManager.EntryScene((int)CalterexTypes.SceneNo.SCN_GAME, typeof(SceneGame));
-					m_SceneManager.EntryScene((int)CalterexTypes.SceneNo.SCN_BATTLE, typeof(SceneBattle));
-					m_SceneManager.EntryScene((int)CalterexTypes.SceneNo.SCN_RESULT, typeof(SceneResult));
-					m_SceneManager.EntryScene((int)CalterexTypes.SceneNo.SCN_PAUSE, typeof(ScenePause));
-					m_SceneManager.EntryScene((int)CalterexTypes.SceneNo.SCN_RANKING, typeof(SceneRanking));
-					m_SceneManager.EntryScene((int)CalterexTypes.SceneNo.SCN_BG, typeof(SceneBackGround));
-					m_SceneManager.EntryScene((int)CalterexTypes.SceneNo.SCN_LABO, typeof(SceneLabo));
-					m_SceneManager.EntryScene((int)CalterexTypes.SceneNo.SCN_FADE, typeof(SceneFade));
-					m_SceneManager.EntryScene((int)CalterexTypes.SceneNo.SCN_NETWORK, typeof(SceneNetworkConnect));
+					m_SceneManager.EntryScene(CalterexTypes.SCENE_LOGO, typeof(SceneLogo));
+					m_SceneManager.EntryScene(CalterexTypes.SCENE_INITIALIZE, typeof(SceneInitialize));
+					m_SceneManager.EntryScene(CalterexTypes.SCENE_TITLE, typeof(SceneTitle));
+					m_SceneManager.EntryScene(CalterexTypes.SCENE_LINK, typeof(SceneLink));
+					m_SceneManager.EntryScene(CalterexTypes.SCENE_MODE, typeof(SceneMode));
+					m_SceneManager.EntryScene(CalterexTypes.SCENE_SHOP, typeof(SceneShop));
+					m_SceneManager.EntryScene(CalterexTypes.SCENE_MYROOM, typeof(SceneMyroom));
+					m_SceneManager.EntryScene(CalterexTypes.SCENE_NEWS, typeof(SceneNews));
+					m_SceneManager.EntryScene(CalterexTypes.SCENE_INFOMATION, typeof(SceneInfomation));
+					m_SceneManager.EntryScene(CalterexTypes.SCENE_INFOMATIONSUB, typeof(SceneInfoSub));
+					m_SceneManager.EntryScene(CalterexTypes.SCENE_COPYLIGHT, typeof(SceneCopylight));
+					m_SceneManager.EntryScene(CalterexTypes.SCENE_EVENT, typeof(SceneEvent));
+					m_SceneManager.EntryScene(CalterexTypes.SCENE_EVENTHISTORY, typeof(SceneEventHistory));
+					m_SceneManager.EntryScene(CalterexTypes.SCENE_PRESENT, typeof(ScenePresent));
+					m_SceneManager.EntryScene(CalterexTypes.SCENE_HELP, typeof(SceneHelp));
+					m_SceneManager.EntryScene(CalterexTypes.SCENE_HELPSUB, typeof(SceneHelpSub));
+					m_SceneManager.EntryScene(CalterexTypes.SCENE_OPTION, typeof(SceneOption));
+					m_SceneManager.EntryScene(CalterexTypes.SCENE_CREDIT, typeof(SceneCredit));
+					m_SceneManager.EntryScene(CalterexTypes.SCENE_MATCHING, typeof(SceneMatching));
+					m_SceneManager.EntryScene(CalterexTypes.SCENE_MAIN, typeof(SceneGame));
+					m_SceneManager.EntryScene(CalterexTypes.SCENE_BATTLE, typeof(SceneBattle));
+					m_SceneManager.EntryScene(CalterexTypes.SCENE_RESULT, typeof(SceneResult));
+					m_SceneManager.EntryScene(CalterexTypes.SCENE_PAUSE, typeof(ScenePause));
+					m_SceneManager.EntryScene(CalterexTypes.SCENE_RANKING, typeof(SceneRanking));
+					m_SceneManager.EntryScene(CalterexTypes.SCENE_TITLEBG, typeof(SceneBackGround));
+					m_SceneManager.EntryScene(CalterexTypes.SCENE_LABO, typeof(SceneLabo));
+					m_SceneManager.EntryScene(CalterexTypes.SCENE_FADE, typeof(SceneFade));
+					m_SceneManager.EntryScene(CalterexTypes.SCENE_NETWORK_CONNECT, typeof(SceneNetworkConnect));
 					
-					m_SceneManager.EntryScene((int)CalterexTypes.SceneNo.DLG_CONTINUE, typeof(DialogContinue));
-					m_SceneManager.EntryScene((int)CalterexTypes.SceneNo.DLG_REGISTER, typeof(DialogRegister));
-					m_SceneManager.EntryScene((int)CalterexTypes.SceneNo.DLG_CONFIRM, typeof(DialogConfirm));
-					m_SceneManager.EntryScene((int)CalterexTypes.SceneNo.DLG_ITEMBUY, typeof(DialogItemBuy));
-					m_SceneManager.EntryScene((int)CalterexTypes.SceneNo.DLG_COINS, typeof(DialogCoins));
-					m_SceneManager.EntryScene((int)CalterexTypes.SceneNo.DLG_AVATAR, typeof(DialogChangeAvatar));
-					m_SceneManager.EntryScene((int)CalterexTypes.SceneNo.DLG_STAMP, typeof(DialogChangeStamp));
-					m_SceneManager.EntryScene((int)CalterexTypes.SceneNo.DLG_SELECTSTAMP, typeof(DialogSelectStamp));
-					m_SceneManager.EntryScene((int)CalterexTypes.SceneNo.DLG_MESSAGE, typeof(DialogMessage));
-					m_SceneManager.EntryScene((int)CalterexTypes.SceneNo.DLG_CONNECT, typeof(DialogConnecting));
-					m_SceneManager.EntryScene((int)CalterexTypes.SceneNo.DLG_CONNECTERR, typeof(DialogConnectError));
-					m_SceneManager.EntryScene((int)CalterexTypes.SceneNo.DLG_RETRY, typeof(DialogConnectRetry));
+					m_SceneManager.EntryScene(CalterexTypes.DIALOG_CONTINUE, typeof(DialogContinue));
+					m_SceneManager.EntryScene(CalterexTypes.DIALOG_REGISTER, typeof(DialogRegister));
+					m_SceneManager.EntryScene(CalterexTypes.DIALOG_CONFIRM, typeof(DialogConfirm));
+					m_SceneManager.EntryScene(CalterexTypes.DIALOG_ITEM1, typeof(DialogItemBuy));
+					m_SceneManager.EntryScene(CalterexTypes.DIALOG_COINS, typeof(DialogCoins));
+					m_SceneManager.EntryScene(CalterexTypes.DIALOG_CHANGEAVATAR, typeof(DialogChangeAvatar));
+					m_SceneManager.EntryScene(CalterexTypes.DIALOG_CHANGESTAMP, typeof(DialogChangeStamp));
+					m_SceneManager.EntryScene(CalterexTypes.DIALOG_SELECTSTAMP, typeof(DialogSelectStamp));
+					m_SceneManager.EntryScene(CalterexTypes.DIALOG_MESSAGE, typeof(DialogMessage));
+					m_SceneManager.EntryScene(CalterexTypes.DIALOG_CONNECTING, typeof(DialogConnecting));
+					m_SceneManager.EntryScene(CalterexTypes.DIALOG_CONNECTERROR, typeof(DialogConnectError));
+					m_SceneManager.EntryScene(CalterexTypes.DIALOG_CONNECTRETRY, typeof(DialogConnectRetry));
 				
 					// The fade sub scene opens first so it already exists when the logo scene
 					// starts.
-					m_SceneManager.CallScene(g, (int)CalterexTypes.SceneNo.SCN_FADE);
-					m_SceneManager.NextScene((int)CalterexTypes.SceneNo.SCN_LOGO);
+					m_SceneManager.CallScene(g, CalterexTypes.SCENE_FADE);
+					m_SceneManager.NextScene(CalterexTypes.SCENE_LOGO);
 					m_StartupState =  1;
 				} else if (m_StartupState == 1) {
 					m_SceneManager.Update((int)m_GameTime.Elapsed);
@@ -201,7 +201,7 @@ namespace Calterex
 					// LoadComplete is set from outside this class; until then the startup scenes
 					// keep running.
 					if (LoadComplete) {
-						this.SceneManager().NextScene((int)CalterexTypes.SceneNo.SCN_TITLE);
+						this.SceneManager().NextScene(CalterexTypes.SCENE_TITLE);
 						m_StartupState =  3;
 					}
 				} else if (m_StartupState == 2) {

@@ -10,10 +10,6 @@ using Sce.PlayStation.HighLevel.UI;
 
 using calterex;
 
-using Sony.GC.DebugUtility;
-using Sony.GC.Network;
-using Sony.GC.UserDataBackup;
-using Hound.PSM;
 
 
 namespace Calterex

@@ -45,7 +45,7 @@ namespace Calterex{
 			m_btnOK.Reset( m_this, view, Data().BmpButton[1], Data().BmpButtonMask, new Sce.PlayStation.Core.Rectangle( 34, 118, 136, 51 ) );
 			m_btnOK.TouchActive( true );
 			m_btnCANCEL = new ImageButtonView();
-			m_btnCANCEL.Reset( m_this, view, Data().BmpButton[CalterexTypes.button_CANCEL], Data().BmpButtonMask, new Sce.PlayStation.Core.Rectangle( 214, 118, 136, 51 ) );
+			m_btnCANCEL.Reset( m_this, view, Data().BmpButton[3], Data().BmpButtonMask, new Sce.PlayStation.Core.Rectangle( 214, 118, 136, 51 ) );
 			m_btnCANCEL.TouchActive( true );
 		}
 		/// <summary>

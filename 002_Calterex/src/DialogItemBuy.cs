@@ -134,14 +134,14 @@ namespace Calterex
 			if( m_UIScene == null ){
 				m_UIScene = PSMUIView( Game().GetLayout() );
 				switch( m_Product ){
-				case CalterexTypes.Product.disk:
+				case 2:
 					// Ø
 					m_UIBoard = PSMUIImageView( m_UIScene, LocalScreen.Rect( this, 39, 268, 562, 424 ) );
 					m_UIBoard.Image = Data().BmpBoard8;
 					m_UIBoard.ImageScaleType = ImageScaleType.Stretch;
 					// La¤
 					m_UILabel = PSMUIImageView( m_UIScene, LocalScreen.Rect( this, 60, 289, 160, 60 ) );
-					m_UILabel.Image = Data().BmpLabel[CalterexTypes.label_MONEY];
+					m_UILabel.Image = Data().BmpLabel[10];
 					m_UILabel.ImageScaleType = ImageScaleType.Stretch;
 					// ðÇ
 					m_UIText = new Sce.PlayStation.HighLevel.UI.Label[1];
@@ -172,14 +172,14 @@ namespace Calterex
 						m_UIIcon[i].TouchActive( true );
 					}
 					break;
-				case CalterexTypes.Product.pillow:
+				case 3:
 					// Ø
 					m_UIBoard = PSMUIImageView( m_UIScene, LocalScreen.Rect( this, 39, 268, 562, 424 ) );
 					m_UIBoard.Image = Data().BmpBoard8;
 					m_UIBoard.ImageScaleType = ImageScaleType.Stretch;
 					// La¤
 					m_UILabel = PSMUIImageView( m_UIScene, LocalScreen.Rect( this, 60, 289, 160, 60 ) );
-					m_UILabel.Image = Data().BmpLabel[CalterexTypes.label_MONEY2];
+					m_UILabel.Image = Data().BmpLabel[11];
 					m_UILabel.ImageScaleType = ImageScaleType.Stretch;
 					// ðÇ
 					m_UIText = new Sce.PlayStation.HighLevel.UI.Label[1];
@@ -205,7 +205,7 @@ namespace Calterex
 						m_UIIcon[i].TouchActive( true );
 					}
 					break;
-				case CalterexTypes.Product.item:
+				case 4:
 					// Ø
 					m_UIBoard = PSMUIImageView( m_UIScene, LocalScreen.Rect( this, 39, 59, 562, 843 ) );
 					m_UIBoard.Image = Data().BmpBoard9;
@@ -304,7 +304,7 @@ namespace Calterex
 			// The close button unloads the UI before it sets m_Close, because Update does nothing
 			// after that.
 			if( m_UIButton != null && m_UIButton.OnEvented() ){
-				Sound().PlaySE( CalterexTypes.se_button_ok );
+				Sound().PlaySE( (int)CalterexTypes.Se.se_button_ok );
 				UIUnload();
 				m_Close = true;
 				return;
@@ -313,7 +313,7 @@ namespace Calterex
 				for( int i=0; i<m_UIIcon.Length; i++ ){
 					if( m_UIIcon[i] != null && m_UIIcon[i].OnEvented() ){
 						switch( m_Product ){
-						case CalterexTypes.Product.disk:
+						case 2:
 							// A tap on an empty slot returns without changing state. m_Select is
 							// only ever set to an index that exists in the matching list, and
 							// UpdateConfirm and UpdateBuy index those lists with it without a
@@ -323,13 +323,13 @@ namespace Calterex
 							m_State = STATE_CONFIRM;
 							m_Cnt = 0;
 							break;
-						case CalterexTypes.Product.pillow:
+						case 3:
 							if( i >= m_Shop.sellT.Count ) return;
 							m_Select = i;
 							m_State = STATE_CONFIRM;
 							m_Cnt = 0;
 							break;
-						case CalterexTypes.Product.item:
+						case 4:
 							int c = i / 3;
 							int r = i % 3;
 							if( c == 0 && r >= m_Shop.sell3.Count ) return;
@@ -355,10 +355,10 @@ namespace Calterex
 			case 0:
 				m_Cnt = 1;
 				if( m_Filter ) InstanceFade(g).Filter();
-				SceneManager().CallScene( g, CalterexTypes.Scene.dialog_coins );
+				SceneManager().CallScene( g, CalterexTypes.DIALOG_COINS );
 				break;
 			case 1:
-				DialogCoins coinsScene = (DialogCoins)SceneManager().SubScene( CalterexTypes.Scene.dialog_coins );
+				DialogCoins coinsScene = (DialogCoins)SceneManager().SubScene( CalterexTypes.DIALOG_COINS );
 				bool evtChange = coinsScene.EvtChange();
 				bool evtClose = coinsScene.EvtClose();
 				bool evtError = coinsScene.EvtError();
@@ -366,7 +366,7 @@ namespace Calterex
 					m_Change = true;
 				}
 				if( evtClose ){
-					SceneManager().ExitScene( g, CalterexTypes.Scene.dialog_coins );
+					SceneManager().ExitScene( g, CalterexTypes.DIALOG_COINS );
 					m_State = STATE_MENU;
 					m_Cnt = 0;
 					if( evtError ){
@@ -386,13 +386,13 @@ namespace Calterex
 			case 0:
 				if( m_Filter ) InstanceFade(g).Filter();
 				switch( m_Product ){
-				case CalterexTypes.Product.disk:
+				case 2:
 					Message().text = StringTable.GetString( "SHOP1", m_Shop.sellM[m_Select].cnt, m_Shop.sellM[m_Select].price );
 					break;
-				case CalterexTypes.Product.pillow:
+				case 3:
 					Message().text = StringTable.GetString( "SHOP2", m_Shop.sellT[m_Select].cnt, m_Shop.sellT[m_Select].price );
 					break;
-				case CalterexTypes.Product.item:
+				case 4:
 					{
 						int c = m_Select / 3;
 						int r = m_Select % 3;
@@ -408,16 +408,16 @@ namespace Calterex
 					}
 					break;
 				}
-				Message().mode = CalterexTypes.message_YESNO;
-				SceneManager().CallScene( g, CalterexTypes.Scene.dialog_message );
+				Message().mode = CalterexMessage.MSGID_YESNO;
+				SceneManager().CallScene( g, CalterexTypes.DIALOG_MESSAGE );
 				m_Cnt = 1;
 				break;
 			}
-			DialogMessage dialog = (DialogMessage)SceneManager().SubScene( CalterexTypes.Scene.dialog_message );
+			DialogMessage dialog = (DialogMessage)SceneManager().SubScene( CalterexTypes.DIALOG_MESSAGE );
 			int result = dialog.EvtAction();
-			if( result != CalterexTypes.Msg.none ){
-				SceneManager().ExitScene( g, CalterexTypes.Scene.dialog_message );
-				if( result == CalterexTypes.Msg.yes ){
+			if( result != CalterexMessage.MSGID_NONE ){
+				SceneManager().ExitScene( g, CalterexTypes.DIALOG_MESSAGE );
+				if( result == CalterexMessage.BUTTON_YES ){
 					m_State = STATE_BUY;
 					m_Cnt = 0;
 				}else{
@@ -436,15 +436,15 @@ namespace Calterex
 			case 0:
 				m_Cnt = 1;
 				switch( m_Product ){
-				case CalterexTypes.Product.disk:
+				case 2:
 					network = InstanceNetworkScene( g );
 					network.StartShopBuy( m_Shop.sellM[m_Select].id );
 					break;
-				case CalterexTypes.Product.pillow:
+				case 3:
 					network = InstanceNetworkScene( g );
 					network.StartShopBuy( m_Shop.sellT[m_Select].id );
 					break;
-				case CalterexTypes.Product.item:
+				case 4:
 					int c = m_Select / 3;
 					int r = m_Select % 3;
 					if( c == 0 ){
@@ -466,8 +466,8 @@ namespace Calterex
 				break;
 			case 1:
 				network = InstanceNetworkScene( g );
-				if( network.GetResult() != CalterexTypes.Result.none ){
-					if( network.GetResult() == CalterexTypes.Result.ok ){
+				if( network.GetResult() != SceneNetworkConnect.CONNECTRESULT_UNKNOWN ){
+					if( network.GetResult() == SceneNetworkConnect.CONNECTRESULT_SUCCEEDED ){
 						ArgBuy arg = network.GetBuy();
 						// Server result codes: 0 is success. 2 leads to the not-enough-coins
 						// prompt. 3 leads to the BUY_NG2 message. Any other non-zero code leads to
@@ -486,13 +486,13 @@ namespace Calterex
 							m_Cnt = 0;
 							// Defv£¥kû
 							switch( m_Product ){
-							case CalterexTypes.Product.disk:
+							case 2:
 								SaveData().SetContinueKabu( arg.itemM );
 								break;
-							case CalterexTypes.Product.pillow:
+							case 3:
 								SaveData().SetBattleStock( arg.itemT );
 								break;
-							case CalterexTypes.Product.item:
+							case 4:
 								int c = m_Select / 3;
 								if( c == 0 ){
 									SaveData().SetItem3( arg.item3 );
@@ -526,13 +526,13 @@ namespace Calterex
 			switch( m_Cnt ){
 			case 0:
 				switch( m_Product){
-				case CalterexTypes.Product.disk:
+				case 2:
 					Message().text = StringTable.GetString( "BUY1", SaveData().GetContinueKabu() );
 					break;
-				case CalterexTypes.Product.pillow:
+				case 3:
 					Message().text = StringTable.GetString( "BUY2", SaveData().GetBattleStock() );
 					break;
-				case CalterexTypes.Product.item:
+				case 4:
 					{
 						int c = m_Select / 3;
 						if( c == 0 ){
@@ -548,15 +548,15 @@ namespace Calterex
 					Message().text = StringTable.GetString( "BUY_OTHER" );
 					break;
 				}
-				Message().mode = CalterexTypes.message_OK;
-				SceneManager().CallScene( g, CalterexTypes.Scene.dialog_message );
+				Message().mode = CalterexMessage.MSGID_OK;
+				SceneManager().CallScene( g, CalterexTypes.DIALOG_MESSAGE );
 				m_Cnt = 1;
 				break;
 			}
-			DialogMessage dialog = (DialogMessage)SceneManager().SubScene( CalterexTypes.Scene.dialog_message );
+			DialogMessage dialog = (DialogMessage)SceneManager().SubScene( CalterexTypes.DIALOG_MESSAGE );
 			int result = dialog.EvtAction();
-			if( result != CalterexTypes.Msg.none ){
-				SceneManager().ExitScene( g, CalterexTypes.Scene.dialog_message );
+			if( result != CalterexMessage.MSGID_NONE ){
+				SceneManager().ExitScene( g, CalterexTypes.DIALOG_MESSAGE );
 				m_State = STATE_MENU;
 				m_Cnt = 0;
 			}
@@ -565,15 +565,15 @@ namespace Calterex
 			switch( m_Cnt ){
 			case 0:
 				Message().text = StringTable.GetString( "BUY_NG1" );
-				Message().mode = CalterexTypes.message_OK;
-				SceneManager().CallScene( g, CalterexTypes.Scene.dialog_message );
+				Message().mode = CalterexMessage.MSGID_OK;
+				SceneManager().CallScene( g, CalterexTypes.DIALOG_MESSAGE );
 				m_Cnt = 1;
 				break;
 			}
-			DialogMessage dialog = (DialogMessage)SceneManager().SubScene( CalterexTypes.Scene.dialog_message );
+			DialogMessage dialog = (DialogMessage)SceneManager().SubScene( CalterexTypes.DIALOG_MESSAGE );
 			int result = dialog.EvtAction();
-			if( result != CalterexTypes.Msg.none ){
-				SceneManager().ExitScene( g, CalterexTypes.Scene.dialog_message );
+			if( result != CalterexMessage.MSGID_NONE ){
+				SceneManager().ExitScene( g, CalterexTypes.DIALOG_MESSAGE );
 				m_State = STATE_MENU;
 				m_Cnt = 0;
 			}
@@ -582,16 +582,16 @@ namespace Calterex
 			switch( m_Cnt ){
 			case 0:
 				Message().text = StringTable.GetString( "BUY_NG2" );
-				Message().mode = CalterexTypes.message_OK;
-				SceneManager().CallScene( g, CalterexTypes.Scene.dialog_message );
+				Message().mode = CalterexMessage.MSGID_OK;
+				SceneManager().CallScene( g, CalterexTypes.DIALOG_MESSAGE );
 				m_Cnt = 1;
 				break;
 			}
-			DialogMessage dialog = (DialogMessage)SceneManager().SubScene( CalterexTypes.Scene.dialog_message );
+			DialogMessage dialog = (DialogMessage)SceneManager().SubScene( CalterexTypes.DIALOG_MESSAGE );
 			int result = dialog.EvtAction();
-			// This compares with 0, while the other handlers compare with CalterexTypes.Msg.none.
+			// This compares with 0, while the other handlers compare with CalterexMessage.MSGID_NONE.
 			if( result != 0 ){
-				SceneManager().ExitScene( g, CalterexTypes.Scene.dialog_message );
+				SceneManager().ExitScene( g, CalterexTypes.DIALOG_MESSAGE );
 				m_State = STATE_MENU;
 				m_Cnt = 0;
 			}
@@ -604,16 +604,16 @@ namespace Calterex
 			switch( m_Cnt ){
 			case 0:
 				Message().text = StringTable.GetString( "BUY_COIN" );
-				Message().mode = CalterexTypes.message_YESNO;
-				SceneManager().CallScene( g, CalterexTypes.Scene.dialog_message );
+				Message().mode = CalterexMessage.MSGID_YESNO;
+				SceneManager().CallScene( g, CalterexTypes.DIALOG_MESSAGE );
 				m_Cnt = 1;
 				break;
 			}
-			DialogMessage dialog = (DialogMessage)SceneManager().SubScene( CalterexTypes.Scene.dialog_message );
+			DialogMessage dialog = (DialogMessage)SceneManager().SubScene( CalterexTypes.DIALOG_MESSAGE );
 			int result = dialog.EvtAction();
-			if( result != CalterexTypes.Msg.none ){
-				SceneManager().ExitScene( g, CalterexTypes.Scene.dialog_message );
-				if( result == CalterexTypes.Msg.yes ){
+			if( result != CalterexMessage.MSGID_NONE ){
+				SceneManager().ExitScene( g, CalterexTypes.DIALOG_MESSAGE );
+				if( result == CalterexMessage.BUTTON_YES ){
 					m_State = STATE_COIN;
 					m_Cnt = 0;
 				}else{
@@ -629,13 +629,13 @@ namespace Calterex
 		private void UpdateError( GL10 g, long elapsedtime ){
 			switch( m_Cnt ){
 			case 0:
-				SceneManager().CallScene( g, CalterexTypes.Scene.dialog_connecterror );
+				SceneManager().CallScene( g, CalterexTypes.DIALOG_CONNECTERROR );
 				m_Cnt = 1;
 				break;
 			case 1:
-				DialogConnectError dialog = (DialogConnectError)SceneManager().SubScene( CalterexTypes.Scene.dialog_connecterror );
-				if( dialog.GetResult() == CalterexTypes.DialogError.ok ){
-					SceneManager().ExitScene( g, CalterexTypes.Scene.dialog_connecterror );
+				DialogConnectError dialog = (DialogConnectError)SceneManager().SubScene( CalterexTypes.DIALOG_CONNECTERROR );
+				if( dialog.GetResult() == DialogConnectError.RESULT_OK ){
+					SceneManager().ExitScene( g, CalterexTypes.DIALOG_CONNECTERROR );
 					m_Close = true;
 					m_Error = true;
 				}

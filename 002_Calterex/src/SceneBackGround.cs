@@ -49,7 +49,7 @@ namespace Calterex
             m_SprEffect.Reset(Data().TexWalleffect);
             m_SprEffect.Visible = false;
             // Additive blending makes the sparkle brighten the wallpaper instead of covering it.
-            m_SprEffect.Blend = (int)(BlendType.ADD);
+            m_SprEffect.Blend = 1;
             m_ScaleSpd = 1.0f;
             // First sparkle appears within 0 to 1000 time units; later ones wait 1000 to 3000.
             m_Timer = (int)((float)(FRandom())*1000.0f);

@@ -266,13 +266,13 @@ namespace Calterex {
 		/// gap				: 数字間隔
 		/// scale			: スケール値
 		/// </summary>
-		public void BuildScoreSpriteLEFT(int x, int y, SpriteObjEX[] sprites, int digit, int score, SpriteData[] datas, int gap, float scale) {
+		public void BuildScoreSpriteLEFT(int x, int y, SpriteObjEX[] sprites, int digit, int score, SpriteData[] datas, int gap, float scale = 1.0f) {
 			BuildScoreSprite(x, y, sprites, digit, score, datas, gap, scale, -1);
 		}
-		public void BuildScoreSpriteCENTER(int x, int y, SpriteObjEX[] sprites, int digit, int score, SpriteData[] datas, int gap, float scale) {
+		public void BuildScoreSpriteCENTER(int x, int y, SpriteObjEX[] sprites, int digit, int score, SpriteData[] datas, int gap, float scale = 1.0f) {
 			BuildScoreSprite(x, y, sprites, digit, score, datas, gap, scale, 0);
 		}
-		public void BuildScoreSpriteRIGHT(int x, int y, SpriteObjEX[] sprites, int digit, int score, SpriteData[] datas, int gap, float scale) {
+		public void BuildScoreSpriteRIGHT(int x, int y, SpriteObjEX[] sprites, int digit, int score, SpriteData[] datas, int gap, float scale = 1.0f) {
 			BuildScoreSprite(x, y, sprites, digit, score, datas, gap, scale, 1);
 		}
 
@@ -354,15 +354,15 @@ namespace Calterex {
 		/// </summary>
 		protected SceneFade InstanceFade(Object g) {
 			// An existing fade sub-scene is reused, and it is only created when none is open.
-			SceneBase scene = SceneManager().SubScene((int)CalterexTypes.Scene.FADE);
+			SceneBase scene = SceneManager().SubScene(CalterexTypes.SCENE_FADE);
 			if(scene == null) {
-				SceneManager().CallScene(g, (int)CalterexTypes.Scene.FADE);
-				scene = SceneManager().SubScene((int)CalterexTypes.Scene.FADE);
+				SceneManager().CallScene(g, CalterexTypes.SCENE_FADE);
+				scene = SceneManager().SubScene(CalterexTypes.SCENE_FADE);
 			}
 			return (SceneFade)scene;
 		}
 		protected void CloseFade(Object g) {
-			SceneManager().ExitScene(g, (int)CalterexTypes.Scene.FADE);
+			SceneManager().ExitScene(g, CalterexTypes.SCENE_FADE);
 		}
 		protected void ResetFade(Object g) {
 			CloseFade(g);
@@ -373,15 +373,15 @@ namespace Calterex {
 		/// バックグラウンド
 		/// </summary>
 		protected SceneBackGround InstanceBackGround(Object g) {
-			SceneBase scene = SceneManager().SubScene((int)CalterexTypes.Scene.BACKGROUND);
+			SceneBase scene = SceneManager().SubScene(CalterexTypes.SCENE_TITLEBG);
 			if(scene == null) {
-				SceneManager().CallScene(g, (int)CalterexTypes.Scene.BACKGROUND);
-				scene = SceneManager().SubScene((int)CalterexTypes.Scene.BACKGROUND);
+				SceneManager().CallScene(g, CalterexTypes.SCENE_TITLEBG);
+				scene = SceneManager().SubScene(CalterexTypes.SCENE_TITLEBG);
 			}
 			return (SceneBackGround)scene;
 		}
 		protected void CloseBackGround(Object g) {
-			SceneManager().ExitScene(g, (int)CalterexTypes.Scene.BACKGROUND);
+			SceneManager().ExitScene(g, CalterexTypes.SCENE_TITLEBG);
 		}
 
 		/// <summary>
@@ -391,23 +391,23 @@ namespace Calterex {
 			return InstanceLabo(g, -1);
 		}
 		protected SceneLabo InstanceLabo(Object g, int order) {
-			SceneBase scene = SceneManager().SubScene((int)CalterexTypes.Scene.LABO);
+			SceneBase scene = SceneManager().SubScene(CalterexTypes.SCENE_LABO);
 			if(scene == null) {
-				SceneManager().CallScene(g, (int)CalterexTypes.Scene.LABO, order);
-				scene = SceneManager().SubScene((int)CalterexTypes.Scene.LABO);
+				SceneManager().CallScene(g, CalterexTypes.SCENE_LABO, order);
+				scene = SceneManager().SubScene(CalterexTypes.SCENE_LABO);
 			}else {
 				// A scene open with a different draw order is closed and reopened, since the order
 				// is fixed when the scene is called.
 				if(scene.Order() != order) {
-					SceneManager().ExitScene(g, (int)CalterexTypes.Scene.LABO);
-					SceneManager().CallScene(g, (int)CalterexTypes.Scene.LABO, order);
-					scene = SceneManager().SubScene((int)CalterexTypes.Scene.LABO);
+					SceneManager().ExitScene(g, CalterexTypes.SCENE_LABO);
+					SceneManager().CallScene(g, CalterexTypes.SCENE_LABO, order);
+					scene = SceneManager().SubScene(CalterexTypes.SCENE_LABO);
 				}
 			}
 			return (SceneLabo)scene;
 		}
 		protected void CloseLabo(Object g) {
-			SceneManager().ExitScene(g, (int)CalterexTypes.Scene.LABO);
+			SceneManager().ExitScene(g, CalterexTypes.SCENE_LABO);
 		}
 		protected void ResetLabo(Object g) {
 			CloseLabo(g);
@@ -419,20 +419,20 @@ namespace Calterex {
 		/// ネットワーク接続シーン
 		/// </summary>
 		protected SceneNetworkConnect InstanceNetworkScene(Object g) {
-			SceneBase scene = SceneManager().SubScene((int)CalterexTypes.Scene.NETCONNECT);
+			SceneBase scene = SceneManager().SubScene(CalterexTypes.SCENE_NETWORK_CONNECT);
 			if(scene == null) {
-				SceneManager().CallScene(g, (int)CalterexTypes.Scene.NETCONNECT);
-				scene = SceneManager().SubScene((int)CalterexTypes.Scene.NETCONNECT);
+				SceneManager().CallScene(g, CalterexTypes.SCENE_NETWORK_CONNECT);
+				scene = SceneManager().SubScene(CalterexTypes.SCENE_NETWORK_CONNECT);
 			}
 			return (SceneNetworkConnect)scene;
 		}
 		protected void CloseNetworkScene(Object g) {
-			SceneManager().ExitScene(g, (int)CalterexTypes.Scene.NETCONNECT);
+			SceneManager().ExitScene(g, CalterexTypes.SCENE_NETWORK_CONNECT);
 		}
 		protected void SceneConnectError(Object g) {
 			// エラーが出たら初期化
 			InstanceFade(g).Clear();
-			SceneManager().NextScene((int)CalterexTypes.Scene.TITLE);
+			SceneManager().NextScene(CalterexTypes.SCENE_TITLE);
 			Main().IsErrorBack(true);
 		}
 

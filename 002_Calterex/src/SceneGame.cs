@@ -1505,18 +1505,18 @@ using Hound.Input;
                     Sound().PlaySe(CalterexTypes.Se.se_button_ok);
                     
                     // ポーズ画面を呼び出す
-                    SceneManager().CallScene( g, SceneCalterex.SCENE_PAUSE );
+                    SceneManager().CallScene( g, CalterexTypes.SCENE_PAUSE );
                     m_IsPause = true;
                 }
             }
             else
             {
-                ScenePause scene_Pause = SceneManager().SubScene( SceneCalterex.SCENE_PAUSE ) as ScenePause;
+                ScenePause scene_Pause = SceneManager().SubScene( CalterexTypes.SCENE_PAUSE ) as ScenePause;
                 if (scene_Pause != null)
                 {
                     if ( scene_Pause.IsTouchResume() )
                     {
-                        SceneManager().ExitScene( g, SceneCalterex.SCENE_PAUSE );	// 再開
+                        SceneManager().ExitScene( g, CalterexTypes.SCENE_PAUSE );	// 再開
                         m_IsPause = false;
                         
                         // 1フレーム飛ばす
@@ -1524,7 +1524,7 @@ using Hound.Input;
                     }
                     if ( scene_Pause.IsTouchBack() )
                     {
-                        SceneManager().ExitScene( g, SceneCalterex.SCENE_PAUSE );	// ポーズメニューを終了
+                        SceneManager().ExitScene( g, CalterexTypes.SCENE_PAUSE );	// ポーズメニューを終了
                         
                         //
                         SaveScore();
@@ -2067,7 +2067,7 @@ using Hound.Input;
 
                 // 
                 if (oldLevel != m_Level) {
-                    Sound().PlaySE(SceneSound.MIX_LEVELUP);
+                    Sound().PlaySe(CalterexTypes.Se.jgl_levelup);
                     AddScore( (m_Level + 1) * 500 );
                     m_ItemUse = false;
                 }
@@ -4062,9 +4062,9 @@ using Hound.Input;
             if (m_State != STATE_UPDATE)
                 return;
             
-            bool isUseItem1 = GamePad.Info[Buttons.L1].State == State.On;
-            bool isUseItem2 = GamePad.Info[Buttons.Right].State == State.On;
-            bool isUseItem3 = GamePad.Info[Buttons.Left].State == State.On;
+            bool isUseItem1 = GamePad.Info[Buttons.L].State == State.Down;
+            bool isUseItem2 = GamePad.Info[Buttons.Right].State == State.Down;
+            bool isUseItem3 = GamePad.Info[Buttons.Left].State == State.Down;
             
             m_SprItem1.Update( this );
             m_SprItem2.Update( this );
@@ -4665,7 +4665,7 @@ using Hound.Input;
             
             // directional button
             bool isInputButton = false;
-            if ( GamePad.Info[ Buttons.R1 ].State == State.On )
+            if ( GamePad.Info[ Buttons.R ].State == State.Down )
             {
                 isInputButton = true;
             }
@@ -4701,8 +4701,8 @@ using Hound.Input;
             SuppleMissStoneSprite( m_Cnt );
             if (m_Cnt == 2) {
                 int iStoneColor = m_GridStone[ m_MoveStockOut ][ 6 ];
-                // Sound ids are laid out per colour starting from MIX_STONENORMAL_1.
-                int seGetColor = SceneSound.MIX_STONENORMAL_1+(iStoneColor%9);
+                // Sound ids are laid out per colour starting from se_wk_scream1.
+                int seGetColor = (int)CalterexTypes.Se.se_wk_scream1+(iStoneColor%9);
                 Sound().PlaySE(seGetColor); // 石の色ごとの音声
             }
 
@@ -4832,7 +4832,7 @@ using Hound.Input;
                     }
                     
                     if (eiyouValue > 0) {
-                        Sound().PlaySE(SceneSound.MIX_STOCKUP);
+                        Sound().PlaySe(CalterexTypes.Se.se_gauge);
                     }
                 }
                 
@@ -4868,7 +4868,7 @@ using Hound.Input;
                     // The chain length is clamped to 1 to 7 to select one of seven deletion
                     // sounds.
                     pad = Clamp(m_RensaCount, 1, 7) - 1;
-                    Sound().PlaySE(SceneSound.MIX_DELETE_ONE + pad);
+                    Sound().PlaySE((int)CalterexTypes.Se.se_match1 + pad);
                     
                     // スコア加算
                     int score = 0;
@@ -4925,7 +4925,7 @@ using Hound.Input;
             {
                 Sound().StopSe(CalterexTypes.Se.se_alert);
                 if (GameMode() == 0) {
-                    Sound().PlayBGM(SceneSound.BGMIx_GAMOVER_0, true);
+                    Sound().PlayBGM((int)CalterexTypes.Bgm.bgm_result, true);
                 }
 
                 m_SprFade.Visible = true;
@@ -5039,8 +5039,8 @@ using Hound.Input;
                 ResetStoneSprite();
             } else if (60 < m_Cnt) {
                 scene = (SceneNetworkConnect)InstanceNetworkScene(g);
-                if (scene.GetResult() != SceneNetworkConnect.NETWORK_ACTIVE) {
-                    if (scene.GetResult() == SceneNetworkConnect.NETWORK_FINISH) {
+                if (scene.GetResult() != SceneNetworkConnect.CONNECTRESULT_UNKNOWN) {
+                    if (scene.GetResult() == SceneNetworkConnect.CONNECTRESULT_SUCCEEDED) {
                         // 通信終了
                         ArgBattle battle = scene.GetBattle();
 
@@ -5102,8 +5102,8 @@ using Hound.Input;
                 m_Cnt2 ++;
                 
                 scene = (SceneNetworkConnect)InstanceNetworkScene(g);
-                if (scene.GetResult() != SceneNetworkConnect.NETWORK_ACTIVE) {
-                    if (scene.GetResult() == SceneNetworkConnect.NETWORK_FINISH) {
+                if (scene.GetResult() != SceneNetworkConnect.CONNECTRESULT_UNKNOWN) {
+                    if (scene.GetResult() == SceneNetworkConnect.CONNECTRESULT_SUCCEEDED) {
                         ArgBattle arg = scene.GetBattle();
                         
                         //
@@ -5123,8 +5123,8 @@ using Hound.Input;
                             
                             m_SprWaiting.Visible( false );
                             
-                            SceneManager().CallScene( g, SceneCalterex.SCENE_BATTLE );
-                            battle = SceneManager().SubScene( SceneCalterex.SCENE_BATTLE ) as SceneBattle;
+                            SceneManager().CallScene( g, CalterexTypes.SCENE_BATTLE );
+                            battle = SceneManager().SubScene( CalterexTypes.SCENE_BATTLE ) as SceneBattle;
                             
                             battle.Argument().ownstone = SaveData().GetIcon();
                             battle.Argument().ownname = SaveData().GetUsername();
@@ -5159,9 +5159,9 @@ using Hound.Input;
                     }
                 }
             } else if (m_Cnt == 3) {
-                battle = SceneManager().SubScene( SceneCalterex.SCENE_BATTLE ) as SceneBattle;
+                battle = SceneManager().SubScene( CalterexTypes.SCENE_BATTLE ) as SceneBattle;
                 if ( battle.IsEnd() ) {
-                    SceneManager().ExitScene( g, SceneCalterex.SCENE_BATTLE );
+                    SceneManager().ExitScene( g, CalterexTypes.SCENE_BATTLE );
                     
                     // A nonzero m_BattleEnd from the server ends the match with results. Otherwise
                     // the next round starts fresh.
@@ -5193,8 +5193,8 @@ using Hound.Input;
             if (m_Cnt == 0) {
                 m_Cnt = 1;
                 FlushScore();
-                SceneManager().CallScene( g, SceneCalterex.SCENE_RESULT );
-                scene = SceneManager().SubScene( SceneCalterex.SCENE_RESULT ) as SceneResult;
+                SceneManager().CallScene( g, CalterexTypes.SCENE_RESULT );
+                scene = SceneManager().SubScene( CalterexTypes.SCENE_RESULT ) as SceneResult;
                 
                 int score = SaveData().GetHiScore();
                 // The previous high score is read before SaveScore overwrites it, so the
@@ -5212,7 +5212,7 @@ using Hound.Input;
                 //
                 InstanceAdBanner(g);
             } else {
-                scene = SceneManager().SubScene( SceneCalterex.SCENE_RESULT ) as SceneResult;
+                scene = SceneManager().SubScene( CalterexTypes.SCENE_RESULT ) as SceneResult;
             }
             
             //
@@ -5220,12 +5220,12 @@ using Hound.Input;
             
             // リザルトを終了し、次シーンへ
             if ( scene.IsTouchModeSelect() ) {
-                Sound().PlaySE(SceneSound.MIX_BUTTONUSUAL);
+                Sound().PlaySe(CalterexTypes.Se.se_button_ok);
                 resultNext = RESULT_NEXT_TITLE;
                 ChangeState(STATE_CONNECTING);
                 CloseAdBanner(g);
             } else if ( scene.IsTouchRetry() ) {
-                Sound().PlaySE(SceneSound.MIX_BUTTONUSUAL);
+                Sound().PlaySe(CalterexTypes.Se.se_button_ok);
                 resultNext = RESULT_NEXT_RETRY;
                 ChangeState(STATE_CONNECTING);
                 CloseAdBanner(g);
@@ -5374,23 +5374,23 @@ using Hound.Input;
             switch (m_Cnt)
             {
             case 0:
-                SceneManager().CallScene( g, SceneCalterex.SCENE_CONTINUE );
+                SceneManager().CallScene( g, CalterexTypes.DIALOG_CONTINUE );
                 m_Cnt = 1;
                 break;
             case 1:
-                DialogContinue scene = SceneManager().SubScene( SceneCalterex.SCENE_CONTINUE ) as DialogContinue;
-                if ( scene.GetResult() == DialogContinue.CONTINUE_CONTINUE )
+                DialogContinue scene = SceneManager().SubScene( CalterexTypes.DIALOG_CONTINUE ) as DialogContinue;
+                if ( scene.GetResult() == DialogContinue.RESULT_YES )
                 {
-                    SceneManager().ExitScene( g, SceneCalterex.SCENE_CONTINUE );
+                    SceneManager().ExitScene( g, CalterexTypes.DIALOG_CONTINUE );
                     isContinue = true;
                     // Records the level so that UpdateTimeSupple gives the extra grace only until
                     // the next level-up.
                     isContinueLevel = m_Level;
                     ChangeState(STATE_STARTUP);
                 }
-                else if ( scene.GetResult() == DialogContinue.CONTINUE_NONE )
+                else if ( scene.GetResult() == DialogContinue.RESULT_NO )
                 {
-                    SceneManager().ExitScene( g, SceneCalterex.SCENE_CONTINUE );
+                    SceneManager().ExitScene( g, CalterexTypes.DIALOG_CONTINUE );
                     ChangeState(STATE_RESULT);
                 }
                 break;
@@ -5405,8 +5405,8 @@ using Hound.Input;
             switch (m_Cnt)
             {
             case 0:
-                SceneManager().CallScene( g, SceneCalterex.SCENE_NETWORK_CONNECT );
-                scene = SceneManager().SubScene( SceneCalterex.SCENE_NETWORK_CONNECT ) as SceneNetworkConnect;
+                SceneManager().CallScene( g, CalterexTypes.SCENE_NETWORK_CONNECT );
+                scene = SceneManager().SubScene( CalterexTypes.SCENE_NETWORK_CONNECT ) as SceneNetworkConnect;
                 scene.StartScore(
                     m_Score,
                     SaveData().GetAverageScore(),
@@ -5423,22 +5423,22 @@ using Hound.Input;
                 m_Cnt = 1;
                 break;
             case 1:
-                scene = SceneManager().SubScene( SceneCalterex.SCENE_NETWORK_CONNECT ) as SceneNetworkConnect;
-                if (scene.GetResult() != SceneNetworkConnect.NETWORK_ACTIVE) {
+                scene = SceneManager().SubScene( CalterexTypes.SCENE_NETWORK_CONNECT ) as SceneNetworkConnect;
+                if (scene.GetResult() != SceneNetworkConnect.CONNECTRESULT_UNKNOWN) {
                     // 通信終了
-                    SceneManager().ExitScene( g, SceneCalterex.SCENE_NETWORK_CONNECT );
+                    SceneManager().ExitScene( g, CalterexTypes.SCENE_NETWORK_CONNECT );
                     // The result scene is exited here as well. The give-up path reaches this state
                     // without one.
-                    SceneManager().ExitScene( g, SceneCalterex.SCENE_RESULT );
+                    SceneManager().ExitScene( g, CalterexTypes.SCENE_RESULT );
 
-                    if (scene.GetResult() == SceneNetworkConnect.NETWORK_FINISH) {
+                    if (scene.GetResult() == SceneNetworkConnect.CONNECTRESULT_SUCCEEDED) {
                          // 次シーンの決定
                         if (resultNext == RESULT_NEXT_GIVEUP) {
                             //
-                            SceneManager().NextScene( SceneCalterex.SCENE_TITLE );
+                            SceneManager().NextScene( CalterexTypes.SCENE_MODE );
                         } else if (resultNext == RESULT_NEXT_TITLE) {
                             //
-                            SceneManager().NextScene( SceneCalterex.SCENE_TITLE );
+                            SceneManager().NextScene( CalterexTypes.SCENE_MODE );
                         } else if (resultNext == RESULT_NEXT_RETRY) {
                             // もう一回遊ぶ
                             isContinue = false;
@@ -5471,14 +5471,14 @@ using Hound.Input;
 
             switch (m_Cnt) {
             case 0:
-                SceneManager().CallScene( g, SceneCalterex.SCENE_CONNECTERROR );
+                SceneManager().CallScene( g, CalterexTypes.DIALOG_CONNECTERROR );
                 m_Cnt = 1;
                 
                 break;
             case 1:
-                scene = SceneManager().SubScene( SceneCalterex.SCENE_CONNECTERROR ) as DialogConnectError;
+                scene = SceneManager().SubScene( CalterexTypes.DIALOG_CONNECTERROR ) as DialogConnectError;
                 if (scene.GetResult() == 1) {
-                    SceneManager().ExitScene( g, SceneCalterex.SCENE_CONNECTERROR );
+                    SceneManager().ExitScene( g, CalterexTypes.DIALOG_CONNECTERROR );
                     SceneConnectError(g);
                 }
                 break;
@@ -5492,17 +5492,17 @@ using Hound.Input;
 
             switch (m_Cnt) {
             case 0:
-                SceneManager().CallScene( g, SceneCalterex.SCENE_CONNECTRETRY );
+                SceneManager().CallScene( g, CalterexTypes.DIALOG_CONNECTRETRY );
                 m_Cnt = 1;
                 
                 break;
             case 1:
-                scene = SceneManager().SubScene( SceneCalterex.SCENE_CONNECTRETRY ) as DialogConnectRetry;
+                scene = SceneManager().SubScene( CalterexTypes.DIALOG_CONNECTRETRY ) as DialogConnectRetry;
                 if (scene.GetResult() == 1) {
-                    SceneManager().ExitScene( g, SceneCalterex.SCENE_CONNECTRETRY );
+                    SceneManager().ExitScene( g, CalterexTypes.DIALOG_CONNECTRETRY );
                     ChangeState(STATE_CONNECTING);
                 } else if (scene.GetResult() == 2) {
-                    SceneManager().ExitScene( g, SceneCalterex.SCENE_CONNECTRETRY );
+                    SceneManager().ExitScene( g, CalterexTypes.DIALOG_CONNECTRETRY );
                     SceneConnectError(g);
                 }
                 break;

@@ -4,6 +4,7 @@ using Sce.PlayStation.Core;
 using Sce.PlayStation.Core.Graphics;
 using Sce.PlayStation.HighLevel.GameEngine2D;
 using Sce.PlayStation.HighLevel.GameEngine2D.Base;
+using calterex;
 
 namespace Calterex
 {
@@ -186,9 +187,9 @@ namespace Calterex
 			case 1:
 
 				Message().text = StringTable.GetString("DOWNLOAD");
-				Message().mode = DialogMessage.DIALOG_MODE_PROGRESS;
+				Message().mode = CalterexMessage.MSGID_WAIT;
 				Message().progress = 0.0f;
-				SceneManager().CallScene(g, SCENE_DIALOG_MESSAGE);
+				SceneManager().CallScene(g, CalterexTypes.DIALOG_MESSAGE);
 				m_Cnt = 2;
 				m_DLCnt = 0;
 				break;
@@ -225,7 +226,7 @@ namespace Calterex
 
 				Network.Update(elapsedtime);
 
-				if (Network.GetState() == Network.NETWORK_COMPIRATION)
+				if (Network.GetState() == (int)Hound.Network.Http.State.Success)
 				{
 					// Step 4 waits for modthread to return to null, which the worker does in every
 					// case, even if writing throws.
@@ -259,9 +260,9 @@ namespace Calterex
 						System.Threading.ThreadPool.QueueUserWorkItem(task1);
 					}
 				}
-				else if (Network.GetState() == Network.NETWORK_ERROR)
+				else if (Network.GetState() == (int)Hound.Network.Http.State.Failed)
 				{
-					SceneManager().ExitScene(g, SCENE_DIALOG_MESSAGE);
+					SceneManager().ExitScene(g, CalterexTypes.DIALOG_MESSAGE);
 					m_Cnt = 9;
 				}
 				break;
@@ -311,11 +312,11 @@ namespace Calterex
 
 			case 7:
 
-				SceneManager().ExitScene(g, SCENE_DIALOG_MESSAGE);
+				SceneManager().ExitScene(g, CalterexTypes.DIALOG_MESSAGE);
 
 				Message().text = StringTable.GetString("DOWNLOAD_OK");
 				Message().mode = 1;
-				SceneManager().CallScene(g, SCENE_DIALOG_MESSAGE);
+				SceneManager().CallScene(g, CalterexTypes.DIALOG_MESSAGE);
 				m_Cnt = 8;
 
 				break;
@@ -325,12 +326,12 @@ namespace Calterex
 				{
 					// Waits for any button on the completion dialog before ending start-up
 					// successfully.
-					DialogMessage d = (DialogMessage)SceneManager().SubScene(SCENE_DIALOG_MESSAGE);
+					DialogMessage d = (DialogMessage)SceneManager().SubScene(CalterexTypes.DIALOG_MESSAGE);
 					int action = d.EvtAction();
 
-					if (action != DialogMessage.EVT_NONE)
+					if (action != CalterexMessage.MSGID_NONE)
 					{
-						SceneManager().ExitScene(g, SCENE_DIALOG_MESSAGE);
+						SceneManager().ExitScene(g, CalterexTypes.DIALOG_MESSAGE);
 						m_End = true;
 					}
 				}
@@ -355,7 +356,7 @@ namespace Calterex
 
 					this.Message().text = StringTable.GetString("APPLIUPDATE1");
 					this.Message().mode = 1;
-					this.SceneManager().CallScene(g, SCENE_DIALOG_MESSAGE);
+					this.SceneManager().CallScene(g, CalterexTypes.DIALOG_MESSAGE);
 					m_Cnt = 1;
 
 					break;
@@ -364,10 +365,10 @@ namespace Calterex
 					{
 						// There is no way past this dialog: every press opens the store page
 						// again, so start-up never ends on this path.
-						DialogMessage d = (DialogMessage)SceneManager().SubScene(SCENE_DIALOG_MESSAGE);
+						DialogMessage d = (DialogMessage)SceneManager().SubScene(CalterexTypes.DIALOG_MESSAGE);
 						int action = d.EvtAction();
 
-						if (action != DialogMessage.EVT_NONE)
+						if (action != CalterexMessage.MSGID_NONE)
 						{
 							d.EventClear();
 							JumpURL(@"http://p0.dl.playstation.net/p0/psns/psnschk.htm?a=psns%3Abrowse%3Fproduct%3DJM0023-NPPA00151_00-0000000000000000&type=psm");
@@ -386,19 +387,19 @@ namespace Calterex
 			{
 				case 0:
 
-					SceneManager().CallScene(g, SCENE_CONNECT_ERROR);
+					SceneManager().CallScene(g, CalterexTypes.DIALOG_CONNECTERROR);
 					m_Cnt = 1;
 
 					break;
 
 				case 1:
 
-					errorsc = (DialogConnectError)SceneManager().SubScene(SCENE_CONNECT_ERROR);
+					errorsc = (DialogConnectError)SceneManager().SubScene(CalterexTypes.DIALOG_CONNECTERROR);
 
 					// A result of 1 from the connect-error dialog ends start-up as an error.
 					if (errorsc.GetResult() == 1)
 					{
-						SceneManager().ExitScene(g, SCENE_CONNECT_ERROR);
+						SceneManager().ExitScene(g, CalterexTypes.DIALOG_CONNECTERROR);
 
 						m_End = true;
 						m_Error = true;

@@ -87,7 +87,7 @@ namespace Calterex
 			Director.Instance.RunWithScene(scene, true);
 			scene.AddChild(m_RootScene);
 			scene.AddChild(m_WindowBox);
-			this.m_WindowBox.SetBox ();
+			this.m_WindowBox.ResetBox ();
 			
 			
 			// UIシステムの初期化 UISystemを使用するには他の使用GLリソースより先に初期化すべし

@@ -263,10 +263,10 @@ namespace Calterex
 
             // 音楽
             if(!(m_State == STATE_RESULT)){
-                Sound().PlayBGM(BGM.TITLE, true);
+                Sound().PlayBGM((int)CalterexTypes.Bgm.bgm_title, true);
             }
             else{
-                Sound().PlayBGM(BGM.FIGHT, true);
+                Sound().PlayBGM((int)CalterexTypes.Bgm.bgm_game, true);
             }
 
             // UI初期化
@@ -456,13 +456,13 @@ namespace Calterex
         private void ButtonEvent(GL10 g, int elapsedtime)
         {
             if(m_BackEvent){
-                Sound().PlaySE(SE.ENTERNG);
-                SceneManager().NextScene(SCENE_RANKING);
+                Sound().PlaySE((int)CalterexTypes.Se.se_button_ok);
+                SceneManager().NextScene(CalterexTypes.SCENE_MODE);
             }
             else if(m_RetryEvent){
-                Sound().PlaySE(SE.ENTERNG);
+                Sound().PlaySE((int)CalterexTypes.Se.se_button_ok);
                 Match().Reset();
-                SceneManager().NextScene(SCENE_MATCHING);
+                SceneManager().NextScene(CalterexTypes.SCENE_MATCHING);
             }
         }
 
@@ -709,7 +709,7 @@ namespace Calterex
                 if(net.GetResult() != 0){
                     if(net.GetResult() == 1){
                         // Setting the back flag after a successful cancel makes ButtonEvent leave
-                        // for the ranking scene later in this same frame.
+                        // for the mode menu later in this same frame.
                         m_BackEvent = true;
                         CloseNetworkScene(g);
                     }
@@ -845,7 +845,7 @@ namespace Calterex
                         ArgMatching arg = net.GetMatching();
 
                         // ready 0 means the opponent is not ready, so poll again after another 3
-                        // s; 1 means both are ready and the game starts in tutorial mode; 2 means
+                        // s; 1 means both are ready and the battle game starts; 2 means
                         // the match was called off.
                         if(arg.ready == 0){
                             m_Timer = 0;
@@ -855,7 +855,7 @@ namespace Calterex
                             GameMode(1);
                             GameLevel(0);
                             GameHosei(100);
-                            SceneManager().NextScene(SCENE_TUTORIAL);
+                            SceneManager().NextScene(CalterexTypes.SCENE_MAIN);
                         }
                         else if(arg.ready == 2){
                             m_State = STATE_CANCEL;
@@ -1167,37 +1167,37 @@ namespace Calterex
             else if(m_Cnt == 2){
                 Message().text = StringTable.GetString("TAIKETU1");
                 Message().mode = 2;
-                SceneManager().CallScene(g,SCENE_DIALOG_MESSAGE);
+                SceneManager().CallScene(g,CalterexTypes.DIALOG_MESSAGE);
                 m_Cnt = 3;
             }
             else if(m_Cnt == 3){
-                DialogMessage mes = (DialogMessage)SceneManager().SubScene(SCENE_DIALOG_MESSAGE);
+                DialogMessage mes = (DialogMessage)SceneManager().SubScene(CalterexTypes.DIALOG_MESSAGE);
                 int act = mes.EvtAction();
                 if(act!=0){
                     // The dialog is closed before branching, so both the retry path and the leave
                     // path run without it on top.
-                    SceneManager().ExitScene(g,SCENE_DIALOG_MESSAGE);
+                    SceneManager().ExitScene(g,CalterexTypes.DIALOG_MESSAGE);
 
                     // Action 2 goes on to the purchase dialog; any other nonzero action gives up
-                    // and returns to ranking.
+                    // and returns to the mode menu.
                     if(act==2){
                         m_Cnt = 4;
                     }
                     else{
-                        SceneManager().NextScene(SCENE_RANKING);
+                        SceneManager().NextScene(CalterexTypes.SCENE_MODE);
                     }
                 }
             }
             else if(m_Cnt == 4){
-                SceneManager().CallScene(g,SCENE_DIALOG_BUYITEM);
-                DialogItemBuy buy = (DialogItemBuy)SceneManager().SubScene(SCENE_DIALOG_BUYITEM);
+                SceneManager().CallScene(g,CalterexTypes.DIALOG_ITEM1);
+                DialogItemBuy buy = (DialogItemBuy)SceneManager().SubScene(CalterexTypes.DIALOG_ITEM1);
                 buy.ShopList(m_Shop);
                 buy.Product(3);
                 buy.Filter(false);
                 m_Cnt = 5;
             }
             else if(m_Cnt == 5){
-                DialogItemBuy buy = (DialogItemBuy)SceneManager().SubScene(SCENE_DIALOG_BUYITEM);
+                DialogItemBuy buy = (DialogItemBuy)SceneManager().SubScene(CalterexTypes.DIALOG_ITEM1);
                 bool change = buy.EvtChange();
                 bool close  = buy.EvtClose();
                 bool error  = buy.EvtError();
@@ -1205,11 +1205,11 @@ namespace Calterex
                     BuildScoreSpriteRIGHT(340, 58, m_SprEiyouStock, 2, SaveData().GetBattleStock(), Data().SpdNums1, 0, 0.5f);
                 }
                 if(close){
-                    SceneManager().ExitScene(g,SCENE_DIALOG_BUYITEM);
+                    SceneManager().ExitScene(g,CalterexTypes.DIALOG_ITEM1);
                     // Matching restarts only if the purchase closed with no error and left stamina
                     // above zero.
                     if(error||SaveData().GetBattleStock()<=0){
-                        SceneManager().NextScene(SCENE_RANKING);
+                        SceneManager().NextScene(CalterexTypes.SCENE_MODE);
                     }
                     else{
                         // Going back to step 0 of the start phase sends a new entry request and
@@ -1229,14 +1229,14 @@ namespace Calterex
             if(m_Cnt == 0){
                 Message().text = StringTable.GetString("CANCEL");
                 Message().mode = 1;
-                SceneManager().CallScene(g,SCENE_DIALOG_MESSAGE);
+                SceneManager().CallScene(g,CalterexTypes.DIALOG_MESSAGE);
                 m_Cnt = 1;
             }
             else if(m_Cnt == 1){
-                DialogMessage mes = (DialogMessage)SceneManager().SubScene(SCENE_DIALOG_MESSAGE);
+                DialogMessage mes = (DialogMessage)SceneManager().SubScene(CalterexTypes.DIALOG_MESSAGE);
                 int act = mes.EvtAction();
                 if(act!=0){
-                    SceneManager().ExitScene(g,SCENE_DIALOG_MESSAGE);
+                    SceneManager().ExitScene(g,CalterexTypes.DIALOG_MESSAGE);
 
                     // Only action 1 leaves; any other nonzero action closes the dialog and leaves
                     // the scene in this state with no further step.
@@ -1245,7 +1245,7 @@ namespace Calterex
                         SaveData().SetMatchID(0);
                         SaveData().Save();
 
-                        SceneManager().NextScene(SCENE_RANKING);
+                        SceneManager().NextScene(CalterexTypes.SCENE_MODE);
                     }
                 }
             }
@@ -1259,16 +1259,16 @@ namespace Calterex
             DialogConnectError dia = null;
             switch(m_Cnt){
             case 0:
-                SceneManager().CallScene(g,SCENE_DIALOG_NWERROR);
+                SceneManager().CallScene(g,CalterexTypes.DIALOG_CONNECTERROR);
                 m_Cnt = 1;
                 break;
             case 1:
-                dia = (DialogConnectError)SceneManager().SubScene(SCENE_DIALOG_NWERROR);
+                dia = (DialogConnectError)SceneManager().SubScene(CalterexTypes.DIALOG_CONNECTERROR);
                 // Only result 1 leaves the error dialog; until then the scene stays parked in this
                 // step.
                 if(dia.GetResult()==1){
                     // ﾀｲﾄﾙに戻る
-                    SceneManager().ExitScene(g,SCENE_DIALOG_NWERROR);
+                    SceneManager().ExitScene(g,CalterexTypes.DIALOG_CONNECTERROR);
                     SceneConnectError(g);
                 }
                 break;

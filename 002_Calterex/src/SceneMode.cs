@@ -6,8 +6,6 @@ using Sce.PlayStation.Core;
 using Sce.PlayStation.HighLevel.GameEngine2D;
 using Sce.PlayStation.HighLevel.GameEngine2D.Base;
 
-using HoundPSM;
-
 namespace Calterex
 {
 	public class SceneMode : SceneBase
@@ -116,7 +114,7 @@ namespace Calterex
 			m_SprPresentMask.Reset( Data().SpdButton[ 6 ] );
 			m_SprPresentMask.Position = m_SprButton[ 9 ].Position();
 			m_SprPresentMask.Color.A( 0 );
-			m_SprPresentMask.Blend = BlendMode.ADD;
+			m_SprPresentMask.Blend = 1;
 			m_SprPresentMask.Visible = false;
 
 			DebugStart();
@@ -136,7 +134,7 @@ namespace Calterex
 			m_AnimTimer = 0;
 			m_Relogin = false;
 
-			Sound().PlayBGM( SndManager.BGM_MODE, true );
+			Sound().PlayBGM( (int)CalterexTypes.Bgm.bgm_menu, true );
 		}
 
 		public override void Destroy()
@@ -266,15 +264,15 @@ namespace Calterex
 
 				if( pi == 0 )
 				{
-					Sound().PlaySE( SndManager.SE_PUSH );
-					SceneManager().NextScene( SceneID.TITLE );
+					Sound().PlaySE( (int)CalterexTypes.Se.se_button_ok );
+					SceneManager().NextScene( CalterexTypes.SCENE_TITLE );
 					
 					continue;
 				}
 
 				if( pi == 1 )
 				{
-					Sound().PlaySE( SndManager.SE_PUSH );
+					Sound().PlaySE( (int)CalterexTypes.Se.se_button_ok );
 					m_State = STATE_PLAY;
 					m_Count = 0;
 					continue;
@@ -282,7 +280,7 @@ namespace Calterex
 
 				if( pi == 2 )
 				{
-					Sound().PlaySE( SndManager.SE_PUSH );
+					Sound().PlaySE( (int)CalterexTypes.Se.se_button_ok );
 					m_State = STATE_BATTLE;
 					m_Count = 0;
 					continue;
@@ -290,59 +288,59 @@ namespace Calterex
 
 				if( pi == 3 )
 				{
-					Sound().PlaySE( SndManager.SE_PUSH );
-					SceneManager().NextScene( SceneID.LABO_SUB );
+					Sound().PlaySE( (int)CalterexTypes.Se.se_button_ok );
+					SceneManager().NextScene( CalterexTypes.SCENE_RANKING );
 					
 					continue;
 				}
 
 				if( pi == 4 )
 				{
-					Sound().PlaySE( SndManager.SE_PUSH );
+					Sound().PlaySE( (int)CalterexTypes.Se.se_button_ok );
 					// Update runs every frame; m_Count acts as a sub-step, so 0 starts the step
 					// and later values poll for the result. The net and dialog states depend on it
 					// being reset to 0 on every state change.
-					SceneManager().NextScene( SceneID.SERVAY_SUB );
+					SceneManager().NextScene( CalterexTypes.SCENE_SHOP );
 					
 					continue;
 				}
 
 				if( pi == 5 )
 				{
-					Sound().PlaySE( SndManager.SE_PUSH );
-					SceneManager().NextScene( SceneID.OPTION_SUB );
+					Sound().PlaySE( (int)CalterexTypes.Se.se_button_ok );
+					SceneManager().NextScene( CalterexTypes.SCENE_MYROOM );
 					
 					continue;
 				}
 
 				if( pi == 6 )
 				{
-					Sound().PlaySE( SndManager.SE_PUSH );
-					SceneManager().NextScene( SceneID.COLLECT_SUB );
+					Sound().PlaySE( (int)CalterexTypes.Se.se_button_ok );
+					SceneManager().NextScene( CalterexTypes.SCENE_EVENT );
 					
 					continue;
 				}
 
 				if( pi == 7 )
 				{
-					Sound().PlaySE( SndManager.SE_PUSH );
-					SceneManager().NextScene( SceneID.FRIEND_SUB );
+					Sound().PlaySE( (int)CalterexTypes.Se.se_button_ok );
+					SceneManager().NextScene( CalterexTypes.SCENE_NEWS );
 					
 					continue;
 				}
 
 				if( pi == 8 )
 				{
-					Sound().PlaySE( SndManager.SE_PUSH );
-					SceneManager().NextScene( SceneID.SHOP_SUB );
+					Sound().PlaySE( (int)CalterexTypes.Se.se_button_ok );
+					SceneManager().NextScene( CalterexTypes.SCENE_HELP );
 					
 					continue;
 				}
 
 				if( pi == 9 )
 				{
-					Sound().PlaySE( SndManager.SE_PUSH );
-					SceneManager().NextScene( SceneID.PRESENT_SUB );
+					Sound().PlaySE( (int)CalterexTypes.Se.se_button_ok );
+					SceneManager().NextScene( CalterexTypes.SCENE_PRESENT );
 					
 					continue;
 				}
@@ -378,15 +376,15 @@ namespace Calterex
 				m_SprHelpButton.Position( new Vector2( 550.0f, 840.0f ) );
 				m_SprHelpButton.Visible( false );
 
-				SceneManager().CallScene( g, SceneID.HELP_SUB );
-				SceneHelpSub pHelp = (SceneHelpSub) SceneManager().SubScene( SceneID.HELP_SUB );
+				SceneManager().CallScene( g, CalterexTypes.SCENE_HELPSUB );
+				SceneHelpSub pHelp = (SceneHelpSub) SceneManager().SubScene( CalterexTypes.SCENE_HELPSUB );
 				pHelp.LoadHitoride();
 				m_Count = 1;
 			}
 
 			if( m_SprHelpButton.Visible() != true )
 			{
-				SceneHelpSub pHelp = (SceneHelpSub) SceneManager().SubScene( SceneID.HELP_SUB );
+				SceneHelpSub pHelp = (SceneHelpSub) SceneManager().SubScene( CalterexTypes.SCENE_HELPSUB );
 				// The close button appears only from help page 4 onward, which keeps the player
 				// from skipping the first pages of the solo help.
 				if( pHelp.Page() >= 4 ) m_SprHelpButton.Visible( true );
@@ -395,7 +393,7 @@ namespace Calterex
 			m_SprHelpButton.Update( this );
 			if( m_SprHelpButton.EvtRelease() == true && m_SprHelpButton.Visible() == true )
 			{
-				SceneManager().ExitScene( g, SceneID.HELP_SUB );
+				SceneManager().ExitScene( g, CalterexTypes.SCENE_HELPSUB );
 				// The help button is reset after the help scene exits so it does not keep a stale
 				// release event the next time the help is opened.
 				m_SprHelpButton.Reset();
@@ -429,15 +427,15 @@ namespace Calterex
 				m_SprHelpButton.Position( new Vector2( 550.0f, 840.0f ) );
 				m_SprHelpButton.Visible( false );
 
-				SceneManager().CallScene( g, SceneID.HELP_SUB );
-				SceneHelpSub pHelp = (SceneHelpSub) SceneManager().SubScene( SceneID.HELP_SUB );
+				SceneManager().CallScene( g, CalterexTypes.SCENE_HELPSUB );
+				SceneHelpSub pHelp = (SceneHelpSub) SceneManager().SubScene( CalterexTypes.SCENE_HELPSUB );
 				pHelp.LoadTaisen();
 				m_Count = 1;
 			}
 
 			if( m_SprHelpButton.Visible() != true )
 			{
-				SceneHelpSub pHelp = (SceneHelpSub) SceneManager().SubScene( SceneID.HELP_SUB );
+				SceneHelpSub pHelp = (SceneHelpSub) SceneManager().SubScene( CalterexTypes.SCENE_HELPSUB );
 				// Page() >= 0 shows the close button on the first frame, so the battle help can be
 				// closed at once.
 				if( pHelp.Page() >= 0 ) m_SprHelpButton.Visible( true );
@@ -446,7 +444,7 @@ namespace Calterex
 			m_SprHelpButton.Update( this );
 			if( m_SprHelpButton.EvtRelease() == true && m_SprHelpButton.Visible() == true )
 			{
-				SceneManager().ExitScene( g, SceneID.HELP_SUB );
+				SceneManager().ExitScene( g, CalterexTypes.SCENE_HELPSUB );
 				m_SprHelpButton.Reset();
 
 				m_State = STATE_BATTLENET;
@@ -470,11 +468,11 @@ namespace Calterex
 			case 1:
 				pNet = InstanceNetworkScene( g );
 
-				// ResultCode.NONE means the request is still pending. Any other result ends the
+				// CONNECTRESULT_UNKNOWN means the request is still pending. Any other result ends the
 				// poll, and the network scene is closed for both success and failure.
-				if( pNet.GetResult() != ResultCode.NONE )
+				if( pNet.GetResult() != SceneNetworkConnect.CONNECTRESULT_UNKNOWN )
 				{
-					if( pNet.GetResult() == ResultCode.SUCCESS )
+					if( pNet.GetResult() == SceneNetworkConnect.CONNECTRESULT_SUCCEEDED )
 					{
 						ArgPlay	ap = pNet.GetPlay();
 
@@ -496,13 +494,13 @@ namespace Calterex
 						SaveData().SetAvatar3       ( ap.avatar3 );
 						SaveData().Save();
 
-						GameMode ( GM.NORMAL );
+						GameMode ( CalterexTypes.GAMEMODE_ONE );
 						// m_Level stays at 0 unless the level debug switch is on, so normal play
 						// starts at level 0.
 						GameLevel( (int)m_Level );
 						GameHosei( ap.scorehosei );
 
-						SceneManager().NextScene( SceneID.GAME );
+						SceneManager().NextScene( CalterexTypes.SCENE_MAIN );
 					}
 					else
 					{
@@ -550,9 +548,9 @@ namespace Calterex
 			{
 				pNet = InstanceNetworkScene( g );
 
-				if( pNet.GetResult() != ResultCode.NONE )
+				if( pNet.GetResult() != SceneNetworkConnect.CONNECTRESULT_UNKNOWN )
 				{
-					if( pNet.GetResult() == ResultCode.SUCCESS )
+					if( pNet.GetResult() == SceneNetworkConnect.CONNECTRESULT_SUCCEEDED )
 					{
 						ArgMatching am = pNet.GetMatching();
 
@@ -594,7 +592,7 @@ namespace Calterex
 			{
 				// Step 2 is reached either after the request or right away from step 0, so the
 				// battle scene loads with whatever Match() holds.
-				SceneManager().NextScene(SceneID.BATTLE);
+				SceneManager().NextScene(CalterexTypes.SCENE_MATCHING);
 			}
 		}
 
@@ -606,25 +604,25 @@ namespace Calterex
 			if( m_Count == 0 )
 			{
 				Message().text = StringTable.GetString( "NEEDLOGIN" );
-				Message().mode = DialogMessage.OK;
+				Message().mode = CalterexMessage.MSGID_OK;
 
-				SceneManager().CallScene( g, SceneID.DIALOG_SUB );
+				SceneManager().CallScene( g, CalterexTypes.DIALOG_MESSAGE );
 				InstanceFade( g ).Clear();
 
 				m_Count = 1;
 			}
 
-			pDialog = (DialogMessage) SceneManager().SubScene( SceneID.DIALOG_SUB );
+			pDialog = (DialogMessage) SceneManager().SubScene( CalterexTypes.DIALOG_MESSAGE );
 			
 			action = pDialog.EvtAction();
-			if( action != DialogMessage.NONE )
+			if( action != CalterexMessage.MSGID_NONE )
 			{
-				SceneManager().ExitScene ( g, SceneID.DIALOG_SUB );
+				SceneManager().ExitScene ( g, CalterexTypes.DIALOG_MESSAGE );
 
 				// Clearing the one-time password makes the title scene ask for a fresh login.
 				SaveData().SetOneTimePassword( null );
 
-				SceneManager().NextScene(SceneID.TITLE);
+				SceneManager().NextScene(CalterexTypes.SCENE_TITLE);
 			}
 		}
 
@@ -635,18 +633,18 @@ namespace Calterex
 			switch( m_Count )
 			{
 			case 0:
-				SceneManager().CallScene( g, SceneID.ERROR_SUB );
+				SceneManager().CallScene( g, CalterexTypes.DIALOG_CONNECTERROR );
 				m_Count = 1;
 				break;
 
 			case 1:
-				pDialog = (DialogConnectError) SceneManager().SubScene( SceneID.ERROR_SUB );
+				pDialog = (DialogConnectError) SceneManager().SubScene( CalterexTypes.DIALOG_CONNECTERROR );
 
-				// Only RETRY is handled here, and it hands recovery to SceneConnectError. Any
+				// Only RESULT_OK is handled here, and it hands recovery to SceneConnectError. Any
 				// other dialog result keeps the error dialog open.
-				if( pDialog.GetResult() == DialogConnectError.RETRY )
+				if( pDialog.GetResult() == DialogConnectError.RESULT_OK )
 				{
-					SceneManager().ExitScene( g, SceneID.ERROR_SUB );
+					SceneManager().ExitScene( g, CalterexTypes.DIALOG_CONNECTERROR );
 					SceneConnectError( g );
 				}
 				break;
@@ -682,7 +680,7 @@ namespace Calterex
 			mag = 10.0f;
 			fsave = m_Level;
 
-			trig = TouchLeftHold();
+			trig = !IsTouchFree();
 
 			if( trig != true )
 			{
@@ -690,7 +688,7 @@ namespace Calterex
 
 				if( m_DebugTrig == true )
 				{
-					Vector2 pos = TouchLeftPosition();
+					Vector2 pos = TouchPos();
 					// Level drag: the horizontal distance moved divided by 10 gives the step, with
 					// at least one level in the direction of the drag. For example, +35 px gives
 					// +3 and +4 px gives +1. A release with no movement counts as −1.
@@ -723,7 +721,7 @@ namespace Calterex
 
 				if( m_DebugTrig != true )
 				{
-					m_TouchPos = TouchLeftPosition();
+					m_TouchPos = TouchPos();
 					m_DebugTrig = true;
 				}
 			}
@@ -739,12 +737,12 @@ namespace Calterex
 			int lv10 = lv1 / 10;
 			lv1 %= 10;
 
-			BuildScoreSprite( GAME_CENTER_X + 83, 8,     m_SprLevel, 2, lv10, Data().SpdNums, 0 );
-			BuildScoreSprite( GAME_CENTER_X + 83+32, 8, m_SprLevel, 2, lv1,  Data().SpdNums, 1 );
+			BuildScoreSpriteCENTER( CalterexTypes.VIRTUAL_SCREEN_WIDTH / 2 + 83, 8,     m_SprLevel, 2, lv10, Data().SpdNums1, 0 );
+			BuildScoreSpriteCENTER( CalterexTypes.VIRTUAL_SCREEN_WIDTH / 2 + 83+32, 8, m_SprLevel, 2, lv1,  Data().SpdNums1, 1 );
 
 			for( ix = 0 ; ix < 2 ; ix++ )
 			{
-				m_SprLevel[ ix ].Scale.SCALE( 0.25f, 0.25f );
+				m_SprLevel[ ix ].Scale = new Vector2( 0.25f, 0.25f );
 			}
 		}
 

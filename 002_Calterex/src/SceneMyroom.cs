@@ -3,7 +3,6 @@ using Sce.PlayStation.Core.Environment;
 using Sce.PlayStation.Core.Graphics;
 using Sce.PlayStation.Core.Input;
 using Sce.PlayStation.Core.Audio;
-using HoundPSM;
 using Sce.PlayStation.HighLevel.UI;
 
 namespace Calterex

@@ -4,10 +4,6 @@ using Sce.PlayStation.Core.Graphics;
 using Sce.PlayStation.HighLevel.GameEngine2D;
 using Sce.PlayStation.HighLevel.UI;
 
-using PSMT = PSM.Text;
-using PSMU = PSM.UI;
-using PSMM = PSM.Mix;
-using PSMR = PSM.Resource;
 
 namespace Calterex
 {

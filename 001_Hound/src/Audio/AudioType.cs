@@ -8,5 +8,7 @@ public enum AudioType
     Unknown,
     Bgm,
     Se,
+    MP3 = Bgm,
+    ATRAC = Se,
 }
 }

@@ -1,4 +1,4 @@
-using Sce =Sce.PlayStation.Core.Graphics;
+using PsmGraphics =Sce.PlayStation.Core.Graphics;
 
 namespace Hound.Graphics
 {
@@ -15,15 +15,15 @@ namespace Hound.Graphics
 		/// <summary>
 		/// Indexed by the CompFunc value, so entry order must follow CompFunc's numeric values.
 		/// </summary>
-		private static readonly Sce.DepthFuncMode[] ZFuncHoundToPsm = {
-			Sce.DepthFuncMode.Always,
-			Sce.DepthFuncMode.Less,
-			Sce.DepthFuncMode.Equal,
-			Sce.DepthFuncMode.LessEqual,
-			Sce.DepthFuncMode.Greater,
-			Sce.DepthFuncMode.NotEqual,
-			Sce.DepthFuncMode.GreaterEqual,
-			Sce.DepthFuncMode.Never
+		private static readonly PsmGraphics.DepthFuncMode[] ZFuncHoundToPsm = {
+			PsmGraphics.DepthFuncMode.Never,
+			PsmGraphics.DepthFuncMode.Less,
+			PsmGraphics.DepthFuncMode.Equal,
+			PsmGraphics.DepthFuncMode.LessEqual,
+			PsmGraphics.DepthFuncMode.Greater,
+			PsmGraphics.DepthFuncMode.NotEqual,
+			PsmGraphics.DepthFuncMode.GreaterEqual,
+			PsmGraphics.DepthFuncMode.Always
 		};
 
 		/// <summary>
@@ -46,8 +46,8 @@ namespace Hound.Graphics
 		/// </summary>
 		public bool ZEnabled
 		{
-			get { return this.graphicsDevice.Context.IsEnabled(Sce.EnableMode.DepthTest); }
-			set { this.graphicsDevice.Context.Enable(Sce.EnableMode.DepthTest, value); }
+			get { return this.graphicsDevice.Context.IsEnabled(PsmGraphics.EnableMode.DepthTest); }
+			set { this.graphicsDevice.Context.Enable(PsmGraphics.EnableMode.DepthTest, value); }
 		}
 
 		/// <summary>
@@ -88,15 +88,15 @@ namespace Hound.Graphics
 		/// Indexed by the CullMode value; the None entry is still written, but culling is disabled
 		/// by the setter.
 		/// </summary>
-		private static readonly Sce.CullFaceMode[] CullFaceModeHoundToPsm = {
-			Sce.CullFaceMode.None,
-			Sce.CullFaceMode.Back,
-			Sce.CullFaceMode.Back
+		private static readonly PsmGraphics.CullFaceMode[] CullFaceModeHoundToPsm = {
+			PsmGraphics.CullFaceMode.None,
+			PsmGraphics.CullFaceMode.Back,
+			PsmGraphics.CullFaceMode.Back
 		};
-		private static readonly Sce.CullFaceDirection[] CullFaceDirectionHoundToPsm = {
-			Sce.CullFaceDirection.CW,
-			Sce.CullFaceDirection.CCW,
-			Sce.CullFaceDirection.CW
+		private static readonly PsmGraphics.CullFaceDirection[] CullFaceDirectionHoundToPsm = {
+			PsmGraphics.CullFaceDirection.CW,
+			PsmGraphics.CullFaceDirection.CCW,
+			PsmGraphics.CullFaceDirection.CW
 		};
 		/// <summary>
 		/// Indexed by the CullFaceDirection value that the context reports.
@@ -114,20 +114,20 @@ namespace Hound.Graphics
 		{
 			get {
 				// Culling disabled always reads as None, whatever face and direction are stored.
-				if (!this.graphicsDevice.Context.IsEnabled(Sce.EnableMode.CullFace))
+				if (!this.graphicsDevice.Context.IsEnabled(PsmGraphics.EnableMode.CullFace))
 				{
 					return CullMode.None;
 				}
 				var cullface = this.graphicsDevice.Context.GetCullFace();
 				// Only Back culling is mapped; any other mode set directly on the context throws
 				// here.
-				if (cullface.Mode != Sce.CullFaceMode.Back) { throw new System.Exception("想定されないカリングモードが設定されています。"); }
+				if (cullface.Mode != PsmGraphics.CullFaceMode.Back) { throw new System.Exception("想定されないカリングモードが設定されています。"); }
 
 				return CullModePsmToHound[(int)cullface.Direction];
 			}
 			set {
-				this.graphicsDevice.Context.Enable(Sce.EnableMode.CullFace, value != CullMode.None);
-				var cullface = new Sce.CullFace(
+				this.graphicsDevice.Context.Enable(PsmGraphics.EnableMode.CullFace, value != CullMode.None);
+				var cullface = new PsmGraphics.CullFace(
 					CullFaceModeHoundToPsm[(int)value],			// 裏面カリングを行う
 					CullFaceDirectionHoundToPsm[(int)value]		// ハウンドは左手系に設定してある
 					);

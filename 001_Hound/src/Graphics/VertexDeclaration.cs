@@ -8,7 +8,7 @@ namespace Hound.Graphics
 
         public VertexElement[] Elements { get { return elements; } }
 
-        public VertexDeclaration(VertexElement[] elements)
+        public VertexDeclaration(params VertexElement[] elements)
         {
             this.elements = elements;
         }

@@ -128,7 +128,7 @@ namespace Hound.SceneGraph
 									drawEvent.SetBonePallet(bonepallet, part.Boneindex.Length);
 								}
 								drawEvent.CommitChanges ();
-								mesh.Mesh.DrawIndexedPrimitive(PrimitiveType.TriangleList, (int)part.IndexStart, (int)part.IndexCount);
+								mesh.Mesh.DrawIndexedPrimitive(PrimitiveType.TriangleList, (int)part.IndexStart, (int)part.IndexCount / 3);
 							}
 						}
 					}

@@ -69,7 +69,7 @@ namespace Hound.Storage
 		/// </summary>
 		public virtual bool Exists()
 		{
-			return File.Exists(FName);
+			return System.IO.File.Exists(FName);
 		}
 		/// <summary>
 		/// 存在チェック
@@ -77,7 +77,7 @@ namespace Hound.Storage
 		public static bool Exists(string filename)
 		{
 			string filepath = "/Documents/" + filename;
-			return File.Exists(filepath);
+			return System.IO.File.Exists(filepath);
 		}
 		/// <summary>
 		/// 作成開始
@@ -135,8 +135,8 @@ namespace Hound.Storage
 					temp.Close();
 				}
 				string name1 = FName;
-				File.Delete(name1);
-				File.Move(tempName, name1);
+				System.IO.File.Delete(name1);
+				System.IO.File.Move(tempName, name1);
 				stream.Dispose();
 				// After a save the old stream is closed, so a fresh empty one replaces it and the
 				// next writes start from position 0.
@@ -205,7 +205,7 @@ namespace Hound.Storage
 		/// </summary>
 		public virtual void Delete()
 		{
-			File.Delete(FName);
+			System.IO.File.Delete(FName);
 			this.dirty = true;
 		}
 		/// <summary>
@@ -214,7 +214,7 @@ namespace Hound.Storage
 		public static void Delete(string filename)
 		{
 			string filepath = "/Documents/" + filename;
-			File.Delete(filepath);
+			System.IO.File.Delete(filepath);
 		}
 		#region エンコード・デコード
 		/// <summary>

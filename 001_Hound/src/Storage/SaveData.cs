@@ -68,12 +68,12 @@ namespace Hound.Storage
 
         public virtual bool Exists()
         {
-            return File.Exists( FullPath );
+            return System.IO.File.Exists( FullPath );
         }
         public static bool Exists( string filename )
         {
             string file = Location + "/" + filename;
-            return File.Exists( file );
+            return System.IO.File.Exists( file );
         }
 
         public virtual SaveResult Save()
@@ -116,9 +116,9 @@ namespace Hound.Storage
                     sw.Write( msg );
                 }
                 string full = FullPath;
-                // File.Move does not overwrite, so the old file must be deleted first.
-                File.Delete( full );
-                File.Move( temp, full );
+                // System.IO.File.Move does not overwrite, so the old file must be deleted first.
+                System.IO.File.Delete( full );
+                System.IO.File.Move( temp, full );
                 dirty = false;
             }
             catch
@@ -139,7 +139,7 @@ namespace Hound.Storage
         {
             if( checkmodify && !dirty ){ return LoadResult.Success; }
             string full = FullPath;
-            if( !File.Exists( full ) ){ return LoadResult.NotExist; }
+            if( !System.IO.File.Exists( full ) ){ return LoadResult.NotExist; }
             try
             {
                 // The whole file is read before parsing, so the reader is closed before any line
@@ -177,12 +177,12 @@ namespace Hound.Storage
         }
         public virtual void Delete()
         {
-            File.Delete( FullPath );
+            System.IO.File.Delete( FullPath );
         }
         public static void Delete( string filename )
         {
             string file = Location + "/" + filename;
-            File.Delete( file );
+            System.IO.File.Delete( file );
         }
         /// <summary>
         /// Returns the pairs as plain text whatever the secret, in the same line format Save uses.

@@ -74,7 +74,7 @@ namespace Hound.Storage
 
 		public static bool FileExists(string filename, AccessType type) {
 			var path = GetFullPath(filename, type);
-			return File.Exists(path);
+			return System.IO.File.Exists(path);
 		}
 
 		public static long FileSize(string filename) {
@@ -98,7 +98,7 @@ namespace Hound.Storage
 		public static bool FileDelete(string filename, AccessType type) {
 			if(FileExists(filename, type)) {
 				var path = GetFullPath(filename, type);
-				File.Delete(path);
+				System.IO.File.Delete(path);
 				return true;
 			}
 			return false;
@@ -128,7 +128,7 @@ namespace Hound.Storage
 				var files = Directory.GetFiles(directory);
 				if(files != null) {
 					foreach(string name in files) {
-						File.Delete(name);
+						System.IO.File.Delete(name);
 					}
 				}
 
@@ -211,10 +211,10 @@ namespace Hound.Storage
 
 				// 書き込みが終わったらキャッシュから移動させます
 				string file = _getFilePath(filename, type);
-				// The old file is deleted before the move since File.Move fails when the target
+				// The old file is deleted before the move since System.IO.File.Move fails when the target
 				// exists; a failure between these two lines leaves only the .tmp copy.
-				File.Delete(file);
-				File.Move(tmp, file);
+				System.IO.File.Delete(file);
+				System.IO.File.Move(tmp, file);
 			} catch(Exception) {
 				return false;
 			}
