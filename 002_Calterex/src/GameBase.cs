@@ -69,8 +69,8 @@ namespace Calterex
 			{
 				Sce.PlayStation.Core.Environment.SystemEvents.CheckEvents();
 				
-				// Each frame advances the game clock by a fixed 20 ms.
-				m_GameTime.Update(20);
+				// Frames are 20 ms apart (GameTime.Update takes frames per second).
+				m_GameTime.Update(1000 / 20);
 				Update();
 				Draw();
 			}

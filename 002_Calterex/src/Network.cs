@@ -144,7 +144,7 @@ namespace Calterex
             var dic = new Dictionary<string, object>();
             dic.Add("In00", "YOUR_SERVER_KEY");
 
-            m_Connect.Post(SERVERURL, dic);
+            m_Connect.Post(System.Environment.GetEnvironmentVariable("CALTEREX_SERVERURL") ?? SERVERURL, dic);
         }
 
         // データバージョンチェック

@@ -126,6 +126,7 @@ namespace GameServer
 				if (!m.Formed) Form(m, null);
 				return m;
 			}
+			foreach (Match old in Matches.Values.Where(x => !x.Formed && x.S[0].U == u).ToList()) Matches.Remove(old.Id);
 			if (u.Count(201) <= 0) { empty = true; return null; }
 			m = Matches.Values.FirstOrDefault(x => !x.Formed && !x.CalledOff && x.S[0].U != u && (DateTime.Now - x.S[0].Seen).TotalSeconds < 30);
 			if (m != null) { Form(m, u); return m; }

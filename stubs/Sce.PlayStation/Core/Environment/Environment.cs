@@ -1,12 +1,15 @@
 // Stand-in for the PlayStation Mobile SDK: system events, parameters, shell and common dialogs
 // (Sce.PlayStation.Core.Environment).
 using System;
+using Sce.PlayStation.Core.Input;
 
 namespace Sce.PlayStation.Core.Environment
 {
+	/// <summary>
+	/// A dialog not yet opened is in neither state (0).
+	/// </summary>
 	public enum CommonDialogState
 	{
-		None = 0,
 		Running = 1,
 		Finished = 2,
 	}
@@ -28,16 +31,26 @@ namespace Sce.PlayStation.Core.Environment
 	public enum GamePadButtonMeaning
 	{
 		CircleIsEnter = 0,
-		CrossIsEnter = 1,
 	}
 
 	public static class SystemEvents
 	{
 		/// <summary>
-		/// Does nothing: the stand-in has no system events.
+		/// The host ends the app: Environment.Exit(0). Tests may replace it.
+		/// </summary>
+		public static Action Quit = () => System.Environment.Exit( 0 );
+
+		/// <summary>
+		/// Called once a frame: steps the input script of PSM_SCRIPT by a frame (see ScriptInput).
+		/// When the script quits or runs out, prints "script: quit at frame N" and calls Quit.
 		/// </summary>
 		public static void CheckEvents()
 		{
+			if ( !ScriptInput.Step() )
+			{
+				Console.WriteLine( "script: quit at frame " + ScriptInput.Frame );
+				Quit();
+			}
 		}
 	}
 
@@ -56,11 +69,11 @@ namespace Sce.PlayStation.Core.Environment
 		}
 
 		/// <summary>
-		/// Cross is Enter, as on a western PS Vita.
+		/// Circle is Enter, as on a Japanese PS Vita.
 		/// </summary>
 		public static GamePadButtonMeaning GamePadButtonMeaning
 		{
-			get { return GamePadButtonMeaning.CrossIsEnter; }
+			get { return GamePadButtonMeaning.CircleIsEnter; }
 		}
 	}
 
@@ -86,7 +99,9 @@ namespace Sce.PlayStation.Core.Environment
 	}
 
 	/// <summary>
-	/// The on-screen keyboard. Open finishes at once with Result OK and the Text unchanged.
+	/// The on-screen keyboard. Open finishes at once: with Result OK and Text the answer of the
+	/// script's next "text" step not yet taken, or with Result Canceled and Text unchanged when
+	/// there is none.
 	/// </summary>
 	public class TextInputDialog : IDisposable
 	{
@@ -103,12 +118,13 @@ namespace Sce.PlayStation.Core.Environment
 
 		public void Open()
 		{
-			if ( State == CommonDialogState.Running )
-			{
-				throw new InvalidOperationException( "The dialog is already open" );
-			}
 			State = CommonDialogState.Finished;
-			Result = CommonDialogResult.OK;
+			Result = CommonDialogResult.Canceled;
+			if ( ScriptInput.Texts.Count > 0 )
+			{
+				Text = ScriptInput.Texts.Dequeue();
+				Result = CommonDialogResult.OK;
+			}
 		}
 
 		public void Dispose()

@@ -1,6 +1,7 @@
 // Stand-in for the PlayStation Mobile SDK: the graphics context
-// (Sce.PlayStation.Core.Graphics.GraphicsContext). It keeps every state set on it and reports it
-// back; draw calls and SwapBuffers do nothing, ReadPixels reads zeros.
+// (Sce.PlayStation.Core.Graphics.GraphicsContext). It keeps the state that the Get* methods report
+// back; draw calls and SwapBuffers do nothing, ReadPixels reads zeros, and clear values, textures and
+// vertex buffers are not kept.
 using System;
 using Sce.PlayStation.Core.Imaging;
 
@@ -21,11 +22,7 @@ namespace Sce.PlayStation.Core.Graphics
 		private BlendFunc blendFunc = new BlendFunc( BlendFuncMode.Add, BlendFuncFactor.One, BlendFuncFactor.Zero );
 		private DepthFunc depthFunc = new DepthFunc( DepthFuncMode.Less, true );
 		private CullFace cullFace = new CullFace( CullFaceMode.Back, CullFaceDirection.CCW );
-		private Vector4 clearColor;
-		private float clearDepth = 1.0f;
 		private ShaderProgram shaderProgram;
-		private readonly Texture[] textures = new Texture[TextureUnitCount];
-		private readonly VertexBuffer[] vertexBuffers = new VertexBuffer[VertexBufferCount];
 
 		public GraphicsContext()
 		{
@@ -140,22 +137,10 @@ namespace Sce.PlayStation.Core.Graphics
 
 		public void SetClearColor( float r, float g, float b, float a )
 		{
-			clearColor = new Vector4( r, g, b, a );
-		}
-
-		public Vector4 GetClearColor()
-		{
-			return clearColor;
 		}
 
 		public void SetClearDepth( float depth )
 		{
-			clearDepth = depth;
-		}
-
-		public float GetClearDepth()
-		{
-			return clearDepth;
 		}
 
 		#endregion
@@ -175,25 +160,11 @@ namespace Sce.PlayStation.Core.Graphics
 		public void SetTexture( int index, Texture texture )
 		{
 			CheckIndex( index, TextureUnitCount );
-			textures[index] = texture;
-		}
-
-		public Texture GetTexture( int index )
-		{
-			CheckIndex( index, TextureUnitCount );
-			return textures[index];
 		}
 
 		public void SetVertexBuffer( int index, VertexBuffer buffer )
 		{
 			CheckIndex( index, VertexBufferCount );
-			vertexBuffers[index] = buffer;
-		}
-
-		public VertexBuffer GetVertexBuffer( int index )
-		{
-			CheckIndex( index, VertexBufferCount );
-			return vertexBuffers[index];
 		}
 
 		#endregion

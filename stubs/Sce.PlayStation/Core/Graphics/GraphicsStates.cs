@@ -6,15 +6,12 @@ namespace Sce.PlayStation.Core.Graphics
 		public BlendFuncMode ModeRgb;
 		public BlendFuncFactor SrcRgb;
 		public BlendFuncFactor DstRgb;
-		public BlendFuncMode ModeAlpha;
-		public BlendFuncFactor SrcAlpha;
-		public BlendFuncFactor DstAlpha;
 
 		public BlendFunc( BlendFuncMode mode, BlendFuncFactor src, BlendFuncFactor dst )
 		{
-			ModeRgb = ModeAlpha = mode;
-			SrcRgb = SrcAlpha = src;
-			DstRgb = DstAlpha = dst;
+			ModeRgb = mode;
+			SrcRgb = src;
+			DstRgb = dst;
 		}
 	}
 

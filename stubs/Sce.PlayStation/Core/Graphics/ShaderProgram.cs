@@ -1,6 +1,6 @@
 // Stand-in for the PlayStation Mobile SDK: shader program (Sce.PlayStation.Core.Graphics.ShaderProgram).
 // There is no GPU: a program is the list of its uniforms and attributes, read from a text
-// placeholder .cgx file, and it keeps the values and bindings set on it.
+// placeholder .cgx file; the values and bindings set on it are checked and not kept.
 //
 // .cgx placeholder format (UTF-8 text, an optional BOM, one entry per line):
 //     uniform NAME
@@ -19,8 +19,6 @@ namespace Sce.PlayStation.Core.Graphics
 	{
 		private readonly List<string> uniformNames = new List<string>();
 		private readonly List<string> attributeNames = new List<string>();
-		private readonly Dictionary<int, object> uniformValues = new Dictionary<int, object>();
-		private readonly Dictionary<string, int> attributeBindings = new Dictionary<string, int>();
 
 		public ShaderProgram( byte[] fileImage )
 		{
@@ -36,23 +34,10 @@ namespace Sce.PlayStation.Core.Graphics
 			get { return uniformNames.Count; }
 		}
 
-		public int AttributeCount
-		{
-			get { return attributeNames.Count; }
-		}
-
 		public string GetUniformName( int index )
 		{
 			CheckUniform( index );
 			return uniformNames[index];
-		}
-
-		/// <summary>
-		/// The index of the named uniform, -1 when the program has none of that name.
-		/// </summary>
-		public int FindUniform( string name )
-		{
-			return uniformNames.IndexOf( name );
 		}
 
 		/// <summary>
@@ -64,8 +49,7 @@ namespace Sce.PlayStation.Core.Graphics
 		}
 
 		/// <summary>
-		/// Binds the named attribute to a vertex stream index. A name the program does not have is
-		/// ignored, as a GPU ignores an unused attribute.
+		/// Binds the named attribute to a vertex stream index; without a GPU only the name is checked.
 		/// </summary>
 		public void SetAttributeBinding( int index, string name )
 		{
@@ -73,43 +57,25 @@ namespace Sce.PlayStation.Core.Graphics
 			{
 				throw new ArgumentNullException( nameof( name ) );
 			}
-			if ( attributeNames.Contains( name ) )
-			{
-				attributeBindings[name] = index;
-			}
-		}
-
-		/// <summary>
-		/// The stream index bound to the named attribute: the binding set, else the attribute's own
-		/// index; -1 when the program has no such attribute.
-		/// </summary>
-		public int GetAttributeBinding( string name )
-		{
-			int index;
-			if ( attributeBindings.TryGetValue( name, out index ) )
-			{
-				return index;
-			}
-			return attributeNames.IndexOf( name );
 		}
 
 		public void SetUniformValue( int index, ref Matrix4 value )
 		{
-			SetValue( index, value );
+			SetValue( index );
 		}
 
 		public void SetUniformValue( int index, ref Vector3 value )
 		{
-			SetValue( index, value );
+			SetValue( index );
 		}
 
 		public void SetUniformValue( int index, ref Vector4 value )
 		{
-			SetValue( index, value );
+			SetValue( index );
 		}
 
 		/// <summary>
-		/// Copies value[from .. from+count) into the uniform array's elements [to .. to+count).
+		/// Sets the uniform array's elements [to .. to+count) from value[from .. from+count).
 		/// </summary>
 		public void SetUniformValue( int index, Vector4[] value, int to, int from, int count )
 		{
@@ -121,54 +87,7 @@ namespace Sce.PlayStation.Core.Graphics
 			{
 				throw new ArgumentOutOfRangeException( nameof( count ) );
 			}
-			if ( index < 0 )
-			{
-				return;
-			}
-			CheckUniform( index );
-			object old;
-			Vector4[] array = uniformValues.TryGetValue( index, out old ) ? old as Vector4[] : null;
-			if ( array == null || array.Length < to + count )
-			{
-				var grown = new Vector4[to + count];
-				if ( array != null )
-				{
-					Array.Copy( array, grown, array.Length );
-				}
-				array = grown;
-			}
-			Array.Copy( value, from, array, to, count );
-			uniformValues[index] = array;
-		}
-
-		public void GetUniformValue( int index, out Matrix4 value )
-		{
-			value = GetValue<Matrix4>( index );
-		}
-
-		public void GetUniformValue( int index, out Vector3 value )
-		{
-			value = GetValue<Vector3>( index );
-		}
-
-		public void GetUniformValue( int index, out Vector4 value )
-		{
-			value = GetValue<Vector4>( index );
-		}
-
-		/// <summary>
-		/// Copies count elements of the uniform array, starting at element from, into value[to ..].
-		/// Elements never set read as zero.
-		/// </summary>
-		public void GetUniformValue( int index, Vector4[] value, int to, int from, int count )
-		{
-			CheckUniform( index );
-			object stored;
-			Vector4[] array = uniformValues.TryGetValue( index, out stored ) ? stored as Vector4[] : null;
-			for ( int i = 0; i < count; i++ )
-			{
-				value[to + i] = ( array != null && from + i < array.Length ) ? array[from + i] : default( Vector4 );
-			}
+			SetValue( index );
 		}
 
 		public void Dispose()
@@ -176,27 +95,14 @@ namespace Sce.PlayStation.Core.Graphics
 		}
 
 		/// <summary>
-		/// An index of -1 (a uniform that FindUniform did not find) is ignored.
+		/// An index of -1 (a uniform the program does not have) is ignored.
 		/// </summary>
-		private void SetValue( int index, object value )
+		private void SetValue( int index )
 		{
-			if ( index < 0 )
+			if ( index >= 0 )
 			{
-				return;
+				CheckUniform( index );
 			}
-			CheckUniform( index );
-			uniformValues[index] = value;
-		}
-
-		private T GetValue<T>( int index ) where T : struct
-		{
-			CheckUniform( index );
-			object stored;
-			if ( uniformValues.TryGetValue( index, out stored ) && stored is T )
-			{
-				return (T)stored;
-			}
-			return default( T );
 		}
 
 		private void CheckUniform( int index )

@@ -1,16 +1,13 @@
 // Stand-in for the PlayStation Mobile SDK: vertex buffer (Sce.PlayStation.Core.Graphics.VertexBuffer).
-// It keeps copies of the vertices and indices set on it.
+// Nothing draws: the vertices and indices set on it are checked and not kept.
 using System;
 
 namespace Sce.PlayStation.Core.Graphics
 {
 	public class VertexBuffer : IDisposable
 	{
-		private readonly VertexFormat[] formats;
-		private readonly Array[] streamData;
-		private readonly int[] streamOffsets;
-		private readonly int[] streamStrides;
-		private readonly ushort[] indices;
+		private readonly int streamCount;
+		private readonly int indexCount;
 
 		public VertexBuffer( int vertexCount, params VertexFormat[] formats )
 			: this( vertexCount, 0, formats )
@@ -31,31 +28,13 @@ namespace Sce.PlayStation.Core.Graphics
 			{
 				throw new ArgumentNullException( nameof( formats ) );
 			}
-			VertexCount = vertexCount;
-			IndexCount = indexCount;
-			this.formats = (VertexFormat[])formats.Clone();
-			streamData = new Array[formats.Length];
-			streamOffsets = new int[formats.Length];
-			streamStrides = new int[formats.Length];
-			indices = new ushort[indexCount];
-		}
-
-		public int VertexCount { get; private set; }
-		public int IndexCount { get; private set; }
-
-		public int StreamCount
-		{
-			get { return formats.Length; }
-		}
-
-		public VertexFormat GetFormat( int stream )
-		{
-			return formats[stream];
+			streamCount = formats.Length;
+			this.indexCount = indexCount;
 		}
 
 		/// <summary>
-		/// Sets one stream's data: the array is copied, with the byte offset of the stream's element
-		/// inside each array entry and the byte stride between entries (0 for tightly packed).
+		/// Sets one stream's data: the array, with the byte offset of the stream's element inside
+		/// each array entry and the byte stride between entries (0 for tightly packed).
 		/// </summary>
 		public void SetVertices( int stream, Array vertices, int offset, int stride )
 		{
@@ -63,17 +42,14 @@ namespace Sce.PlayStation.Core.Graphics
 			{
 				throw new ArgumentNullException( nameof( vertices ) );
 			}
-			if ( stream < 0 || stream >= formats.Length )
+			if ( stream < 0 || stream >= streamCount )
 			{
 				throw new ArgumentOutOfRangeException( nameof( stream ) );
 			}
-			streamData[stream] = (Array)vertices.Clone();
-			streamOffsets[stream] = offset;
-			streamStrides[stream] = stride;
 		}
 
 		/// <summary>
-		/// Copies the indices (at most IndexCount of them).
+		/// Sets the indices (at most the index count given to the constructor).
 		/// </summary>
 		public void SetIndices( ushort[] indices )
 		{
@@ -81,30 +57,10 @@ namespace Sce.PlayStation.Core.Graphics
 			{
 				throw new ArgumentNullException( nameof( indices ) );
 			}
-			if ( indices.Length > this.indices.Length )
+			if ( indices.Length > indexCount )
 			{
 				throw new ArgumentOutOfRangeException( nameof( indices ), "More indices than the buffer holds" );
 			}
-			Array.Copy( indices, this.indices, indices.Length );
-		}
-
-		/// <summary>
-		/// Stand-in only (not in the SDK): the copy of the data last set on a stream (null when
-		/// never set), with its offset and stride.
-		/// </summary>
-		public Array GetVertices( int stream, out int offset, out int stride )
-		{
-			offset = streamOffsets[stream];
-			stride = streamStrides[stream];
-			return streamData[stream];
-		}
-
-		/// <summary>
-		/// Stand-in only (not in the SDK): a copy of the indices kept.
-		/// </summary>
-		public ushort[] GetIndices()
-		{
-			return (ushort[])indices.Clone();
 		}
 
 		public void Dispose()

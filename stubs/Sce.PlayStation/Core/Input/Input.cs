@@ -1,6 +1,6 @@
 // Stand-in for the PlayStation Mobile SDK: game pad, touch panel and motion sensor
-// (Sce.PlayStation.Core.Input). Every reading comes from InputSource, which for now reports no
-// buttons, no touches and a device lying still.
+// (Sce.PlayStation.Core.Input). Every reading comes from InputSource, which reports no buttons, a
+// device lying still and the touches that ScriptInput feeds from the PSM_SCRIPT file.
 using System;
 using System.Collections.Generic;
 
@@ -98,8 +98,7 @@ namespace Sce.PlayStation.Core.Input
 	}
 
 	/// <summary>
-	/// The stand-in's input state: what GamePad, Touch and Motion report. Change it here (or feed
-	/// it from a script) to simulate input.
+	/// The stand-in's input state: what GamePad, Touch and Motion report.
 	/// </summary>
 	internal static class InputSource
 	{
@@ -109,7 +108,7 @@ namespace Sce.PlayStation.Core.Input
 		public static GamePadData GamePad;
 
 		/// <summary>
-		/// No touches.
+		/// The touches of the current frame, set by ScriptInput.Step (none without a script).
 		/// </summary>
 		public static readonly List<TouchData> Touches = new List<TouchData>();
 

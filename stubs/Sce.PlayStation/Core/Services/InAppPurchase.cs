@@ -47,13 +47,8 @@ namespace Sce.PlayStation.Core.Services
 		{
 		}
 
-		public int Count
-		{
-			get { return products.Count; }
-		}
-
 		/// <summary>
-		/// Throws ArgumentOutOfRangeException outside 0 .. Count-1.
+		/// Throws ArgumentOutOfRangeException outside the list.
 		/// </summary>
 		public InAppPurchaseProduct this[int index]
 		{

@@ -110,8 +110,9 @@ namespace Sce.PlayStation.HighLevel.UI
 		}
 
 		/// <summary>
-		/// Called by UISystem for each touch event routed to this widget: pressing, then the
-		/// TouchEventReceived event.
+		/// Called by UISystem for each touch event routed to this widget (inside: the finger is on
+		/// it): TouchEventReceived, then, when Pressable, Down presses, Move presses only inside,
+		/// and Up releases and taps if it was pressed and is inside.
 		/// </summary>
 		internal virtual void ReceiveTouch( TouchEvent touch, bool inside )
 		{
