@@ -1,5 +1,8 @@
 using System;
+using System.Diagnostics;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using Calterex;
 using Sce.PlayStation.Core.Environment;
 
@@ -39,6 +42,22 @@ namespace Tests
 				Directory.Delete(path);
 			}
 			Directory.CreateSymbolicLink(path, target);
+		}
+
+		/// <summary>
+		/// Starts the game-server stand-in on a free port of this machine, as the start command does;
+		/// hands back its entry address. Dispose the process to stop it.
+		/// </summary>
+		public static Process StartServer(out string entry)
+		{
+			var listener = new TcpListener(IPAddress.Loopback, 0);
+			listener.Start();
+			int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+			listener.Stop();
+			var server = Process.Start(new ProcessStartInfo("dotnet", Path.Combine(Root, "stubs/GameServer/bin/Debug/net10.0/GameServer.dll") + " " + port) { RedirectStandardOutput = true });
+			server.StandardOutput.ReadLine();
+			entry = "http://127.0.0.1:" + port + "/portal/entry.php";
+			return server;
 		}
 
 		/// <summary>
