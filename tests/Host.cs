@@ -16,6 +16,24 @@ namespace Tests
 	{
 		public static readonly string Root = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../.."));
 
+		/// <summary>
+		/// Script steps from the start to the mode menu for a new player "Alice" against a fresh server:
+		/// the download's OK, the notice closed, the register dialog (name, first kabu icon), login, the
+		/// two login-bonus dialogs, and back from the event scene. Taps are screen pixels of the turned
+		/// 960x544 screen: the layout point (x, y) is (480 + 0.85(y - 480), 272 - 0.85(x - 320)).
+		/// </summary>
+		public const string ToModeMenu =
+			"wait 800\n" +
+			"tap 545 274\nwait 50\n" +		// DOWNLOAD_OK: OK
+			"tap 703 110\nwait 30\n" +		// the notice: close
+			"tap 480 272\nwait 60\n" +		// the title: tap to start, the register dialog opens
+			"text Alice\ntap 316 272\nwait 10\n" +	// the name
+			"tap 566 467\nwait 10\n" +		// the first kabu icon
+			"tap 858 272\nwait 150\n" +		// register; login and the login bonus follow
+			"tap 545 274\nwait 50\n" +
+			"tap 545 274\nwait 100\n" +		// the two bonus dialogs: OK; then the event scene
+			"tap 140 484\nwait 100\n";		// back: the mode menu
+
 		private class ScriptEnd : Exception
 		{
 		}
@@ -23,11 +41,11 @@ namespace Tests
 		static Host()
 		{
 			string documents = Path.Combine(Root, "run/test/Documents");
-			if (Directory.Exists(documents))
-			{
-				Directory.Delete(documents, true);
-			}
 			Directory.CreateDirectory(documents);
+			foreach (string file in Directory.GetFiles(documents))
+			{
+				File.Delete(file);
+			}
 			Directory.CreateDirectory(Path.Combine(Root, "run/test/Temp"));
 			Link("/Application", Path.Combine(Root, "002_Calterex"));
 			Link("/Documents", documents);
@@ -54,8 +72,12 @@ namespace Tests
 			listener.Start();
 			int port = ((IPEndPoint)listener.LocalEndpoint).Port;
 			listener.Stop();
-			var server = Process.Start(new ProcessStartInfo("dotnet", Path.Combine(Root, "stubs/GameServer/bin/Debug/net10.0/GameServer.dll") + " " + port) { RedirectStandardOutput = true });
-			server.StandardOutput.ReadLine();
+			var server = new Process { StartInfo = new ProcessStartInfo("dotnet", Path.Combine(Root, "stubs/GameServer/bin/Debug/net10.0/GameServer.dll") + " " + port) { RedirectStandardOutput = true } };
+			var listening = new System.Threading.ManualResetEventSlim();
+			server.OutputDataReceived += (sender, e) => listening.Set();
+			server.Start();
+			server.BeginOutputReadLine();
+			listening.Wait(30000);
 			entry = "http://127.0.0.1:" + port + "/portal/entry.php";
 			return server;
 		}
