@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using Calterex;
 using Sce.PlayStation.Core.Environment;
 
@@ -40,17 +41,11 @@ namespace Tests
 
 		static Host()
 		{
-			string documents = Path.Combine(Root, "run/test/Documents");
-			Directory.CreateDirectory(documents);
-			foreach (string file in Directory.GetFiles(documents))
-			{
-				File.Delete(file);
-			}
+			Directory.CreateDirectory(Path.Combine(Root, "run/test/Documents"));
 			Directory.CreateDirectory(Path.Combine(Root, "run/test/Temp"));
 			Link("/Application", Path.Combine(Root, "002_Calterex"));
-			Link("/Documents", documents);
+			Link("/Documents", Path.Combine(Root, "run/test/Documents"));
 			Link("/Temp", Path.Combine(Root, "run/test/Temp"));
-			SystemEvents.Quit = () => { throw new ScriptEnd(); };
 		}
 
 		private static void Link(string path, string target)
@@ -63,16 +58,46 @@ namespace Tests
 		}
 
 		/// <summary>
-		/// Starts the game-server stand-in on a free port of this machine, as the start command does;
-		/// hands back its entry address. Dispose the process to stop it.
+		/// A new player: the game's save data and downloads go.
 		/// </summary>
-		public static Process StartServer(out string entry)
+		public static void NewPlayer()
 		{
+			foreach (string file in Directory.GetFiles(Path.Combine(Root, "run/test/Documents")))
+			{
+				File.Delete(file);
+			}
+		}
+
+		/// <summary>
+		/// The game-server stand-in, stopped when disposed.
+		/// </summary>
+		public class Server : Process
+		{
+			protected override void Dispose(bool disposing)
+			{
+				try
+				{
+					Kill();
+				}
+				catch (InvalidOperationException)
+				{
+				}
+				base.Dispose(disposing);
+			}
+		}
+
+		/// <summary>
+		/// Starts the game-server stand-in on a free port of this machine, as the start command does,
+		/// for a new player (a new server knows nobody); hands back its entry address.
+		/// </summary>
+		public static Server StartServer(out string entry)
+		{
+			NewPlayer();
 			var listener = new TcpListener(IPAddress.Loopback, 0);
 			listener.Start();
 			int port = ((IPEndPoint)listener.LocalEndpoint).Port;
 			listener.Stop();
-			var server = new Process { StartInfo = new ProcessStartInfo("dotnet", Path.Combine(Root, "stubs/GameServer/bin/Debug/net10.0/GameServer.dll") + " " + port) { RedirectStandardOutput = true } };
+			var server = new Server { StartInfo = new ProcessStartInfo("dotnet", Path.Combine(Root, "stubs/GameServer/bin/Debug/net10.0/GameServer.dll") + " " + port) { RedirectStandardOutput = true } };
 			var listening = new System.Threading.ManualResetEventSlim();
 			server.OutputDataReceived += (sender, e) => listening.Set();
 			server.Start();
@@ -83,16 +108,55 @@ namespace Tests
 		}
 
 		/// <summary>
+		/// A field of one of the game's objects (the scenes keep their widgets private).
+		/// </summary>
+		public static object Field(object owner, string name)
+		{
+			return owner.GetType().GetField(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+		}
+
+		private static string Write(string script)
+		{
+			string path = Path.Combine(Root, "run/test", Guid.NewGuid().ToString("N") + ".txt");
+			File.WriteAllText(path, script);
+			return path;
+		}
+
+		/// <summary>
 		/// Runs the game from its start until the script's quit, and hands back the activity.
 		/// </summary>
 		public static CalterexActivity Run(string script, string language = "en-US", string server = null)
 		{
-			string path = Path.Combine(Root, "run/test", Guid.NewGuid().ToString("N") + ".txt");
-			File.WriteAllText(path, script);
-			Environment.SetEnvironmentVariable("PSM_SCRIPT", path);
+			return Run(script, null, null, server, language);
+		}
+
+		/// <summary>
+		/// Runs the game in two parts: at the first script's quit between is called with the game, and
+		/// the same run carries on with the second script until its quit (a test can't wait 24 h, nor
+		/// change the server in the middle of a script).
+		/// </summary>
+		public static CalterexActivity Run(string script, Action<CalterexActivity> between, string second, string server, string language = "en-US")
+		{
+			Environment.SetEnvironmentVariable("PSM_SCRIPT", Write(script));
 			Environment.SetEnvironmentVariable("PSM_LANGUAGE", language);
 			Environment.SetEnvironmentVariable("CALTEREX_SERVERURL", server ?? "http://127.0.0.1:9/portal/entry.php");
+			// The device starts the app in a new process; here the game's static network state of an
+			// earlier run goes first.
+			foreach (string name in new[] { "internalAPIURL", "internalINAPPURL", "m_Connect", "m_args" })
+			{
+				typeof(Network).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+			}
 			var game = new CalterexActivity();
+			SystemEvents.Quit = () =>
+			{
+				if (between == null)
+				{
+					throw new ScriptEnd();
+				}
+				between(game);
+				between = null;
+				Environment.SetEnvironmentVariable("PSM_SCRIPT", Write(second));
+			};
 			try
 			{
 				game.Run();

@@ -38,7 +38,7 @@ namespace Hound
 			if ( System.IO.File.Exists( path ) ) return locale;
 
 			// 区別化のためロケール部分抽出
-			string fname = Path.GetFileNameWithoutExtension( path );
+			string fname = Path.GetFileName( filepath );
 
 			// ファイルをすべて取得
 			string[] files = Directory.GetFiles( Path.GetDirectoryName( path ) );

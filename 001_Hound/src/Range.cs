@@ -14,7 +14,7 @@ namespace Hound
 		public float Location
 		{
 			get { return Min; }
-			set { Min = value; Max += value; }
+			set { Max += value - Min; Min = value; }
 		}
 		/// <summary>
 		/// 長さ(任意)

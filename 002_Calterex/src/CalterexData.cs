@@ -850,14 +850,14 @@ namespace Calterex
 			SpdGmCapsule1[0] = new SpriteData(TexGmCapsule[0], 0, 0, 100, 70);
 			SpdGmCapsule1[1] = new SpriteData(TexGmCapsule[0], 0, 70, 100, 140);
 			SpdGmCapsule1[2] = new SpriteData(TexGmCapsule[0], 0, 140, 100, 210);
-			SpdGmCapsule1[3] = new SpriteData(TexGmCapsule[0], 100, 210, 200, 70);
+			SpdGmCapsule1[3] = new SpriteData(TexGmCapsule[0], 0, 210, 100, 280);
 			// Explicit null marks the unused fifth state.
 			SpdGmCapsule1[4] = null;
 			SpdGmCapsule2 = new SpriteData[5];
 			SpdGmCapsule2[0] = new SpriteData(TexGmCapsule[1], 0, 0, 100, 70);
 			SpdGmCapsule2[1] = new SpriteData(TexGmCapsule[1], 0, 70, 100, 140);
 			SpdGmCapsule2[2] = new SpriteData(TexGmCapsule[1], 0, 140, 100, 210);
-			SpdGmCapsule2[3] = new SpriteData(TexGmCapsule[1], 100, 210, 200, 70);
+			SpdGmCapsule2[3] = new SpriteData(TexGmCapsule[1], 0, 210, 100, 280);
 			SpdGmCapsule2[4] = null;
 			yield return _WaitForLoadTextureEX("ballmask.png");
 			SpdGmCapsuleMask = new SpriteData(TexGmCapsuleMask, 0, 0, 102, 72);
@@ -895,8 +895,8 @@ namespace Calterex
 			SpdGmEffect = new SpriteData[4];
 			SpdGmEffect[0] = new SpriteData(TexGmEffect1, 0, 0, 120, 120);
 			SpdGmEffect[1] = new SpriteData(TexGmEffect1, 120, 0, 240, 120);
-			SpdGmEffect[2] = new SpriteData(TexGmEffect1, 0, 120, 120, 120);
-			SpdGmEffect[3] = new SpriteData(TexGmEffect1, 120, 120, 240, 120);
+			SpdGmEffect[2] = new SpriteData(TexGmEffect1, 0, 120, 120, 240);
+			SpdGmEffect[3] = new SpriteData(TexGmEffect1, 120, 120, 240, 240);
 			System.GC.Collect();
 			yield return 2;
 			m_LoadCnt++;

@@ -344,6 +344,7 @@ namespace Calterex
 					m_OwnVal = (int)own;
 					m_OppVal = (int)opp;
 					m_Cnt = 2;
+					m_Timer = 0;
 				}
 				// Terminated
 				if (m_Timer>=3000)

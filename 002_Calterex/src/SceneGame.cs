@@ -1693,10 +1693,8 @@ using Hound.Input;
             m_ItemFlush = true;
             
             BuildScoreSpriteLEFT((int)(m_SprKabu.Position.X + 40),  920, m_SprKabuCount, 2, SaveData().GetContinueKabu(), Data().SpdNums4, 0);
-            // The clamped coin value is computed here but not passed on; the next line draws the
-            // raw saved coin count.
-            int coin = SaveData().GetCoin(); if (999 <= coin) coin = 0;
-            BuildScoreSpriteLEFT((int)(m_SprCoin.Position.X + 40),  920, m_SprCoinCount, 3,SaveData().GetCoin(), Data().SpdNums4, 0);
+            int coin = SaveData().GetCoin(); if (999 <= coin) coin = 999;
+            BuildScoreSpriteLEFT((int)(m_SprCoin.Position.X + 40),  920, m_SprCoinCount, 3,coin, Data().SpdNums4, 0);
         }
         
         //
@@ -1777,7 +1775,7 @@ using Hound.Input;
                 BuildScoreSpriteCENTER(404,  925, m_SprItemCount3, 2, SaveData().GetItem3(), Data().SpdNums3, 0, 0.6F );
                 
                 BuildScoreSpriteLEFT((int)(m_SprKabu.Position.X + 40), 920, m_SprKabuCount, 2, SaveData().GetContinueKabu(), Data().SpdNums4, 0);
-                int coin = SaveData().GetCoin(); if (999 <= coin) coin = 0;
+                int coin = SaveData().GetCoin(); if (999 <= coin) coin = 999;
                 BuildScoreSpriteLEFT((int)(m_SprCoin.Position.X + 40), 920, m_SprCoinCount, 3, coin, Data().SpdNums4, 0);
 
                 m_ItemFlush = false;
@@ -5520,8 +5518,7 @@ using Hound.Input;
             // 4 = 1250.
             int gamecount = SaveData().GetPlayCount() - 1;
             
-            // avgscore * gamecount is computed in int before it is widened to long.
-            long resCalcTmp = avgscore * gamecount + m_Score;
+            long resCalcTmp = (long)avgscore * gamecount + m_Score;
             int resultAvg = (int)(resCalcTmp / (gamecount + 1));
             
             SaveData().SetBattleEiyou( m_BattleEiyouValue );

@@ -141,9 +141,9 @@ namespace Calterex
 			this.BuildScoreSpriteLEFT((int)(m_SprEiyou.Position.X + 40), 920, m_SprEiyouCount, 2, SaveData().GetBattleStock(), Data().SpdNums4, 0, 1f);
 
 			int coin = SaveData().GetCoin();
-			// Coin values of 999 or more show as 0 instead of being cut to three digits.
+			// Coin values of 999 or more show as 999, the most three digits hold.
 			if (!(999 >coin))
-				coin = 0;
+				coin = 999;
 			this.BuildScoreSpriteLEFT((int)(m_SprCoin.Position.X + 40), 920, m_SprCoinCount, 3, coin, Data().SpdNums4, 0, 1f);
 
 		}

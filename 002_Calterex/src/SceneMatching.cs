@@ -1023,9 +1023,7 @@ namespace Calterex
                             if(arg.bonusR>0){
                                 m_SprBonus[0].Reset(Data().SpdFont[103]);
                                 m_SprBonus[1].Reset(Data().SpdFont[104]);
-                                // This repeats the enclosing test, so the else branch below never
-                                // runs.
-                                if(arg.bonusR>0){
+                                if(arg.bonusK>0){
                                     m_SprBonus[0].Position = new Vector2(-270,300);
                                     m_SprBonus[1].Position = new Vector2(m_SprBonus[0].Position.X+80,m_SprBonus[0].Position.Y);
                                 }

@@ -204,7 +204,7 @@ namespace Hound.Device
 			// An out-of-range id is clamped to a valid camera index, so 5 with 2 cameras selects
 			// camera 1.
 			int id = MathHelper.Clamp(deviceid, 0, (Count - 1));
-			if (!IsSafeState() && ( m_CamID == id ) )
+			if (!IsSafeState() || ( m_CamID == id ) )
 			{
 				return;
 			}

@@ -59,7 +59,7 @@ namespace Hound.Graphics
                 return matrixKeyList[0].Transform;
             }
             // 最後のフレームだった場合は無条件で返す
-            else if( framesc > matrixKeyList[size - 1].Time )
+            else if( framesc >= matrixKeyList[size - 1].Time )
             {
                 return matrixKeyList[size - 1].Transform;
             }

@@ -20,10 +20,10 @@ namespace Hound.Graphics
         //複製(シリアライズシの代替リアル実行時複製のためのアレ)
         public override SpriteNode Clone()
         {
-            // Fails here: base.Clone always returns a plain SpriteNode, so this cast throws.
             SpriteFrameNode ret = (SpriteFrameNode)base.Clone();
             if (ret != null)
             {
+                ret.m_Frames = new List<SpriteNode>();
                 //orign node copy to list node.
                 foreach (SpriteNode node in m_Frames)
                 {

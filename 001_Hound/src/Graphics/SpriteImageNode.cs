@@ -53,9 +53,6 @@ namespace Hound.Graphics
         public override void Update(GameTime gametimer)
         {
             m_Absolute.SourceRectangle = m_SrcRect;
-            // The view rectangle is cleared every update, so the clipping branches below run only
-            // if something sets it again between here and the checks.
-            m_ViewRect = default(CRectI32);
             if (m_FlipV && m_FlipH)
             {
                 m_Absolute.Effects = SpriteEffect.FlipVertically | SpriteEffect.FlipHorizontally;

@@ -94,9 +94,9 @@ namespace Hound.Graphics
         //複製(シリアライズシの代替リアル実行時複製のためのアレ)
         public virtual SpriteNode Clone()
         {
-            // Always builds a plain SpriteNode, so a subclass that calls base.Clone() and casts
-            // the result to its own type gets an invalid cast.
-            SpriteNode ret = new SpriteNode();
+            // A memberwise copy keeps the node's own type and all its fields; the absolute command
+            // and the child list are then made the clone's own.
+            SpriteNode ret = (SpriteNode)MemberwiseClone();
 
             ret.m_pController = m_pController;
             ret.m_Angle = m_Angle;
@@ -120,9 +120,8 @@ namespace Hound.Graphics
 
             ret.m_Color = m_Color;
 
-            // SpriteCommand is used as a reference type here (it is created with new), so the
-            // clone and the source share one absolute command object.
-            ret.m_Absolute = m_Absolute;
+            ret.m_Absolute = new SpriteCommand();
+            ret.m_NodeList = new List<SpriteNode>();
             //ディープコピー
             foreach (SpriteNode node in m_NodeList)
             {
@@ -230,7 +229,7 @@ namespace Hound.Graphics
                 mBackMove = Matrix4.Translation(m_pParent.GetAbsoluteCommand().Position.X, m_pParent.GetAbsoluteCommand().Position.Y, 0);
 
                 //すべてをかけて親を踏まえた位置を出す
-                Matrix4 mMat = mMeMove * mOffsetMove * mOffsetOrigin * mAngleRotation * mBackMove;
+                Matrix4 mMat = mBackMove * mAngleRotation * mOffsetOrigin * mOffsetMove * mMeMove;
 
                 // The point passed in is the parent's position, so the matrix chain already holds
                 // the child offset; this is the child's final position.

@@ -74,9 +74,9 @@ namespace Hound.Graphics
             //ループ再生の場合のテンポラリを作成
             if (m_isLoop == true)
             {
-                // With looping, an endTime of 0 throws a divide by zero. When time is an exact
-                // multiple of endTime it wraps to 0 and shows the first keyframe.
-                nowTime = pTarget.GetPlayTime() % endTime;
+                // When time is an exact multiple of endTime it wraps to 0 and shows the first
+                // keyframe; a timeline whose last key is at 0 stays at 0.
+                nowTime = (endTime == 0) ? 0 : pTarget.GetPlayTime() % endTime;
             }
 
             pTarget.SetIsPlay(true);

@@ -12,7 +12,8 @@ namespace Sce.PlayStation.HighLevel.UI
 	}
 
 	/// <summary>
-	/// Never scrolls: the children stay where they were placed.
+	/// Never scrolls: the children stay where they were placed. It clips them: a touch outside it
+	/// reaches none of them.
 	/// </summary>
 	public class ScrollPanel : ContainerWidget
 	{
@@ -21,6 +22,11 @@ namespace Sce.PlayStation.HighLevel.UI
 		public bool HorizontalScroll { get; set; }
 		public bool VerticalScroll { get; set; }
 		public ScrollBarVisibility ScrollBarVisibility { get; set; }
+
+		internal override Widget HitTest( float x, float y )
+		{
+			return Contains( x, y ) ? base.HitTest( x, y ) : null;
+		}
 	}
 
 	/// <summary>
