@@ -139,6 +139,19 @@ namespace Tests
 			return content.Load<SpriteData>(dir + "/anim.dat");
 		}
 
+		/// <summary>
+		/// A sprite manager with one layer, and the sprites of LoadSprites.
+		/// </summary>
+		private static SpriteLayer NewLayer(out SpriteManager manager, out SpriteData data)
+		{
+			var device = new GraphicsDevice();
+			data = LoadSprites(device);
+			manager = new SpriteManager(device);
+			var layer = new SpriteLayer();
+			manager.AddLayer(layer);
+			return layer;
+		}
+
 		private static SpriteImageNode Shown(SpriteNode sequence)
 		{
 			return (SpriteImageNode)sequence.GetChiledNode(0).GetChiledNode(0);
@@ -147,11 +160,9 @@ namespace Tests
 		[Fact]
 		public void SpriteDataFromItsFilePlaysThroughTheSpriteManager()
 		{
-			var device = new GraphicsDevice();
-			SpriteData data = LoadSprites(device);
-			var manager = new SpriteManager(device);
-			var layer = new SpriteLayer();
-			manager.AddLayer(layer);
+			SpriteManager manager;
+			SpriteData data;
+			SpriteLayer layer = NewLayer(out manager, out data);
 			SpriteNode walk = data.Sequences["walk"];
 			layer.AddNode(walk);
 			var time = new GameTime { Elapsed = 60 };
@@ -175,11 +186,9 @@ namespace Tests
 		[Fact]
 		public void LoopingSequenceOfOneFramePlays()
 		{
-			var device = new GraphicsDevice();
-			SpriteData data = LoadSprites(device);
-			var manager = new SpriteManager(device);
-			var layer = new SpriteLayer();
-			manager.AddLayer(layer);
+			SpriteManager manager;
+			SpriteData data;
+			SpriteLayer layer = NewLayer(out manager, out data);
 			SpriteNode idle = data.Sequences["idle"];
 			layer.AddNode(idle);
 
@@ -193,11 +202,9 @@ namespace Tests
 		[Fact]
 		public void ChildOfATurnedSpriteTurnsAboutItsParent()
 		{
-			var device = new GraphicsDevice();
-			SpriteData data = LoadSprites(device);
-			var manager = new SpriteManager(device);
-			var layer = new SpriteLayer();
-			manager.AddLayer(layer);
+			SpriteManager manager;
+			SpriteData data;
+			SpriteLayer layer = NewLayer(out manager, out data);
 			SpriteNode walk = data.Sequences["walk"];
 			walk.SetPosition(new Vector2(100, 100));
 			walk.SetAngle((float)Math.PI / 2);
@@ -215,11 +222,9 @@ namespace Tests
 		[Fact]
 		public void ViewRectangleShowsPartOfASpriteImage()
 		{
-			var device = new GraphicsDevice();
-			SpriteData data = LoadSprites(device);
-			var manager = new SpriteManager(device);
-			var layer = new SpriteLayer();
-			manager.AddLayer(layer);
+			SpriteManager manager;
+			SpriteData data;
+			SpriteLayer layer = NewLayer(out manager, out data);
 			SpriteNode walk = data.Sequences["walk"];
 			layer.AddNode(walk);
 			manager.Update(new GameTime { Elapsed = 30 });
@@ -235,11 +240,9 @@ namespace Tests
 		[Fact]
 		public void ClonedSequencePlaysApartFromItsSource()
 		{
-			var device = new GraphicsDevice();
-			SpriteData data = LoadSprites(device);
-			var manager = new SpriteManager(device);
-			var layer = new SpriteLayer();
-			manager.AddLayer(layer);
+			SpriteManager manager;
+			SpriteData data;
+			SpriteLayer layer = NewLayer(out manager, out data);
 			var walk = (SpriteFrameNode)data.Sequences["walk"];
 
 			var copy = (SpriteFrameNode)walk.Clone();
