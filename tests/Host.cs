@@ -88,9 +88,10 @@ namespace Tests
 
 		/// <summary>
 		/// Starts the game-server stand-in on a free port of this machine, as the start command does,
-		/// for a new player (a new server knows nobody); hands back its entry address.
+		/// for a new player (a new server knows nobody); hands back its entry address. A setting of the
+		/// server (an environment variable, see README) may be given with its value.
 		/// </summary>
-		public static Server StartServer(out string entry)
+		public static Server StartServer(out string entry, string setting = null, string value = null)
 		{
 			NewPlayer();
 			var listener = new TcpListener(IPAddress.Loopback, 0);
@@ -98,6 +99,10 @@ namespace Tests
 			int port = ((IPEndPoint)listener.LocalEndpoint).Port;
 			listener.Stop();
 			var server = new Server { StartInfo = new ProcessStartInfo("dotnet", Path.Combine(Root, "stubs/GameServer/bin/Debug/net10.0/GameServer.dll") + " " + port) { RedirectStandardOutput = true } };
+			if (setting != null)
+			{
+				server.StartInfo.Environment[setting] = value;
+			}
 			var listening = new System.Threading.ManualResetEventSlim();
 			server.OutputDataReceived += (sender, e) => listening.Set();
 			server.Start();

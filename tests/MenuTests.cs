@@ -14,7 +14,7 @@ namespace Tests
 	[Collection("game")]
 	public class MenuTests
 	{
-		private const string ToNews = "tap 590 272\nwait 60\n";		// mode button 7: news
+		internal const string ToNews = "tap 590 272\nwait 60\n";		// mode button 7: news
 
 		[Fact]
 		public void TheTitleShowsTheServersNoticeBeforeLogin()

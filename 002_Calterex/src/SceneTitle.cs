@@ -86,6 +86,7 @@ namespace Calterex
 			m_SprBatch.Add( m_SprTap      );
 			m_SprBatch.Add( m_SprCopylight );
 			m_SprBatch.Add( m_SprAdCall );
+			m_SprBatch.Add( m_SprLink );
 
 			m_Error		= false;
 			m_Scroll	= 0;
@@ -111,6 +112,7 @@ namespace Calterex
 			m_SprTap   = null;
 			m_SprCopylight = null;
 			m_SprAdCall = null;
+			m_SprLink = null;
 			m_Mods.Unload( this );
 
 			// The error-back flag is cleared when leaving the title scene.
@@ -275,6 +277,7 @@ namespace Calterex
 			m_SprTap.Visible = ( blink == 1 );
 
 			m_SprAdCall.Update( this );
+			m_SprLink.Update( this );
 			// An ad-button release takes priority this frame, so a touch on it never starts the
 			// tap-to-login sequence.
 			if ( m_SprAdCall.EvtRelease() )
@@ -282,9 +285,16 @@ namespace Calterex
 				CallAdCrops();
 			}
 			else
+			if ( m_SprLink.EvtRelease() )
+			{
+				m_State = STATE_LINK;
+				m_Cnt = 0;
+			}
+			else
 			if ( m_Cnt == 0 )
 			{
-				if ( IsTouchTrg() )
+				// A press on the link button is that button's, not the tap that starts the login.
+				if ( IsTouchTrg() && !m_SprLink.StateDown() )
 				{
 					m_Cnt = 1;
 				}

@@ -15,6 +15,10 @@ namespace GameServer
 	static class Start
 	{
 		public const int DataVersion = 1;		// the game downloads the data archive while its stored version is older
+		// CALTEREX_MAINTENANCE=1: every request is answered with Cmd 10, as a server under maintenance does.
+		public static readonly bool Maintenance = Environment.GetEnvironmentVariable("CALTEREX_MAINTENANCE") == "1";
+		// CALTEREX_APPVERSION: the newest app version; an older app's version check is told to update (In00 10).
+		public static readonly int AppVersion = int.TryParse(Environment.GetEnvironmentVariable("CALTEREX_APPVERSION"), out int v) ? v : 103;
 		public const int Coins = 30;
 		public static readonly int[] ItemIds = { 200, 201, 300, 301, 302 };	// midori kabu (continue), stamina stock, slow, grow, lock
 		public static readonly int[] Items = { 3, 5, 3, 3, 3 };
@@ -85,8 +89,8 @@ namespace GameServer
 			using (var r = new StreamReader(ctx.Request.InputStream, Encoding.UTF8)) body = r.ReadToEnd();
 			Dictionary<string, string> f = Parse(body), reply;
 			string cmd;
-			if (path != "/api/bt_message.php") { cmd = "entry"; reply = Ok(Base); }
-			else { cmd = Get(f, "Cmd"); reply = Dispatch(cmd, f); }
+			if (path != "/api/bt_message.php") { cmd = "entry"; reply = Start.Maintenance ? Fail("10") : Ok(Base); }
+			else { cmd = Get(f, "Cmd"); reply = Start.Maintenance ? Fail("10") : Dispatch(cmd, f); }
 			string fields = string.Join(" ", f.Where(p => p.Key != "Cmd" && p.Key != "Key").Select(p => p.Key + "=" + (p.Value.Length > 24 ? p.Value.Substring(0, 24) + "…" : p.Value)));
 			Console.WriteLine(cmd + " " + fields + " -> " + reply["Cmd"]);
 			Send(ctx, Encoding.UTF8.GetBytes(JsonSerializer.Serialize(reply)), "application/json; charset=utf-8");
@@ -245,9 +249,11 @@ namespace GameServer
 			return Fail();
 		}
 
-		// New data while the game's stored version (In00) is older than DataVersion.
+		// An update of the app while its version (In01) is older than AppVersion; else new data while
+		// the game's stored version (In00) is older than DataVersion.
 		static Dictionary<string, string> Version(Dictionary<string, string> f)
 		{
+			if (Int(f, "In01") < Start.AppVersion) return Ok(10);
 			if (Int(f, "In00") < Start.DataVersion) return Ok(1, Base + "download/", N(new[] { Data.FileName }), Start.DataVersion);
 			return Ok(0, "", 0, Start.DataVersion);
 		}
