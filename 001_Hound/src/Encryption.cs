@@ -84,12 +84,14 @@ namespace Hound
 		public static byte[] Encrypt(byte[] source, string password, int iterationcount)
 		{
 			//暗号化サービスプロバイダオブジェクトの作成
+		    int prevIterationCount = iterationCount;
 		    iterationCount = iterationcount;
 			RijndaelManaged rijndael = new RijndaelManaged();		
 
 			byte[] key, iv;
 			//パスフレーズからキーとIVを作成
 		    GenerateKeyFromPassword(password, rijndael.KeySize, out key, rijndael.BlockSize, out iv);
+		    iterationCount = prevIterationCount;
   		    rijndael.Key = key;
     		rijndael.IV = iv;
     
@@ -115,12 +117,14 @@ namespace Hound
 		public static byte[] Encrypt( byte[] source, byte[] password, int iterationcount )
 		{
 			//暗号化サービスプロバイダオブジェクトの作成
+		    int prevIterationCount = iterationCount;
 		    iterationCount = iterationcount;
 			RijndaelManaged rijndael = new RijndaelManaged();		
 
 			byte[] key, iv;
 			//パスフレーズからキーとIVを作成
 		    GenerateKeyFromPassword( password, rijndael.KeySize, out key, rijndael.BlockSize, out iv);
+		    iterationCount = prevIterationCount;
   		    rijndael.Key = key;
     		rijndael.IV = iv;
     
@@ -159,11 +163,13 @@ namespace Hound
 		{
 			if (source == null) return null;
 			//暗号化サービスプロバイダオブジェクトの作成
+		    int prevIterationCount = iterationCount;
 		    iterationCount = iterationcount;
 			RijndaelManaged rijndael = new RijndaelManaged();
 			byte[] key, iv;
 			//パスフレーズから鍵とIVを作成する
 			GenerateKeyFromPassword(password, rijndael.KeySize, out key, rijndael.BlockSize, out iv);
+			iterationCount = prevIterationCount;
 			rijndael.Key = key;
 			rijndael.IV = iv;
     
@@ -190,12 +196,14 @@ namespace Hound
 		{
 			if (source == null) return null;
 			//暗号化サービスプロバイダオブジェクトの作成
+		    int prevIterationCount = iterationCount;
 		    iterationCount = iterationcount;
 			RijndaelManaged rijndael = new RijndaelManaged();
 			byte[] key, iv;
 
 			//パスフレーズから鍵とIVを作成する
 			GenerateKeyFromPassword( password, rijndael.KeySize, out key, rijndael.BlockSize, out iv);
+			iterationCount = prevIterationCount;
 			rijndael.Key = key;
 			rijndael.IV = iv;
     
