@@ -351,6 +351,12 @@ namespace Hound.Graphics
 					this.MulParentMatrix( ref total, item );
 				}
 				
+				// No weighted animation contributed keys for this node, so the rest transform is used.
+				if( total.Equals( new Matrix4() ) )
+				{
+					return node.Transform;
+				}
+				
 				return total;
 			}
 		}
