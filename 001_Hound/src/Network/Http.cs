@@ -264,11 +264,11 @@ namespace Hound.Network
 			string postString = "";
 			foreach ( KeyValuePair< string, string > parameter in parameters )
 			{
-				// Keys and values are joined as they are with no URL encoding, and a trailing '&'
+				// Keys and values are URL encoded before joining, and a trailing '&'
 				// is always left. For example, a=1 and b=2 give "a=1&b=2&".
 				postString += string.Format( "{0}={1}&",
-					parameter.Key,
-					parameter.Value
+					Uri.EscapeDataString( parameter.Key ?? "" ),
+					Uri.EscapeDataString( parameter.Value ?? "" )
 				);
 			}
 			this.Post( url, postString );	
@@ -516,9 +516,12 @@ namespace Hound.Network
 				
 				// The timer fires once, since a period of -1 disables repeating. Aborting the
 				// request makes the pending callback throw, and that leads to StateFailed.
-				timeoutTimer = new System.Threading.Timer ( (state) => {
+				System.Threading.Timer timer = null;
+				timer = new System.Threading.Timer ( (state) => {
 					lock( timeoutSync )
 					{
+						if( timeoutTimer != timer )
+							return;
 						try{
 							if( request != null )		request.Abort();
 						}catch{}
@@ -529,6 +532,7 @@ namespace Hound.Network
 						timeoutTimer = (null);
 					}
 				}  , null, this.Timeout, -1 );
+				timeoutTimer = timer;
 			}
 		}
 		
