@@ -81,7 +81,9 @@ namespace Hound.Sequence
 			// 新しく始めるシーケンスをリストに追加して
 			// orderに従って再ソートをします
 			if(m_Add.Count > 0) {
-				foreach(Running run in m_Add) {
+				while(m_Add.Count > 0) {
+					Running run = m_Add[0];
+					m_Add.RemoveAt(0);
 					// Only state 1 entries get Initialize; Awake already ran in AddRunning.
 					if(run.state == 1) { // 初めて登録される場合
 						// 初期化を呼んで
