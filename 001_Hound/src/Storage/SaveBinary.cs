@@ -105,6 +105,7 @@ namespace Hound.Storage
 			{
 				return SaveResult.Success;
 			}
+			long position = stream.Position;
 			try
 			{
 				long length = 0;
@@ -137,15 +138,25 @@ namespace Hound.Storage
 				string name1 = FName;
 				System.IO.File.Delete(name1);
 				System.IO.File.Move(tempName, name1);
+				byte[] data = stream.ToArray();
 				stream.Dispose();
-				// After a save the old stream is closed, so a fresh empty one replaces it and the
-				// next writes start from position 0.
-				stream = new MemoryStream(buffer.Length);
+				// After a save the old stream is closed, so a fresh one holding the saved bytes
+				// replaces it, rewound so the next reads and writes start from position 0.
+				stream = new MemoryStream(data.Length);
+				stream.Write(data, 0, data.Length);
+				stream.Position = 0;
 				this.dirty = false;
 			}
 			catch (Exception ex)
 			{
 				Console.WriteLine(ex.ToString());
+				if (!stream.CanWrite)
+				{
+					byte[] data = stream.ToArray();
+					stream = new MemoryStream(data.Length);
+					stream.Write(data, 0, data.Length);
+					stream.Position = position;
+				}
 				return SaveResult.Failed;
 			}
 			return SaveResult.Success;
