@@ -93,10 +93,11 @@ namespace Hound.Storage
                 foreach( KeyValuePair<string, object> val in saves )
                 {
                     // A key holding '=' would split at the wrong place on load, since Load splits
-                    // at the first '='; a value holding "\r\n" would become extra lines.
+                    // at the first '='; a value holding a line break fails a plain-text save.
                     string tmp = string.Format( "{0}={1}", val.Key, val.Value );
                     if( string.IsNullOrEmpty( secret ) )
                     {
+                        if( tmp.IndexOfAny( new char[] { '\r', '\n' } ) >= 0 ){ return SaveResult.Failed; }
                         msg += tmp + "\r\n";
                     }
                     else
