@@ -57,7 +57,8 @@ namespace Hound.Storage
 			var dir = _getDirectory(type);
 			// Cache name for "save.dat" under Document is "/Documents/~save.dat.tmp", next to the
 			// target file.
-			return string.Format("{0}/~{1}.tmp", dir, name);
+			var slash = name.LastIndexOf('/');
+			return string.Format("{0}/{1}~{2}.tmp", dir, name.Substring(0, slash + 1), name.Substring(slash + 1));
 		}
 
 		public static string GetFullPath(string filename) {
