@@ -67,14 +67,15 @@ namespace Calterex
 		}
 
 		/// <summary>
-		/// Keeps m_Player after unloading, so a later Play reaches a player whose file was
-		/// released.
+		/// Releases m_Player after unloading, so a later Play does nothing until the next
+		/// Load.
 		/// </summary>
 		public void Unload()
 		{
 			if( m_Player != null )
 			{
 				m_Player.Unload();
+				m_Player = null;
 			}
 		}
 
