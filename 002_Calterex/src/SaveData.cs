@@ -163,6 +163,9 @@ namespace Calterex
 					saves[parts[0]] = parts[1];
 				}
 				
+				// Parse every field on a shallow copy first, so this instance's fields are
+				// refreshed only when all of them parse.
+				((SaveData)this.MemberwiseClone())._load();
 				this.dirty = false;
 			}
 			catch
