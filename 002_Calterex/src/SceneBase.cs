@@ -712,9 +712,10 @@ namespace Calterex {
 			label.Width = uiwidth;
 			label.LineGap = linegap;
 			label.LineBreak = linebreak;
+			label.Font.Size = fontsize;
 			label.Text = text;
 			// The measuring label is never added to a parent and is used only to read TextHeight.
-			// The fontsize argument is not applied.
+			// The fontsize argument sets the font size used for measuring.
 			return (int)label.TextHeight;
 		}
 
