@@ -321,9 +321,10 @@ namespace Calterex
 					m_UIBd2Time.Font.Size = LocalScreen.FontSize(this, 24);
 					m_UIBd2Time.HorizontalAlignment = Sce.PlayStation.HighLevel.UI.HorizontalAlignment.Center;
 					m_UIBd2Time.VerticalAlignment = Sce.PlayStation.HighLevel.UI.VerticalAlignment.Center;
-					// Unlike the weekly lookups, this indexer has no ContainsKey guard, so an
-					// unknown mtitemseries throws.
-					string girlname = girls[m_EventList.mtitemseries];
+					// As with the weekly lookups, an unknown mtitemseries leaves the name empty.
+					string girlname = "";
+					if (girls.ContainsKey(m_EventList.mtitemseries))
+						girlname = girls[m_EventList.mtitemseries];
 					m_UIBd2Name1 = PSMUITextView(m_UIScrlInner, LocalScreen.Rect(this, 210, 201, 390, 40));
 					m_UIBd2Name1.Text = StringTable.GetString("EVENTGET1", girlname);
 					m_UIBd2Name1.TextColor = new Sce.PlayStation.HighLevel.UI.UIColor(0, 0, 0, 1);
