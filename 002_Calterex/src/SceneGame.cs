@@ -5060,7 +5060,9 @@ using Hound.Input;
                     }
                     
                     // 次の通信を考えて、強制リセット
-                    ChangeState(STATE_BATTLEWAIT);
+                    if (m_State != STATE_ERROR) {
+                        ChangeState(STATE_BATTLEWAIT);
+                    }
                     
                     //
                     CloseNetworkScene(g);
