@@ -25,6 +25,7 @@ namespace Calterex
 		private bool m_Maintenance;
 		private string m_DLName;
 		private int m_DLCnt;
+		private volatile bool m_WriteError;
 
 		private int m_State;
 		private int m_Cnt;
@@ -50,6 +51,7 @@ namespace Calterex
 			m_Error = false;
 			m_Maintenance = false;
 			m_DLCnt = 0;
+			m_WriteError = false;
 
 			m_State = STATE_CHECK;
 			m_Cnt = 0;
@@ -249,11 +251,16 @@ namespace Calterex
 								if (ret)
 								{
 									// なにもしない
+								}
+								else
+								{
+									m_WriteError = true;
 								}																
 							}
 							catch (System.Exception exception)
 							{
 								System.Console.WriteLine(exception);
+								m_WriteError = true;
 							}
 							modthread = null;
 						};
@@ -271,7 +278,15 @@ namespace Calterex
 
 				if (modthread == null)
 				{
-					m_Cnt = 2;
+					if (m_WriteError)
+					{
+						SceneManager().ExitScene(g, CalterexTypes.DIALOG_MESSAGE);
+						m_Cnt = 9;
+					}
+					else
+					{
+						m_Cnt = 2;
+					}
 				}
 
 				break;
