@@ -126,10 +126,10 @@ namespace Calterex
 		public void Update( SceneBase touch )
 		{
 			internalTouchInfo( touch );
-			// A disabled button sees no touch, so it can never leave idle, though a held press
-			// still resolves on release.
+			// A disabled button takes no fresh press, so it can never leave idle, though a held
+			// press still resolves when the finger is lifted.
 			if ( _disable ) {
-				info.state = 0;
+				info.prestate = info.state;
 			}
 			switch ( state )
 			{
