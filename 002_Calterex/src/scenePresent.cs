@@ -316,17 +316,21 @@ namespace Calterex
 					String  msg = null;
 					String  format;
 					// A positive eventid fills %1 in the kind text: presentkind 10 takes an
-					// activity name, and any other kind takes a tournament name. These lookups
-					// index the dictionaries directly, with no ContainsKey check.
+					// activity name, and any other kind takes a tournament name. Ids missing from
+					// the string tables leave the text empty.
 					if (m_Present.eventid[i] > 0) {
-						format = text_present_kind[m_Present.presentkind[i]];
+						String  evname = null;
+						text_present_kind.TryGetValue(m_Present.presentkind[i], out format);
 						if (m_Present.presentkind[i] == 10) {
-							msg = format.Replace("%1", text_activity[m_Present.eventid[i]]);
+							text_activity.TryGetValue(m_Present.eventid[i], out evname);
 						} else {
-							msg = format.Replace("%1", text_tournament[m_Present.eventid[i]]);
+							text_tournament.TryGetValue(m_Present.eventid[i], out evname);
+						}
+						if (format != null) {
+							msg = format.Replace("%1", evname ?? "");
 						}
 					} else {
-						msg = text_present_kind[m_Present.presentkind[i]];
+						text_present_kind.TryGetValue(m_Present.presentkind[i], out msg);
 					}
 					m_UIPresent[i].desc = PSMUITextView(m_UIPresent[i].view, LocalScreen.Rect(this,  130.0f, 72.0f,  340.0f, 60.0f));
 					m_UIPresent[i].desc.Text = msg;
