@@ -191,7 +191,8 @@ namespace Calterex
 
 
 					///name.
-					string	name = all[ m_EventHistory.eventid[i] ];
+					string	name = "";
+					if( all.ContainsKey( m_EventHistory.eventid[i] ) ) name = all[ m_EventHistory.eventid[i] ];
 					m_UIHistory[i].name = PSMUITextView( m_UIHistory[i].view, LocalScreen.Rect( this, 10, 10, 300.0f, 40.0f ) );
 					m_UIHistory[i].name.Text = name;
 					m_UIHistory[i].name.TextColor = new UIColor(0.0f, 0.0f, 0.0f, 1.0f );
