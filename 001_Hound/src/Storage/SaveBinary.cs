@@ -31,7 +31,7 @@ namespace Hound.Storage
 		/// </summary>
 		private string Temp
 		{
-			get { return "/Documents/~" + name + ".tmp"; }
+			get { int slash = name.LastIndexOf('/'); return "/Documents/" + name.Substring(0, slash + 1) + "~" + name.Substring(slash + 1) + ".tmp"; }
 		}
 		/// <summary>
 		/// ファイルパス
