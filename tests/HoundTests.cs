@@ -175,7 +175,9 @@ namespace Tests
 			}
 
 			public override void Awake() { log.Add(name + ".Awake"); }
-			public override void Initialize() { log.Add(name + ".Initialize"); }
+			public Action Initialized;
+
+			public override void Initialize() { log.Add(name + ".Initialize"); Initialized?.Invoke(); }
 			public override void Destroy() { log.Add(name + ".Destroy"); }
 			public override void Update(GameTime gameTime) { log.Add(name + ".Update"); }
 			public override void Draw(GameTime gameTime) { log.Add(name + ".Draw"); }
@@ -213,6 +215,8 @@ namespace Tests
 			manager.Initialize();
 			var hud = new LoggedSequence("hud", log);
 			var field = new LoggedSequence("field", log);
+			var popup = new LoggedSequence("popup", log);
+			hud.Initialized = () => manager.StartSequence(popup, 2);
 
 			manager.StartSequence(hud, 1);
 			manager.StartSequence(field, 0);
@@ -220,8 +224,8 @@ namespace Tests
 			manager.StopSequence(field);
 			manager.Update(time);
 
-			Assert.Equal(new[] { "hud.Awake", "field.Awake", "hud.Initialize", "field.Initialize",
-				"field.Update", "hud.Update", "field.Destroy", "hud.Update" }, log);
+			Assert.Equal(new[] { "hud.Awake", "field.Awake", "hud.Initialize", "popup.Awake", "field.Initialize", "popup.Initialize",
+				"field.Update", "hud.Update", "popup.Update", "field.Destroy", "hud.Update", "popup.Update" }, log);
 			Assert.Same(hud, manager.FindSequence(typeof(LoggedSequence)));
 		}
 
@@ -400,6 +404,8 @@ namespace Tests
 				bin.SetFloat(2.5f);
 				bin.SetBool(true);
 				Assert.Equal(SaveResult.Success, bin.Save());
+				bin.Begin();
+				Assert.Equal(77, bin.GetInt(0));
 				var back = new SaveBinary("hound-save.bin", "hound-key", 10);
 				Assert.Equal(LoadResult.Success, back.Load());
 				back.Begin();
