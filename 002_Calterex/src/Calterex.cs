@@ -306,8 +306,8 @@ namespace Calterex
 			this.m_SprBatch.Add( m_SprButton );
 			
 			Sound().PlayBgm( CalterexTypes.Bgm.bgm_menu );
-			// This call is paired with ExitScene using the same 15 in Destroy.
-			this.SceneManager().CallScene( gl, 15 );
+			// This call is paired with ExitScene of the same SCENE_HELPSUB in Destroy.
+			this.SceneManager().CallScene( gl, CalterexTypes.SCENE_HELPSUB );
 		}
 		
 		public override void Destroy()
@@ -318,7 +318,7 @@ namespace Calterex
 			this.m_SprLogo = null;
 			this.m_SprButton = null;
 			
-			this.SceneManager().ExitScene( gl, 15 );
+			this.SceneManager().ExitScene( gl, CalterexTypes.SCENE_HELPSUB );
 		}
 		
 		
@@ -335,7 +335,7 @@ namespace Calterex
 					if( i == 0 )
 					{
 						Sound().PlaySE( 4 );
-						this.SceneManager().NextScene( 4 );
+						this.SceneManager().NextScene( CalterexTypes.SCENE_MODE );
 					}
 				}
 			}
@@ -473,7 +473,7 @@ namespace Calterex
 			
 			// This runs every frame in every step. Sub scene 27 is closed as soon as it reports a
 			// non-zero result.
-			netscene = this.SceneManager().SubScene( 27 ) as SceneNetworkConnect;
+			netscene = this.SceneManager().SubScene( CalterexTypes.SCENE_NETWORK_CONNECT ) as SceneNetworkConnect;
 			if( netscene != null )
 			{
 				if( netscene.GetResult() != 0 )

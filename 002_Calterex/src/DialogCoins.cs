@@ -232,7 +232,7 @@ namespace Calterex
 						m_Cnt = 3;
 						Message().text = StringTable.GetString("INAPP1");
 						Message().mode = 1;
-						SceneManager().CallScene(g, 36);
+						SceneManager().CallScene(g, CalterexTypes.DIALOG_MESSAGE);
 					}
 				}
 				else if(res == -1){
@@ -245,12 +245,12 @@ namespace Calterex
 				m_Cnt = 0;
 			}
 			else if (m_Cnt == 3){
-				DialogMessage dlg = (DialogMessage)SceneManager().SubScene(36);
+				DialogMessage dlg = (DialogMessage)SceneManager().SubScene(CalterexTypes.DIALOG_MESSAGE);
 
 				int action = dlg.EvtAction();
 				// Any button on the message dialog continues into billing.
 				if (action != 0){
-					SceneManager().ExitScene(g, 36);
+					SceneManager().ExitScene(g, CalterexTypes.DIALOG_MESSAGE);
 					m_State = STATE_BILLING;
 					m_Cnt = 0;
 				}
@@ -381,14 +381,14 @@ namespace Calterex
 			if (m_Cnt == 0){
 				Message().text = StringTable.GetString("BUY6", SaveData().GetCoin());
 				Message().mode = 1;
-				SceneManager().CallScene(g, 36);
+				SceneManager().CallScene(g, CalterexTypes.DIALOG_MESSAGE);
 				m_Cnt = 1;
 			}
-			form = (DialogMessage)SceneManager().SubScene(36);
+			form = (DialogMessage)SceneManager().SubScene(CalterexTypes.DIALOG_MESSAGE);
 			
 			int action = form.EvtAction();
 			if (action != 0) {
-				SceneManager().ExitScene(g, 36);
+				SceneManager().ExitScene(g, CalterexTypes.DIALOG_MESSAGE);
 				m_State = STATE_MENU;
 				m_Cnt = 0;
 				// Tells the caller the balance changed once the player has seen the message.
@@ -403,15 +403,15 @@ namespace Calterex
 			if (m_Cnt == 0){
 				Message().text = StringTable.GetString("INAPP_NG2");
 				Message().mode = 1;
-				SceneManager().CallScene(g, 36);
+				SceneManager().CallScene(g, CalterexTypes.DIALOG_MESSAGE);
 			    InstanceFade(g).Clear();
 				m_Cnt = 1;
 			}
-			form = (DialogMessage)SceneManager().SubScene(36);
+			form = (DialogMessage)SceneManager().SubScene(CalterexTypes.DIALOG_MESSAGE);
 
 			int action = form.EvtAction();
 			if (action != 0){
-				SceneManager().ExitScene(g, 36);
+				SceneManager().ExitScene(g, CalterexTypes.DIALOG_MESSAGE);
 				
 				// Store failure closes the dialog; the caller tells it apart from a network error
 				// by m_InappError.
@@ -426,14 +426,14 @@ namespace Calterex
 			
 			switch(m_Cnt){
 			case 0:
-				SceneManager().CallScene(g, 38);
+				SceneManager().CallScene(g, CalterexTypes.DIALOG_CONNECTERROR);
 				m_Cnt = 1;
 				break;
 
 			case 1:
-				form = (DialogConnectError)SceneManager().SubScene(38);
+				form = (DialogConnectError)SceneManager().SubScene(CalterexTypes.DIALOG_CONNECTERROR);
 				if (form.GetResult() == 1){
-					SceneManager().ExitScene(g, 38);
+					SceneManager().ExitScene(g, CalterexTypes.DIALOG_CONNECTERROR);
 					
 					m_Close = true;
 					m_Error = true;

@@ -249,13 +249,13 @@ namespace Calterex
 			if(m_Cnt == 0) {
 				Message().text = StringTable.GetString("CONTINUE1");
 				Message().mode = 2;
-				SceneManager().CallScene(g, 36);
+				SceneManager().CallScene(g, CalterexTypes.DIALOG_MESSAGE);
 				m_Cnt++;
 			}else if(m_Cnt == 1) {
-				DialogMessage d= (DialogMessage)SceneManager().SubScene(36);
+				DialogMessage d= (DialogMessage)SceneManager().SubScene(CalterexTypes.DIALOG_MESSAGE);
 				int ret = d.EvtAction();
 				if(ret != 0){
-					SceneManager().ExitScene(g, 36);
+					SceneManager().ExitScene(g, CalterexTypes.DIALOG_MESSAGE);
 					// From the message dialog, a return of 2 continues to the purchase screen; any
 					// other nonzero value counts as declining.
 					if(ret==2){
@@ -265,18 +265,18 @@ namespace Calterex
 					}
 				}
 			}else if(m_Cnt == 2) {
-				SceneManager().CallScene(g, 31);
-				DialogItemBuy d = (DialogItemBuy)SceneManager().SubScene(31);
+				SceneManager().CallScene(g, CalterexTypes.DIALOG_ITEM1);
+				DialogItemBuy d = (DialogItemBuy)SceneManager().SubScene(CalterexTypes.DIALOG_ITEM1);
 				d.ShopList(m_Shop);
 				d.Product(2);
 				d.Filter(false);
 				m_Cnt++;
 			}else if(m_Cnt == 3) {
-				DialogItemBuy d = (DialogItemBuy)SceneManager().SubScene(31);
+				DialogItemBuy d = (DialogItemBuy)SceneManager().SubScene(CalterexTypes.DIALOG_ITEM1);
 				bool close = d.EvtClose();
 				bool error = d.EvtError();
 				if(close){
-					SceneManager().ExitScene(g, 31);
+					SceneManager().ExitScene(g, CalterexTypes.DIALOG_ITEM1);
 					// After the shop closes, the saved item count decides what happens next: an
 					// error, or still no items, counts as declining.
 					if(error || SaveData().GetContinueKabu()<=0){
@@ -326,16 +326,16 @@ namespace Calterex
 		{
 			switch (m_Cnt){
 				case 0:
-						SceneManager().CallScene(g, 38);
+						SceneManager().CallScene(g, CalterexTypes.DIALOG_CONNECTERROR);
 						m_Cnt++;
 						break;
 				case 1:
-						DialogConnectError d = (DialogConnectError)SceneManager().SubScene(38);
+						DialogConnectError d = (DialogConnectError)SceneManager().SubScene(CalterexTypes.DIALOG_CONNECTERROR);
 						int ret = d.GetResult();
 						// Any connection failure ends the dialog as NO once the error notice is
 						// acknowledged.
 						if(ret == DialogConnectError.RESULT_OK){
-							SceneManager().ExitScene(g, 38);
+							SceneManager().ExitScene(g, CalterexTypes.DIALOG_CONNECTERROR);
 							HandleBtnNoButtonAction();							// 断る
 						}
 						break;

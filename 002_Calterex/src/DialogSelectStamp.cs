@@ -154,11 +154,11 @@ namespace Calterex
                                 {
                                         m_Select = 1;
                                         m_State = 2;
-                                        // The chooser must be called before SubScene(34) is read.
+                                        // The chooser must be called before SubScene(CalterexTypes.DIALOG_CHANGESTAMP) is read.
                                         // Its arguments are set after the call but before its
                                         // first Update.
-                                        SceneManager().CallScene(g , 34);
-                                        dialogstamp = (DialogChangeStamp)SceneManager().SubScene(34);
+                                        SceneManager().CallScene(g , CalterexTypes.DIALOG_CHANGESTAMP);
+                                        dialogstamp = (DialogChangeStamp)SceneManager().SubScene(CalterexTypes.DIALOG_CHANGESTAMP);
                                         dialogstamp.Argument().type = m_Argument.type;
                                         dialogstamp.Argument().select = m_Argument.select1;
                                         // The same array instance is shared with the chooser, not
@@ -169,8 +169,8 @@ namespace Calterex
                                 {
                                         m_Select = 2;
                                         m_State = 2;
-                                        SceneManager().CallScene(g , 34);
-                                        dialogstamp = (DialogChangeStamp)SceneManager().SubScene(34);
+                                        SceneManager().CallScene(g , CalterexTypes.DIALOG_CHANGESTAMP);
+                                        dialogstamp = (DialogChangeStamp)SceneManager().SubScene(CalterexTypes.DIALOG_CHANGESTAMP);
                                         dialogstamp.Argument().type = m_Argument.type;
                                         dialogstamp.Argument().select = m_Argument.select2;
                                         dialogstamp.Argument().opens = m_Argument.opens;
@@ -179,8 +179,8 @@ namespace Calterex
                                 {
                                         m_Select = 3;
                                         m_State = 2;
-                                        SceneManager().CallScene(g , 34);
-                                        dialogstamp = (DialogChangeStamp)SceneManager().SubScene(34);
+                                        SceneManager().CallScene(g , CalterexTypes.DIALOG_CHANGESTAMP);
+                                        dialogstamp = (DialogChangeStamp)SceneManager().SubScene(CalterexTypes.DIALOG_CHANGESTAMP);
                                         dialogstamp.Argument().type = m_Argument.type;
                                         dialogstamp.Argument().select = m_Argument.select3;
                                         dialogstamp.Argument().opens = m_Argument.opens;
@@ -192,7 +192,7 @@ namespace Calterex
                                 // results. 1 means chosen, 2 means cancelled, and 3 means cleared.
                                 // Any other value keeps this dialog in state 2.
                                 dialogstamp = null;
-                                dialogstamp = (DialogChangeStamp)SceneManager().SubScene(34);
+                                dialogstamp = (DialogChangeStamp)SceneManager().SubScene(CalterexTypes.DIALOG_CHANGESTAMP);
                                 if (dialogstamp.Result() == 1)
                                 {
                                         if (m_Select == 1)
@@ -210,12 +210,12 @@ namespace Calterex
                                         // SetIcon writes the same value into the slot again and
                                         // then refreshes all three icons.
                                         SetIcon(m_Select, dialogstamp.Argument().select);
-                                        SceneManager().ExitScene(g, 34);
+                                        SceneManager().ExitScene(g, CalterexTypes.DIALOG_CHANGESTAMP);
                                         m_State = 1;
                                 }
                                 if (dialogstamp.Result() == 2)
                                 {
-                                        SceneManager().ExitScene(g, 34);
+                                        SceneManager().ExitScene(g, CalterexTypes.DIALOG_CHANGESTAMP);
                                         m_State = 1;
                                 }
                                 if (dialogstamp.Result() == 3)
@@ -235,7 +235,7 @@ namespace Calterex
                                         // A cleared slot shows the default icon for the type: 1
                                         // for type 0 and 401 for type 1.
                                         SetIcon(m_Select, -1);
-                                        SceneManager().ExitScene(g, 34);
+                                        SceneManager().ExitScene(g, CalterexTypes.DIALOG_CHANGESTAMP);
                                         m_State = 1;
                                 }
                         }

@@ -240,7 +240,7 @@ namespace Calterex
 					{
 						// Cancel
 						Sound().PlaySE(4);
-						SceneManager().NextScene(7);
+						SceneManager().NextScene(CalterexTypes.SCENE_NEWS);
 					}
 				}
 			}

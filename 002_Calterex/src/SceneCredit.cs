@@ -121,7 +121,7 @@ namespace Calterex
 					if (i == 0)
 					{
 						Sound().PlaySE(4);
-						SceneManager().NextScene(7);
+						SceneManager().NextScene(CalterexTypes.SCENE_NEWS);
 					}
 				}
 			}

@@ -417,7 +417,7 @@ namespace Calterex
 					if (i == 0)
 					{
 						Sound().PlaySE(4);
-						SceneManager().NextScene(4);
+						SceneManager().NextScene(CalterexTypes.SCENE_MODE);
 					}
 					else if (i == 1)
 					{
@@ -426,14 +426,14 @@ namespace Calterex
 						// 1 for monthly.
 						EventHistory(0);
 
-						SceneManager().NextScene(12);
+						SceneManager().NextScene(CalterexTypes.SCENE_EVENTHISTORY);
 					}
 					else if (i == 2)
 					{
 						Sound().PlaySE(4);
 						EventHistory(1);
 
-						SceneManager().NextScene(12);
+						SceneManager().NextScene(CalterexTypes.SCENE_EVENTHISTORY);
 					}
 				}
 			}	
@@ -446,14 +446,14 @@ namespace Calterex
 				case 0:
 					// Opens error dialog scene 38 once; on later frames the code polls it until it
 					// returns 1, then closes it and hands off to SceneConnectError.
-					SceneManager().CallScene(g, 38);
+					SceneManager().CallScene(g, CalterexTypes.DIALOG_CONNECTERROR);
 					m_Cnt = 1;
 					break;
 				case 1:
-					scene = (DialogConnectError)SceneManager().SubScene(38);
+					scene = (DialogConnectError)SceneManager().SubScene(CalterexTypes.DIALOG_CONNECTERROR);
 					if (scene.GetResult() == 1)
 					{
-						SceneManager().ExitScene(g, 38);
+						SceneManager().ExitScene(g, CalterexTypes.DIALOG_CONNECTERROR);
 						SceneConnectError(g);
 					}
 					break;

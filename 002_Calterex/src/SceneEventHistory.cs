@@ -268,7 +268,7 @@ namespace Calterex
 					if( i == 0 ){
 						///前の画面に戻るボタン
 						Sound().PlaySE(4);
-						this.SceneManager().NextScene( 11 );
+						this.SceneManager().NextScene( CalterexTypes.SCENE_EVENT );
 					}
 				}
 			}
@@ -284,13 +284,13 @@ namespace Calterex
 
 			switch(m_Cnt){
 			case 0:
-				this.SceneManager().CallScene(g, 38 );
+				this.SceneManager().CallScene(g, CalterexTypes.DIALOG_CONNECTERROR );
 				m_Cnt = 1;
 				break;
 			case 1:
-				dialog = (DialogConnectError)this.SceneManager().SubScene( 38 );
+				dialog = (DialogConnectError)this.SceneManager().SubScene( CalterexTypes.DIALOG_CONNECTERROR );
 				if( dialog.GetResult() == 1 ){
-					this.SceneManager().ExitScene(g, 38 );
+					this.SceneManager().ExitScene(g, CalterexTypes.DIALOG_CONNECTERROR );
 					this.SceneConnectError(g);
 				}
 				break;
@@ -312,19 +312,19 @@ namespace Calterex
 				Message().text = StringTable.GetString("NOHISTORY");
 				Message().mode = 1;
 
-				this.SceneManager().CallScene(g, 36);
+				this.SceneManager().CallScene(g, CalterexTypes.DIALOG_MESSAGE);
 				m_Cnt = 1;
 
 			}else if( m_Cnt == 1 ){
-				dialog = (DialogMessage)this.SceneManager().SubScene( 36 );
+				dialog = (DialogMessage)this.SceneManager().SubScene( CalterexTypes.DIALOG_MESSAGE );
 				action = dialog.EvtAction();
 
 				if( 0 != action ){
-					this.SceneManager().ExitScene(g, 36);
+					this.SceneManager().ExitScene(g, CalterexTypes.DIALOG_MESSAGE);
 					m_Cnt = 2;
 
 					Sound().PlaySE(4);
-					this.SceneManager().NextScene( 11 );
+					this.SceneManager().NextScene( CalterexTypes.SCENE_EVENT );
 					return;
 				}
 

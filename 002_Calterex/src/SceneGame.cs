@@ -5308,7 +5308,7 @@ using Hound.Input;
             }
 
             if (100 < m_Cnt) {
-                SceneManager().NextScene( 18 );
+                SceneManager().NextScene( CalterexTypes.SCENE_MATCHING );
             }
         }
 

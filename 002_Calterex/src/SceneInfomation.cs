@@ -89,7 +89,7 @@ namespace Calterex
 			m_SprButton = null;
 
 			// The sub scene opened on success is closed together with this screen.
-			this.SceneManager().ExitScene(g, 9 );
+			this.SceneManager().ExitScene(g, CalterexTypes.SCENE_INFOMATIONSUB );
 		}
 
 		public override void Update(int elapsedtime)
@@ -127,10 +127,10 @@ namespace Calterex
 						ArgInfomation	inf = scn.GetInfomation();
 
 						m_Cnt = 2;
-						// The sub scene must be called before SubScene(9) can return it for the
+						// The sub scene must be called before SubScene(CalterexTypes.SCENE_INFOMATIONSUB) can return it for the
 						// text to be passed in.
-						this.SceneManager().CallScene(g, 9 );
-						SceneInfoSub	sub = (SceneInfoSub)this.SceneManager().SubScene( 9 );
+						this.SceneManager().CallScene(g, CalterexTypes.SCENE_INFOMATIONSUB );
+						SceneInfoSub	sub = (SceneInfoSub)this.SceneManager().SubScene( CalterexTypes.SCENE_INFOMATIONSUB );
 						sub.UseInfomation( inf );
 
 					}else{
@@ -165,7 +165,7 @@ namespace Calterex
 					if( i == 0 ){
 						///前の画面に戻るボタン
 						Sound().PlaySE(4);
-						this.SceneManager().NextScene( 7 );
+						this.SceneManager().NextScene( CalterexTypes.SCENE_NEWS );
 					}
 				}
 			}
@@ -182,14 +182,14 @@ namespace Calterex
 			switch (m_Cnt)
 			{
 			case 0:
-				this.SceneManager().CallScene(g, 38);
+				this.SceneManager().CallScene(g, CalterexTypes.DIALOG_CONNECTERROR);
 				m_Cnt = 1;
 				break;
 			case 1:
-				dialog = (DialogConnectError)this.SceneManager().SubScene(38);
+				dialog = (DialogConnectError)this.SceneManager().SubScene(CalterexTypes.DIALOG_CONNECTERROR);
 				if (dialog.GetResult() == 1)
 				{
-					this.SceneManager().ExitScene(g, 38);
+					this.SceneManager().ExitScene(g, CalterexTypes.DIALOG_CONNECTERROR);
 					this.SceneConnectError(g);
 				}
 				break;

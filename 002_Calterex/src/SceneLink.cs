@@ -484,16 +484,16 @@ namespace Calterex
 					// them; 36 must match in CallScene, SubScene and ExitScene.
 					this.Message().mode = 1;
 					// Create sub-scene
-					this.SceneManager().CallScene(g, 36);
+					this.SceneManager().CallScene(g, CalterexTypes.DIALOG_MESSAGE);
 					m_Cnt = 1;
 					break;
 				case 1:
 					// Wait for sub-screen
-					sub = (DialogMessage )this.SceneManager().SubScene(36);
+					sub = (DialogMessage )this.SceneManager().SubScene(CalterexTypes.DIALOG_MESSAGE);
 					if (sub.EvtAction() != 0)
 						{
 						// Close scene
-						this.SceneManager().ExitScene(g, 36);
+						this.SceneManager().ExitScene(g, CalterexTypes.DIALOG_MESSAGE);
 						m_End = true;
 						// Only this path sets m_Linked, so IsLinked is true only after a
 						// successful link has been confirmed by the player.
@@ -514,16 +514,16 @@ namespace Calterex
 					this.Message().text = StringTable.GetString("DATALINK_NG");
 					this.Message().mode = 1;
 					// Create sub-scene
-					this.SceneManager().CallScene(g, 36);
+					this.SceneManager().CallScene(g, CalterexTypes.DIALOG_MESSAGE);
 					m_Cnt = 1;
 					break;
 				case 1:
 					// Wait for sub-screen
-					sub = (DialogMessage )this.SceneManager().SubScene(36);
+					sub = (DialogMessage )this.SceneManager().SubScene(CalterexTypes.DIALOG_MESSAGE);
 					if (sub.EvtAction() != 0)
 						{
 						// Close scene
-						this.SceneManager().ExitScene(g, 36);
+						this.SceneManager().ExitScene(g, CalterexTypes.DIALOG_MESSAGE);
 						// Going back to phase 1 with step 0 keeps the widgets and typed text,
 						// because UpdateInit is not run again.
 						m_State = 1;
@@ -541,17 +541,17 @@ namespace Calterex
 				{
 				case 0:
 					// Create sub-scene
-					this.SceneManager().CallScene(g, 38);
+					this.SceneManager().CallScene(g, CalterexTypes.DIALOG_CONNECTERROR);
 					m_Cnt = 1;
 					break;
 				case 1:
 					// Wait for sub-screen
-					sub = (DialogConnectError )this.SceneManager().SubScene(38);
+					sub = (DialogConnectError )this.SceneManager().SubScene(CalterexTypes.DIALOG_CONNECTERROR);
 					// Only result 1 ends the screen; any other result keeps the error dialog open.
 					if (sub.GetResult() == 1)
 						{
 						// Close scene
-						this.SceneManager().ExitScene(g, 38);
+						this.SceneManager().ExitScene(g, CalterexTypes.DIALOG_CONNECTERROR);
 						m_End = true;
 						}
 					break;

@@ -401,7 +401,7 @@ namespace Calterex
 				if( i == 0 )
 				{
 					this.Sound().PlaySE(4);
-					this.SceneManager().NextScene( 4 );
+					this.SceneManager().NextScene( CalterexTypes.SCENE_MODE );
 				}
 				else if( 1 <= i && i <= 2 )
 				{
@@ -435,8 +435,8 @@ namespace Calterex
 			{
 				case 0:
 					this.m_Cnt = 1;
-					this.SceneManager().CallScene( g, 34 );
-					scn_changestamp = (DialogChangeStamp)this.SceneManager().SubScene( 34 );
+					this.SceneManager().CallScene( g, CalterexTypes.DIALOG_CHANGESTAMP );
+					scn_changestamp = (DialogChangeStamp)this.SceneManager().SubScene( CalterexTypes.DIALOG_CHANGESTAMP );
 					scn_changestamp.Argument().type = this.m_Select;
 					if( this.m_Select == 0 )
 					{
@@ -466,7 +466,7 @@ namespace Calterex
 				// The dialog result is polled every frame. 1 means confirm, 2 means cancel, and 3
 				// means clear; any other value keeps waiting in this step.
 				case 1:
-					scn_changestamp = (DialogChangeStamp)this.SceneManager().SubScene( 34 );
+					scn_changestamp = (DialogChangeStamp)this.SceneManager().SubScene( CalterexTypes.DIALOG_CHANGESTAMP );
 
 					if( scn_changestamp.Result() == 1 )
 					{
@@ -499,7 +499,7 @@ namespace Calterex
 
 						// The dialog is exited before the network scene is created. Step 2 then
 						// polls that request.
-						this.SceneManager().ExitScene( g, 34 );
+						this.SceneManager().ExitScene( g, CalterexTypes.DIALOG_CHANGESTAMP );
 
 						scn_networkconnect = this.InstanceNetworkScene( g );
 						scn_networkconnect.StartStampChange( this.m_StampChange.ownstp1a, this.m_StampChange.ownstp1b, this.m_StampChange.ownstp1c, this.m_StampChange.ownstp2a, this.m_StampChange.ownstp2b, this.m_StampChange.ownstp2c );
@@ -507,7 +507,7 @@ namespace Calterex
 
 					if( scn_changestamp.Result() == 2 )
 					{
-						this.SceneManager().ExitScene( g, 34 );
+						this.SceneManager().ExitScene( g, CalterexTypes.DIALOG_CHANGESTAMP );
 						this.m_State = STATE_MENU;
 						this.m_Cnt   = 0;
 					}
@@ -528,7 +528,7 @@ namespace Calterex
 							this.m_StampChange.ownstp2a = this.FindArrayValue( -1, scn_changestamp.Argument().opens );
 						}
 
-						this.SceneManager().ExitScene( g, 34 );
+						this.SceneManager().ExitScene( g, CalterexTypes.DIALOG_CHANGESTAMP );
 
 						scn_networkconnect = this.InstanceNetworkScene( g );
 						scn_networkconnect.StartStampChange( this.m_StampChange.ownstp1a, this.m_StampChange.ownstp1b, this.m_StampChange.ownstp1c, this.m_StampChange.ownstp2a, this.m_StampChange.ownstp2b, this.m_StampChange.ownstp2c );
@@ -578,8 +578,8 @@ namespace Calterex
 			{
 				case 0:
 					this.m_Cnt = 1;
-					this.SceneManager().CallScene( g, 33 );
-					scn_changeavatar = (DialogChangeAvatar)this.SceneManager().SubScene( 33 );
+					this.SceneManager().CallScene( g, CalterexTypes.DIALOG_CHANGEAVATAR );
+					scn_changeavatar = (DialogChangeAvatar)this.SceneManager().SubScene( CalterexTypes.DIALOG_CHANGEAVATAR );
 					scn_changeavatar.Argument().type = this.m_Select;
 
 					// This is overwritten in every branch for m_Select 0..3. It stays 0 only if
@@ -624,7 +624,7 @@ namespace Calterex
 					break;
 
 				case 1:
-					scn_changeavatar = (DialogChangeAvatar)this.SceneManager().SubScene( 33 );
+					scn_changeavatar = (DialogChangeAvatar)this.SceneManager().SubScene( CalterexTypes.DIALOG_CHANGEAVATAR );
 
 					if( scn_changeavatar.Result() == 1 )
 					{
@@ -649,7 +649,7 @@ namespace Calterex
 							this.m_AvatarChange.ownavt3 = this.FindArrayValue( scn_changeavatar.Argument().select, scn_changeavatar.Argument().opens );
 						}
 
-						this.SceneManager().ExitScene( g, 33 );
+						this.SceneManager().ExitScene( g, CalterexTypes.DIALOG_CHANGEAVATAR );
 
 						scn_networkconnect = this.InstanceNetworkScene( g );
 						scn_networkconnect.StartAvatarChange( this.m_AvatarChange.ownavtI, this.m_AvatarChange.ownavt1, this.m_AvatarChange.ownavt2, this.m_AvatarChange.ownavt3 );
@@ -657,7 +657,7 @@ namespace Calterex
 
 					if( scn_changeavatar.Result() == 2 )
 					{
-						this.SceneManager().ExitScene( g, 33 );
+						this.SceneManager().ExitScene( g, CalterexTypes.DIALOG_CHANGEAVATAR );
 						this.m_State = STATE_MENU;
 						this.m_Cnt   = 0;
 					}
@@ -720,17 +720,17 @@ namespace Calterex
 			switch( this.m_Cnt )
 			{
 				case 0:
-					this.SceneManager().CallScene( g, 38 );
+					this.SceneManager().CallScene( g, CalterexTypes.DIALOG_CONNECTERROR );
 					this.m_Cnt = 1;
 					break;
 
 				case 1:
 					DialogConnectError scn_connecterror = null;
-					scn_connecterror = (DialogConnectError)this.SceneManager().SubScene( 38 );
+					scn_connecterror = (DialogConnectError)this.SceneManager().SubScene( CalterexTypes.DIALOG_CONNECTERROR );
 					// Until the dialog returns 1, the scene stays in this step and keeps polling.
 					if( scn_connecterror.GetResult() == 1 )
 					{
-						this.SceneManager().ExitScene( g, 38 );
+						this.SceneManager().ExitScene( g, CalterexTypes.DIALOG_CONNECTERROR );
 						this.SceneConnectError( g );
 					}
 					break;

@@ -52,17 +52,17 @@ namespace Calterex
             {
                 Message().text = StringTable.GetString("BACKMENU");
                 Message().mode = 2;
-                SceneManager().CallScene(g,36);
+                SceneManager().CallScene(g,CalterexTypes.DIALOG_MESSAGE);
                 m_Cnt = 1;
             }
 
             // Polled every frame until EvtAction returns nonzero; 2 means back to the menu, and
             // any other nonzero value resumes.
-            DialogMessage d = (DialogMessage)SceneManager().SubScene(36);
+            DialogMessage d = (DialogMessage)SceneManager().SubScene(CalterexTypes.DIALOG_MESSAGE);
             int evt = d.EvtAction();
             if (evt != 0)
             {
-                SceneManager().ExitScene(g,36);
+                SceneManager().ExitScene(g,CalterexTypes.DIALOG_MESSAGE);
                 if (evt == 2)
                 {
                     m_Touch = 2;

@@ -306,7 +306,7 @@ namespace Calterex
                         {
                             if (i == 0) {
                                 Sound().PlaySE(4);
-                                SceneManager().NextScene(4);
+                                SceneManager().NextScene(CalterexTypes.SCENE_MODE);
                             }
                             // Toggles between modes 0 and 1, swaps the label and button graphics
                             // to match, and refetches through STATE_CONNECT.
@@ -361,14 +361,14 @@ namespace Calterex
                 case 0:
                     // Opens the connection error dialog (sub-scene 38) once, then polls it until
                     // it returns 1.
-                    SceneManager().CallScene(g,38);
+                    SceneManager().CallScene(g,CalterexTypes.DIALOG_CONNECTERROR);
                     m_Cnt = 1;
                     break;
                 case 1:
-                    DialogConnectError d = (DialogConnectError)SceneManager().SubScene(38);
+                    DialogConnectError d = (DialogConnectError)SceneManager().SubScene(CalterexTypes.DIALOG_CONNECTERROR);
                     if (d.GetResult() == 1)
                     {
-                        SceneManager().ExitScene(g,38);
+                        SceneManager().ExitScene(g,CalterexTypes.DIALOG_CONNECTERROR);
                         SceneConnectError(g);
                     }
                     break;

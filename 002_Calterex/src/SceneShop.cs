@@ -243,7 +243,7 @@ namespace Calterex
 					if (i == 0)
 					{
 						Sound().PlaySE(4);
-						SceneManager().NextScene(4);
+						SceneManager().NextScene(CalterexTypes.SCENE_MODE);
 					}
 					else if (i == 1)
 					{
@@ -281,11 +281,11 @@ namespace Calterex
 			{
 				m_Cnt = 1;
 				InstanceFade(g).Filter();
-				SceneManager().CallScene(g,32);
+				SceneManager().CallScene(g,CalterexTypes.DIALOG_COINS);
 			}
 			else if (m_Cnt == 1)
 			{
-				scene = (DialogCoins)(SceneManager().SubScene(32));
+				scene = (DialogCoins)(SceneManager().SubScene(CalterexTypes.DIALOG_COINS));
 				// All three events are read before acting, so a close and a change in the same
 				// frame both take effect.
 				bool	change = scene.EvtChange();
@@ -301,7 +301,7 @@ namespace Calterex
 				}
 				if (close)
 				{
-					SceneManager().ExitScene(g,32);
+					SceneManager().ExitScene(g,CalterexTypes.DIALOG_COINS);
 					m_State = STATE_MENU;
 					m_Cnt = 0;
 					// The error handler runs after the dialog exits and the state returns to the
@@ -326,8 +326,8 @@ namespace Calterex
 			{
 				m_Cnt = 1;
 				InstanceFade(g).Filter();
-				SceneManager().CallScene(g,31);
-				scene = (DialogItemBuy)(SceneManager().SubScene(31));
+				SceneManager().CallScene(g,CalterexTypes.DIALOG_ITEM1);
+				scene = (DialogItemBuy)(SceneManager().SubScene(CalterexTypes.DIALOG_ITEM1));
 				scene.ShopList(m_Shop);
 				// m_Product holds the menu button index, 2 to 4 here.
 				scene.Product(m_Product);
@@ -335,7 +335,7 @@ namespace Calterex
 			}
 			else if (m_Cnt == 1)
 			{
-				scene = (DialogItemBuy)(SceneManager().SubScene(31));
+				scene = (DialogItemBuy)(SceneManager().SubScene(CalterexTypes.DIALOG_ITEM1));
 				bool	change = scene.EvtChange();
 				bool	close = scene.EvtClose();
 				bool	error = scene.EvtError();
@@ -347,7 +347,7 @@ namespace Calterex
 				}
 				if (close)
 				{
-					SceneManager().ExitScene(g,31);
+					SceneManager().ExitScene(g,CalterexTypes.DIALOG_ITEM1);
 					m_State = STATE_MENU;
 					m_Cnt = 0;
 					if (error)
@@ -369,14 +369,14 @@ namespace Calterex
 			switch (m_Cnt)
 			{
 				case 0:
-					SceneManager().CallScene(g,38);
+					SceneManager().CallScene(g,CalterexTypes.DIALOG_CONNECTERROR);
 					m_Cnt = 1;
 					break;
 				case 1:
-					scene = (DialogConnectError)(SceneManager().SubScene(38));
+					scene = (DialogConnectError)(SceneManager().SubScene(CalterexTypes.DIALOG_CONNECTERROR));
 					if (scene.GetResult() == 1)
 					{
-						SceneManager().ExitScene(g,38);
+						SceneManager().ExitScene(g,CalterexTypes.DIALOG_CONNECTERROR);
 						SceneConnectError(g);
 					}
 					break;

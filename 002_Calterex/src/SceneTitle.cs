@@ -179,14 +179,14 @@ namespace Calterex
 
 			if ( m_Cnt == 0 )
 			{
-				SceneManager().CallScene( g, 1 );
+				SceneManager().CallScene( g, CalterexTypes.SCENE_INITIALIZE );
 				m_Cnt = 1;
 			}
 
-			scene = (SceneInitialize)SceneManager().SubScene( 1 );
+			scene = (SceneInitialize)SceneManager().SubScene( CalterexTypes.SCENE_INITIALIZE );
 			if ( scene.IsEnd() )
 			{
-				SceneManager().ExitScene( g, 1 );
+				SceneManager().ExitScene( g, CalterexTypes.SCENE_INITIALIZE );
 				m_Error = scene.IsError();
 				if ( !m_Error )
 				{
@@ -225,8 +225,8 @@ namespace Calterex
 						ArgInfomation arg = scene.GetInfomation();
 						if ( arg.count > 0 )
 						{
-							SceneManager().CallScene( g, 9 );
-							subscene = (SceneInfoSub)SceneManager().SubScene( 9 );
+							SceneManager().CallScene( g, CalterexTypes.SCENE_INFOMATIONSUB );
+							subscene = (SceneInfoSub)SceneManager().SubScene( CalterexTypes.SCENE_INFOMATIONSUB );
 							subscene.UseInfomation( arg );
 							subscene.UseCloseButton();
 							m_Cnt = 2;
@@ -241,8 +241,8 @@ namespace Calterex
 					{
 						if ( scene.GetMaintenance() )
 						{
-							SceneManager().CallScene( g, 9 );
-							subscene = (SceneInfoSub)SceneManager().SubScene( 9 );
+							SceneManager().CallScene( g, CalterexTypes.SCENE_INFOMATIONSUB );
+							subscene = (SceneInfoSub)SceneManager().SubScene( CalterexTypes.SCENE_INFOMATIONSUB );
 							subscene.UseText( StringTable.GetString( "MAINTENANCE" ) );
 							subscene.UseCloseButton();
 							m_Cnt = 2;
@@ -258,10 +258,10 @@ namespace Calterex
 			}
 			else if ( m_Cnt == 2 )
 			{
-				subscene = (SceneInfoSub)SceneManager().SubScene( 9 );
+				subscene = (SceneInfoSub)SceneManager().SubScene( CalterexTypes.SCENE_INFOMATIONSUB );
 				if ( subscene.IsEnd() )
 				{
-					SceneManager().ExitScene( g, 9 );
+					SceneManager().ExitScene( g, CalterexTypes.SCENE_INFOMATIONSUB );
 					m_State = STATE_TITLE;
 					m_Cnt = 0;
 				}
@@ -342,8 +342,8 @@ namespace Calterex
 					if ( scene.GetResult() == 1 )
 					{
 						ArgDatalink arg = scene.GetDataLink();
-						SceneManager().CallScene( g, 3 );
-						subscene = (SceneLink)SceneManager().SubScene( 3 );
+						SceneManager().CallScene( g, CalterexTypes.SCENE_LINK );
+						subscene = (SceneLink)SceneManager().SubScene( CalterexTypes.SCENE_LINK );
 						subscene.IsDataLink( true );
 						subscene.Attention( arg.text );
 						m_Cnt = 2;
@@ -359,7 +359,7 @@ namespace Calterex
 			else
 			if ( m_Cnt == 2 )
 			{
-				subscene = (SceneLink)SceneManager().SubScene( 3 );
+				subscene = (SceneLink)SceneManager().SubScene( CalterexTypes.SCENE_LINK );
 				if ( subscene.IsEnd() )
 				{
 					if ( subscene.IsLinked() )
@@ -372,7 +372,7 @@ namespace Calterex
 						m_State = STATE_TITLE;
 						m_Cnt = 0;
 					}
-					SceneManager().ExitScene( g, 3 );
+					SceneManager().ExitScene( g, CalterexTypes.SCENE_LINK );
 				}
 			}
 		}
@@ -478,7 +478,7 @@ namespace Calterex
 						}
 						else
 						{
-							SceneManager().NextScene( 4 );
+							SceneManager().NextScene( CalterexTypes.SCENE_MODE );
 						}
 					}
 					else
@@ -503,9 +503,9 @@ namespace Calterex
 				// count and the total count.
 				Message().text = StringTable.GetString( "LOGIN_PRESENT", m_Login.renzoku, m_Login.tusan );
 				Message().mode = 1;
-				SceneManager().CallScene( g, 36 );
+				SceneManager().CallScene( g, CalterexTypes.DIALOG_MESSAGE );
 				text = String.Format( "x{0}", m_Login.todaycnt );
-				subscene = (DialogMessage)SceneManager().SubScene( 36 );
+				subscene = (DialogMessage)SceneManager().SubScene( CalterexTypes.DIALOG_MESSAGE );
 				subscene.SetImage( 
 					m_Mods.LoadIcon( this, m_Login.todaykind, m_Login.todayid ),
 					text, 80, 460, 96, 96	);
@@ -513,13 +513,13 @@ namespace Calterex
 			}
 			else if ( m_Cnt == 1 )
 			{
-				subscene = (DialogMessage)SceneManager().SubScene( 36 );
+				subscene = (DialogMessage)SceneManager().SubScene( CalterexTypes.DIALOG_MESSAGE );
 				evt = subscene.EvtAction();
 				// Any nonzero action closes the dialog; the second message is opened on the next
 				// frame.
 				if ( evt != 0 )
 				{
-					SceneManager().ExitScene( g, 36 );
+					SceneManager().ExitScene( g, CalterexTypes.DIALOG_MESSAGE );
 					m_Cnt = 2;
 				}
 			}
@@ -528,9 +528,9 @@ namespace Calterex
 			{
 				Message().text = StringTable.GetString( "LOGIN_PRESENT2" );
 				Message().mode = 1;
-				SceneManager().CallScene( g, 36 );
+				SceneManager().CallScene( g, CalterexTypes.DIALOG_MESSAGE );
 				text = String.Format( "x{0}", m_Login.tmrrwcnt );
-				subscene = (DialogMessage)SceneManager().SubScene( 36 );
+				subscene = (DialogMessage)SceneManager().SubScene( CalterexTypes.DIALOG_MESSAGE );
 				subscene.SetImage( 
 					m_Mods.LoadIcon( this, m_Login.tmrrwkind, m_Login.tmrrwid ), 
 					text ,270, 415 ,96 ,96);
@@ -539,12 +539,12 @@ namespace Calterex
 			}
 			else if ( m_Cnt == 3 )
 			{
-				subscene = (DialogMessage)SceneManager().SubScene( 36 );
+				subscene = (DialogMessage)SceneManager().SubScene( CalterexTypes.DIALOG_MESSAGE );
 				evt = subscene.EvtAction();
 				if ( evt != 0 )
 				{
-					SceneManager().ExitScene( g, 36 );
-					SceneManager().NextScene( 11 );
+					SceneManager().ExitScene( g, CalterexTypes.DIALOG_MESSAGE );
+					SceneManager().NextScene( CalterexTypes.SCENE_EVENT );
 				}
 			}
 		}
@@ -555,16 +555,16 @@ namespace Calterex
 			switch ( m_Cnt )
 			{
 			case 0:
-				SceneManager().CallScene( g, 38 );
+				SceneManager().CallScene( g, CalterexTypes.DIALOG_CONNECTERROR );
 				m_Cnt = 1;
 				break;
 			case 1:
-				subscene = (DialogConnectError)SceneManager().SubScene( 38 );
+				subscene = (DialogConnectError)SceneManager().SubScene( CalterexTypes.DIALOG_CONNECTERROR );
 				// Only a result of 1 closes the error dialog and returns to the title; other
 				// results keep it open.
 				if ( subscene.GetResult() == 1 )
 				{
-					SceneManager().ExitScene( g, 38 );
+					SceneManager().ExitScene( g, CalterexTypes.DIALOG_CONNECTERROR );
 					m_State = STATE_TITLE;
 					m_Cnt = 0;
 				}

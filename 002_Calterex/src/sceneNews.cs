@@ -111,19 +111,19 @@ namespace Calterex
 					if (m_SprButton[i].EvtRelease()) {
 						if (i == 0) {
 							Sound().PlaySE(4);
-							SceneManager().NextScene(4);
+							SceneManager().NextScene(CalterexTypes.SCENE_MODE);
 						} else if (i == 1) {
 							Sound().PlaySE(4);
-							SceneManager().NextScene(8);
+							SceneManager().NextScene(CalterexTypes.SCENE_INFOMATION);
 						} else if (i == 2) {
 							Sound().PlaySE(4);
-							SceneManager().NextScene(16);
+							SceneManager().NextScene(CalterexTypes.SCENE_OPTION);
 						} else if (i == 3) {
 							Sound().PlaySE(4);
-							SceneManager().NextScene(17);
+							SceneManager().NextScene(CalterexTypes.SCENE_CREDIT);
 						} else if (i == 4) {
 							Sound().PlaySE(4);
-							SceneManager().NextScene(10);
+							SceneManager().NextScene(CalterexTypes.SCENE_COPYLIGHT);
 						} else if (i == 5) {
 							// The link button opens no scene here; it starts the link check in
 							// state 1.
@@ -148,8 +148,8 @@ namespace Calterex
 						if (scenenc.GetResult() == 1) {
 							ArgLinkCheck  arg = scenenc.GetLinkCheck();
 							// アカウントリンク画面に移行
-							SceneManager().CallScene(g, 3);
-							scenelink = (SceneLink)SceneManager().SubScene(3);
+							SceneManager().CallScene(g, CalterexTypes.SCENE_LINK);
+							scenelink = (SceneLink)SceneManager().SubScene(CalterexTypes.SCENE_LINK);
 							scenelink.IsLinkCheck(true);
 							scenelink.Attention(arg.text);
 							scenelink.UserID(arg.userid);
@@ -164,9 +164,9 @@ namespace Calterex
 						CloseNetworkScene(g);
 					}
 				} else if (m_Cnt == 2) {
-					scenelink = (SceneLink)SceneManager().SubScene(3);
+					scenelink = (SceneLink)SceneManager().SubScene(CalterexTypes.SCENE_LINK);
 					if (scenelink.IsEnd()) {
-						SceneManager().ExitScene(g, 3);
+						SceneManager().ExitScene(g, CalterexTypes.SCENE_LINK);
 						m_State = 0;
 						m_Cnt = 0;
 					}
@@ -178,13 +178,13 @@ namespace Calterex
 				// SceneConnectError takes over from that point.
 				switch (m_Cnt) {
 					case 0:
-						SceneManager().CallScene(g, 38);
+						SceneManager().CallScene(g, CalterexTypes.DIALOG_CONNECTERROR);
 						m_Cnt = 1;
 						break;
 					case 1:
-						dialogerror = (DialogConnectError)SceneManager().SubScene(38);
+						dialogerror = (DialogConnectError)SceneManager().SubScene(CalterexTypes.DIALOG_CONNECTERROR);
 						if (dialogerror.GetResult() == 1) {
-							SceneManager().ExitScene(g, 38);
+							SceneManager().ExitScene(g, CalterexTypes.DIALOG_CONNECTERROR);
 							SceneConnectError(g);
 						}
 						break;

@@ -138,7 +138,7 @@ namespace Calterex
 					if (m_SprButton[i].EvtRelease()) {
 						if (i == 0) {
 							Sound().PlaySE(4);
-							SceneManager().NextScene(7);
+							SceneManager().NextScene(CalterexTypes.SCENE_NEWS);
 						} else if (i == 1) {
 							SaveData().SetSoundBGM(true);
 							m_SprFocus[0].Position = m_SprButton[1].Position();

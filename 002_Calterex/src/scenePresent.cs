@@ -391,7 +391,7 @@ namespace Calterex
 				if (m_SprButton[i].EvtRelease()) {
 					if (i == 0) {
 						Sound().PlaySE(4);
-						SceneManager().NextScene(4);
+						SceneManager().NextScene(CalterexTypes.SCENE_MODE);
 
 						// 持ち帰りプレゼントがあれば通知する
 						int  npresent = EnablePresentCount();
@@ -529,13 +529,13 @@ namespace Calterex
 					Message().text = StringTable.GetString("PRESENTGET2", m_RecvName);
 				}
 				Message().mode = 1;
-				SceneManager().CallScene(g, 36);
+				SceneManager().CallScene(g, CalterexTypes.DIALOG_MESSAGE);
 				m_Cnt = 1;
 			} else if (m_Cnt == 1) {
-				dialogmsg = (DialogMessage)SceneManager().SubScene(36);
+				dialogmsg = (DialogMessage)SceneManager().SubScene(CalterexTypes.DIALOG_MESSAGE);
 				ans = dialogmsg.EvtAction();
 				if (ans != 0) {
-					SceneManager().ExitScene(g, 36);
+					SceneManager().ExitScene(g, CalterexTypes.DIALOG_MESSAGE);
 					// This step value is replaced below when the state returns to MAIN with m_Cnt
 					// 0; MAIN's step 0 then refreshes the lab values.
 					m_Cnt = 2;
@@ -559,14 +559,14 @@ namespace Calterex
 			DialogConnectError  dialogerr = null;
 			switch (m_Cnt) {
 				case 0:
-					SceneManager().CallScene(g, 38);
+					SceneManager().CallScene(g, CalterexTypes.DIALOG_CONNECTERROR);
 					m_Cnt = 1;
 					break;
 				case 1:
-					dialogerr = (DialogConnectError)SceneManager().SubScene(38);
+					dialogerr = (DialogConnectError)SceneManager().SubScene(CalterexTypes.DIALOG_CONNECTERROR);
 					// ERROR is never left inside this class; SceneConnectError takes over.
 					if (dialogerr.GetResult() == 1) {
-						SceneManager().ExitScene(g, 38);
+						SceneManager().ExitScene(g, CalterexTypes.DIALOG_CONNECTERROR);
 						SceneConnectError(g);
 					}
 					break;
