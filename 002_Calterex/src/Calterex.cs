@@ -334,7 +334,7 @@ namespace Calterex
 				{
 					if( i == 0 )
 					{
-						Sound().PlaySE( 4 );
+						Sound().PlaySE( (int)CalterexTypes.Se.se_button_ok );
 						this.SceneManager().NextScene( CalterexTypes.SCENE_MODE );
 					}
 				}

@@ -237,7 +237,7 @@ namespace Calterex
 				{
 					if(m_UIButtonOK.OnEvented())
 					{
-						Sound().PlaySE(4);
+						Sound().PlaySE((int)CalterexTypes.Se.se_button_ok);
 						m_Result = 1;
 					}
 				}
@@ -246,7 +246,7 @@ namespace Calterex
 				{
 					if(m_UIButtonCancel.OnEvented())
 					{
-						Sound().PlaySE(4);
+						Sound().PlaySE((int)CalterexTypes.Se.se_button_ok);
 						m_Result = 2;
 					}
 				}

@@ -242,7 +242,7 @@ namespace Calterex
 				{
 					if(m_UIButtonOK.OnEvented())
 					{
-						Sound().PlaySE(4);
+						Sound().PlaySE((int)CalterexTypes.Se.se_button_ok);
 						m_Result = 1;
 					}
 				}
@@ -251,7 +251,7 @@ namespace Calterex
 				{
 					if(m_UIButtonCancel.OnEvented())
 					{
-						Sound().PlaySE(4);
+						Sound().PlaySE((int)CalterexTypes.Se.se_button_ok);
 						m_Result = 2;
 					}
 				}
@@ -262,7 +262,7 @@ namespace Calterex
 				{
 					if(m_UIButtonReject.OnEvented())
 					{
-						Sound().PlaySE(4);
+						Sound().PlaySE((int)CalterexTypes.Se.se_button_ok);
 						SetIcon(-1);
 					}
 				}

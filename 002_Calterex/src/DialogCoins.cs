@@ -289,7 +289,7 @@ namespace Calterex
 				}
 			}
 			else if (m_UIButton != null && m_UIButton.OnEvented()){
-				Sound().PlaySE(4);
+				Sound().PlaySE((int)CalterexTypes.Se.se_button_ok);
 				m_Close = true;
 			}
 			else if (m_UICoinicon != null){

@@ -121,13 +121,13 @@ namespace Calterex
 			if ( m_Push == 0 ) {
 				// OnEvented clears the flag as it reads, so each press is reported once.
 				if ( m_UIButtonOK != null && m_UIButtonOK.OnEvented() == true ) {
-					Sound().PlaySE( 4 );
+					Sound().PlaySE( (int)CalterexTypes.Se.se_button_ok );
 					m_Push = CalterexMessage.BUTTON_OK;
 				} else if ( m_UIButtonYES != null && m_UIButtonYES.OnEvented() == true ) {
-					Sound().PlaySE( 4 );
+					Sound().PlaySE( (int)CalterexTypes.Se.se_button_ok );
 					m_Push = CalterexMessage.BUTTON_YES;
 				} else if ( m_UIButtonNO != null && m_UIButtonNO.OnEvented() == true ) {
-					Sound().PlaySE( 4 );
+					Sound().PlaySE( (int)CalterexTypes.Se.se_button_ok );
 					m_Push = CalterexMessage.BUTTON_NO;
 				}
 			}

@@ -92,7 +92,7 @@ namespace Calterex
 			m_State = 0;
 			m_Cnt = 0;
 
-			Sound().PlayBGM(1,true);
+			Sound().PlayBGM((int)CalterexTypes.Bgm.bgm_menu,true);
 		}
 
 		public override void Destroy ()
@@ -239,7 +239,7 @@ namespace Calterex
 					if (i == 0)
 					{
 						// Cancel
-						Sound().PlaySE(4);
+						Sound().PlaySE((int)CalterexTypes.Se.se_button_ok);
 						SceneManager().NextScene(CalterexTypes.SCENE_NEWS);
 					}
 				}

@@ -91,7 +91,7 @@ namespace Calterex
 
 			m_Move = 0;
 
-			Sound().PlayBGM(1, true);
+			Sound().PlayBGM((int)CalterexTypes.Bgm.bgm_menu, true);
 		}
 
 		public override void Destroy()
@@ -120,7 +120,7 @@ namespace Calterex
 				{
 					if (i == 0)
 					{
-						Sound().PlaySE(4);
+						Sound().PlaySE((int)CalterexTypes.Se.se_button_ok);
 						SceneManager().NextScene(CalterexTypes.SCENE_NEWS);
 					}
 				}

@@ -117,7 +117,7 @@ namespace Calterex
 			// Clears any cached UI assets tied to this scene before new icons are loaded.
 			m_Mods.Unload(m_UIParent);
 
-			Sound().PlayBGM(1, true);
+			Sound().PlayBGM((int)CalterexTypes.Bgm.bgm_menu, true);
 		}
 
 		public override void Destroy()
@@ -416,12 +416,12 @@ namespace Calterex
 				{
 					if (i == 0)
 					{
-						Sound().PlaySE(4);
+						Sound().PlaySE((int)CalterexTypes.Se.se_button_ok);
 						SceneManager().NextScene(CalterexTypes.SCENE_MODE);
 					}
 					else if (i == 1)
 					{
-						Sound().PlaySE(4);
+						Sound().PlaySE((int)CalterexTypes.Se.se_button_ok);
 						// The argument tells the history scene which board to show: 0 for weekly,
 						// 1 for monthly.
 						EventHistory(0);
@@ -430,7 +430,7 @@ namespace Calterex
 					}
 					else if (i == 2)
 					{
-						Sound().PlaySE(4);
+						Sound().PlaySE((int)CalterexTypes.Se.se_button_ok);
 						EventHistory(1);
 
 						SceneManager().NextScene(CalterexTypes.SCENE_EVENTHISTORY);

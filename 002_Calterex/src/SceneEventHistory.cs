@@ -76,7 +76,7 @@ namespace Calterex
 			m_Cnt = 0;
 
 			//play sound.
-			Sound().PlayBGM(1, true);
+			Sound().PlayBGM((int)CalterexTypes.Bgm.bgm_menu, true);
 		}
 
 		public override void Destroy()
@@ -267,7 +267,7 @@ namespace Calterex
 				if( m_SprButton[i].EvtRelease() ){
 					if( i == 0 ){
 						///前の画面に戻るボタン
-						Sound().PlaySE(4);
+						Sound().PlaySE((int)CalterexTypes.Se.se_button_ok);
 						this.SceneManager().NextScene( CalterexTypes.SCENE_EVENT );
 					}
 				}
@@ -323,7 +323,7 @@ namespace Calterex
 					this.SceneManager().ExitScene(g, CalterexTypes.DIALOG_MESSAGE);
 					m_Cnt = 2;
 
-					Sound().PlaySE(4);
+					Sound().PlaySE((int)CalterexTypes.Se.se_button_ok);
 					this.SceneManager().NextScene( CalterexTypes.SCENE_EVENT );
 					return;
 				}

@@ -192,12 +192,12 @@ namespace Calterex
 						if( m_State == 0 ){
 							if( i == 1 ){
 								//PREV PAGE.
-								Sound().PlaySE(4);
+								Sound().PlaySE((int)CalterexTypes.Se.se_button_ok);
 								m_Page = Clamp( m_Page - 1, 0, m_LoadPage -1 );
 
 							}else if( i == 2 ){
 								//NEXT PAGE.
-								Sound().PlaySE(4);
+								Sound().PlaySE((int)CalterexTypes.Se.se_button_ok);
 								m_Page = Clamp( m_Page + 1, 0, m_LoadPage -1 );
 							}
 						}

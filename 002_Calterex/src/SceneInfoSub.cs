@@ -206,7 +206,7 @@ namespace Calterex
 					if( m_SprButton[i].Visible() ){
 						///閉じるボタン
 						if( i == 0 ){
-							Sound().PlaySE(4);
+							Sound().PlaySE((int)CalterexTypes.Se.se_button_ok);
 							m_End = true;
 						}
 					}

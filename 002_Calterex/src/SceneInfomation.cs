@@ -75,7 +75,7 @@ namespace Calterex
 			m_Cnt = 0;
 
 			//play sound.
-			Sound().PlayBGM(1, true);
+			Sound().PlayBGM((int)CalterexTypes.Bgm.bgm_menu, true);
 
 		}
 
@@ -164,7 +164,7 @@ namespace Calterex
 				if( m_SprButton[i].EvtRelease() ){
 					if( i == 0 ){
 						///前の画面に戻るボタン
-						Sound().PlaySE(4);
+						Sound().PlaySE((int)CalterexTypes.Se.se_button_ok);
 						this.SceneManager().NextScene( CalterexTypes.SCENE_NEWS );
 					}
 				}

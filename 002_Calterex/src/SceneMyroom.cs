@@ -143,7 +143,7 @@ namespace Calterex
 			this.m_Cnt        = 0;
 
 			//*** bgm play
-			this.Sound().PlayBGM( 1, true );
+			this.Sound().PlayBGM( (int)CalterexTypes.Bgm.bgm_menu, true );
 
 
 			this.m_UIScene = this.PSMUIView( this.Game().GetLayout() );
@@ -400,12 +400,12 @@ namespace Calterex
 
 				if( i == 0 )
 				{
-					this.Sound().PlaySE(4);
+					this.Sound().PlaySE((int)CalterexTypes.Se.se_button_ok);
 					this.SceneManager().NextScene( CalterexTypes.SCENE_MODE );
 				}
 				else if( 1 <= i && i <= 2 )
 				{
-					this.Sound().PlaySE(4);
+					this.Sound().PlaySE((int)CalterexTypes.Se.se_button_ok);
 					if( i == 1 )  this.m_Select = 0;
 					if( i == 2 )  this.m_Select = 1;
 					this.m_State = STATE_STAMP;
@@ -413,7 +413,7 @@ namespace Calterex
 				}
 				else if( 3 <= i && i <= 6 )
 				{
-					this.Sound().PlaySE(4);
+					this.Sound().PlaySE((int)CalterexTypes.Se.se_button_ok);
 					if( i == 3 )  this.m_Select = 0;
 					if( i == 4 )  this.m_Select = 1;
 					if( i == 5 )  this.m_Select = 2;

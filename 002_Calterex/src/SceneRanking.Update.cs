@@ -81,7 +81,7 @@ namespace Calterex
             //----------------------------
             // BGM関連
             //----------------------------
-            Sound().PlayBGM(1,true);
+            Sound().PlayBGM((int)CalterexTypes.Bgm.bgm_menu,true);
         }
 
         public override void Destroy()
@@ -305,7 +305,7 @@ namespace Calterex
                         if (m_SprButton[i].EvtRelease())
                         {
                             if (i == 0) {
-                                Sound().PlaySE(4);
+                                Sound().PlaySE((int)CalterexTypes.Se.se_button_ok);
                                 SceneManager().NextScene(CalterexTypes.SCENE_MODE);
                             }
                             // Toggles between modes 0 and 1, swaps the label and button graphics

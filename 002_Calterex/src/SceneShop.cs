@@ -97,7 +97,7 @@ namespace Calterex
 			m_State = STATE_INIT;
 			m_Cnt = 0;
 
-			Sound().PlayBGM(1,true);
+			Sound().PlayBGM((int)CalterexTypes.Bgm.bgm_menu,true);
 
 			// 商品説明
 			m_UIScene	= PSMUIView(Game().GetLayout());
@@ -242,19 +242,19 @@ namespace Calterex
 					// purchase with the button index as product.
 					if (i == 0)
 					{
-						Sound().PlaySE(4);
+						Sound().PlaySE((int)CalterexTypes.Se.se_button_ok);
 						SceneManager().NextScene(CalterexTypes.SCENE_MODE);
 					}
 					else if (i == 1)
 					{
-						Sound().PlaySE(4);
+						Sound().PlaySE((int)CalterexTypes.Se.se_button_ok);
 						m_Product = i;
 						m_State = STATE_COIN;
 						m_Cnt = 0;
 					}
 					else if (2 <= i && i <= 4)
 					{
-						Sound().PlaySE(4);
+						Sound().PlaySE((int)CalterexTypes.Se.se_button_ok);
 						m_Product = i;
 						m_State = STATE_ITEM;
 						m_Cnt = 0;

@@ -80,7 +80,7 @@ namespace Calterex
 			m_State = 0;
 			m_Cnt = 0;
 
-			Sound().PlayBGM(1, true);
+			Sound().PlayBGM((int)CalterexTypes.Bgm.bgm_menu, true);
 		}
 		
 		public override void Destroy()
@@ -110,19 +110,19 @@ namespace Calterex
 					// 解放
 					if (m_SprButton[i].EvtRelease()) {
 						if (i == 0) {
-							Sound().PlaySE(4);
+							Sound().PlaySE((int)CalterexTypes.Se.se_button_ok);
 							SceneManager().NextScene(CalterexTypes.SCENE_MODE);
 						} else if (i == 1) {
-							Sound().PlaySE(4);
+							Sound().PlaySE((int)CalterexTypes.Se.se_button_ok);
 							SceneManager().NextScene(CalterexTypes.SCENE_INFOMATION);
 						} else if (i == 2) {
-							Sound().PlaySE(4);
+							Sound().PlaySE((int)CalterexTypes.Se.se_button_ok);
 							SceneManager().NextScene(CalterexTypes.SCENE_OPTION);
 						} else if (i == 3) {
-							Sound().PlaySE(4);
+							Sound().PlaySE((int)CalterexTypes.Se.se_button_ok);
 							SceneManager().NextScene(CalterexTypes.SCENE_CREDIT);
 						} else if (i == 4) {
-							Sound().PlaySE(4);
+							Sound().PlaySE((int)CalterexTypes.Se.se_button_ok);
 							SceneManager().NextScene(CalterexTypes.SCENE_COPYLIGHT);
 						} else if (i == 5) {
 							// The link button opens no scene here; it starts the link check in

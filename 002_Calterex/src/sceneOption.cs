@@ -103,7 +103,7 @@ namespace Calterex
 			m_State = 0;
 			m_Cnt = 0;
 
-			Sound().PlayBGM(1, true);
+			Sound().PlayBGM((int)CalterexTypes.Bgm.bgm_menu, true);
 		}
 		
 		public override void Destroy()
@@ -137,7 +137,7 @@ namespace Calterex
 					// 解放
 					if (m_SprButton[i].EvtRelease()) {
 						if (i == 0) {
-							Sound().PlaySE(4);
+							Sound().PlaySE((int)CalterexTypes.Se.se_button_ok);
 							SceneManager().NextScene(CalterexTypes.SCENE_NEWS);
 						} else if (i == 1) {
 							SaveData().SetSoundBGM(true);
@@ -158,7 +158,7 @@ namespace Calterex
 						if (1 <= i && i <= 4) {
 							SaveData().Save();
 							Sound().SoundFlag(SaveData().GetSoundBGM(), SaveData().GetSoundSE());
-							Sound().PlaySE(4);
+							Sound().PlaySE((int)CalterexTypes.Se.se_button_ok);
 						}
 					}
 				}

@@ -127,7 +127,7 @@ namespace Calterex
 			m_Mods.Unload(m_UIParent);
 			
 			// サウンド
-			Sound().PlayBGM(1, true);
+			Sound().PlayBGM((int)CalterexTypes.Bgm.bgm_menu, true);
 		}
 		
 		public override void Destroy()
@@ -390,7 +390,7 @@ namespace Calterex
 				// 解放
 				if (m_SprButton[i].EvtRelease()) {
 					if (i == 0) {
-						Sound().PlaySE(4);
+						Sound().PlaySE((int)CalterexTypes.Se.se_button_ok);
 						SceneManager().NextScene(CalterexTypes.SCENE_MODE);
 
 						// 持ち帰りプレゼントがあれば通知する
