@@ -45,8 +45,6 @@ namespace Calterex
         public const int CONNECTRESULT_SUCCEEDED = 1;
         public const int CONNECTRESULT_FAILED = 2;
 
-        private const int SCENE_INFOMATION = 28;
-        private const int SCENE_DATALINK = 29;
         private const int SCENE_CONNECTING = 37;
         private const int NETWORKSTATE_SUCCESS = 3;
         private const int NETWORKSTATE_FAILED = 4;
@@ -161,8 +159,8 @@ namespace Calterex
         public override void Destroy()
         {
             Network.Clean();
-            this.SceneManager().ExitScene(this.g, SCENE_INFOMATION);
-            this.SceneManager().ExitScene(this.g, SCENE_DATALINK);
+            this.SceneManager().ExitScene(this.g, CalterexTypes.DIALOG_REGISTER);
+            this.SceneManager().ExitScene(this.g, CalterexTypes.DIALOG_CONFIRM);
             this.SceneManager().ExitScene(this.g, SCENE_CONNECTING);
         }
 
@@ -1104,8 +1102,8 @@ namespace Calterex
             }
             case 1:
             {
-                this.SceneManager().CallScene(g, SCENE_INFOMATION);
-                dreg = (DialogRegister)this.SceneManager().SubScene(SCENE_INFOMATION);
+                this.SceneManager().CallScene(g, CalterexTypes.DIALOG_REGISTER);
+                dreg = (DialogRegister)this.SceneManager().SubScene(CalterexTypes.DIALOG_REGISTER);
                 dreg.SetUsername(m_arguser.name);
                 dreg.SetIcon((m_arguser.icon == -1) ? -1 : Server.ToAvatarI(m_arguser.icon));
                 m_count = 2;
@@ -1113,7 +1111,7 @@ namespace Calterex
             }
             case 2:
             {
-                dreg = (DialogRegister)this.SceneManager().SubScene(SCENE_INFOMATION);
+                dreg = (DialogRegister)this.SceneManager().SubScene(CalterexTypes.DIALOG_REGISTER);
                 if (dreg.GetResult() == 1)
                 {
                     m_arguser.name = dreg.GetUsername();
@@ -1121,15 +1119,15 @@ namespace Calterex
                     this.SaveData().SetUsername(m_arguser.name);
                     this.SaveData().SetIcon(Server.FromAvatarI(m_arguser.icon));
                     this.SaveData().Save();
-                    this.SceneManager().ExitScene(g, SCENE_INFOMATION);
+                    this.SceneManager().ExitScene(g, CalterexTypes.DIALOG_REGISTER);
                     m_count = 5;
                 }
                 break;
             }
             case 3:
             {
-                this.SceneManager().CallScene(g, SCENE_DATALINK);
-                dcnf = (DialogConfirm)this.SceneManager().SubScene(SCENE_DATALINK);
+                this.SceneManager().CallScene(g, CalterexTypes.DIALOG_CONFIRM);
+                dcnf = (DialogConfirm)this.SceneManager().SubScene(CalterexTypes.DIALOG_CONFIRM);
                 dcnf.SetUsername(m_arguser.name);
                 dcnf.SetIcon(m_arguser.icon);
                 m_count = 4;
@@ -1137,15 +1135,15 @@ namespace Calterex
             }
             case 4:
             {
-                dcnf = (DialogConfirm)this.SceneManager().SubScene(SCENE_DATALINK);
+                dcnf = (DialogConfirm)this.SceneManager().SubScene(CalterexTypes.DIALOG_CONFIRM);
                 if (dcnf.GetResult() == 1)
                 {
-                    this.SceneManager().ExitScene(g, SCENE_DATALINK);
+                    this.SceneManager().ExitScene(g, CalterexTypes.DIALOG_CONFIRM);
                     m_count = 5;
                 }
                 else if (dcnf.GetResult() == 2)
                 {
-                    this.SceneManager().ExitScene(g, SCENE_DATALINK);
+                    this.SceneManager().ExitScene(g, CalterexTypes.DIALOG_CONFIRM);
                     m_count = 1;
                 }
                 break;
