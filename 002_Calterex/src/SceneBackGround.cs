@@ -52,7 +52,7 @@ namespace Calterex
             m_SprEffect.Blend = 1;
             m_ScaleSpd = 1.0f;
             // First sparkle appears within 0 to 1000 time units; later ones wait 1000 to 3000.
-            m_Timer = (int)((float)(FRandom())*1000.0f);
+            m_Timer = (int)(FRandom()*1000.0f);
 
             // 登録
             AddChild(m_SprBatch);
@@ -82,12 +82,12 @@ namespace Calterex
             // Restarting the sparkle resets its scale to zero, sets a random alpha of 128 to 255
             // and picks a random growth rate of 0.01 to 0.2 per update.
             if(m_Timer < 0) {
-                m_Timer = 1000 + (int)((float)(FRandom()) * 2000.0f);
+                m_Timer = 1000 + (int)(FRandom() * 2000.0f);
                 m_SprEffect.Visible = true;
-                m_SprEffect.Color.A(128 + (int)((float)(FRandom()) * 127.0f));
+                m_SprEffect.Color.A(128 + (int)(FRandom() * 127.0f));
                 m_SprEffect.Scale = new Vector2(0,0);
-                m_SprEffect.Position = new Vector2((float)(FRandom() * 640.0f), (float)(FRandom() * 960.0f));
-                m_ScaleSpd = (0.01f + (float)(FRandom() * 0.19f));
+                m_SprEffect.Position = new Vector2(FRandom() * 640.0f, FRandom() * 960.0f);
+                m_ScaleSpd = (0.01f + FRandom() * 0.19f);
             }
             if(m_SprEffect.Visible) {
                 m_SprEffect.Scale += new Vector2(m_ScaleSpd, m_ScaleSpd);

@@ -320,8 +320,8 @@ namespace Calterex {
 				if(i < dispdigit) {
 					// Sprite i holds the 10^i digit, so it sits at slot digit-1-i. The lowest
 					// digit goes furthest right.
-					sX = (int)(x - stx + (space * (digit - 1 - i)));
-					sY = (int)(y);
+					sX = x - stx + (space * (digit - 1 - i));
+					sY = y;
 					sprites[i].Position = new Vector2(sX, sY);
 					sprites[i].Visible =  true;
 				}else {

@@ -196,7 +196,7 @@ namespace Calterex
 					m_UIHistory[i].name = PSMUITextView( m_UIHistory[i].view, LocalScreen.Rect( this, 10, 10, 300.0f, 40.0f ) );
 					m_UIHistory[i].name.Text = name;
 					m_UIHistory[i].name.TextColor = new UIColor(0.0f, 0.0f, 0.0f, 1.0f );
-					m_UIHistory[i].name.Font.Size = (int)LocalScreen.FontSize( this, 24 );
+					m_UIHistory[i].name.Font.Size = LocalScreen.FontSize( this, 24 );
 					m_UIHistory[i].name.HorizontalAlignment = HorizontalAlignment.Left;
 					m_UIHistory[i].name.VerticalAlignment   = VerticalAlignment.Center;
 
@@ -207,7 +207,7 @@ namespace Calterex
 					m_UIHistory[i].rank = PSMUITextView( m_UIHistory[i].view, LocalScreen.Rect( this, 310, 10, 180.0f, 40.0f ) );
 					m_UIHistory[i].rank.Text = rank;
 					m_UIHistory[i].rank.TextColor = new UIColor(0.0f, 0.0f, 0.0f, 1.0f );
-					m_UIHistory[i].rank.Font.Size = (int)LocalScreen.FontSize( this, 24 );
+					m_UIHistory[i].rank.Font.Size = LocalScreen.FontSize( this, 24 );
 					m_UIHistory[i].rank.HorizontalAlignment = HorizontalAlignment.Left;
 					m_UIHistory[i].rank.VerticalAlignment   = VerticalAlignment.Center;
 
@@ -220,7 +220,7 @@ namespace Calterex
 					m_UIHistory[i].time = PSMUITextView( m_UIHistory[i].view, LocalScreen.Rect( this, 10, 42, 330.0f, 40.0f ) );
 					m_UIHistory[i].time.Text = btime + " - " + etime;
 					m_UIHistory[i].time.TextColor = new UIColor(0.0f, 0.0f, 0.0f, 1.0f );
-					m_UIHistory[i].time.Font.Size = (int)LocalScreen.FontSize( this, 18 );
+					m_UIHistory[i].time.Font.Size = LocalScreen.FontSize( this, 18 );
 					m_UIHistory[i].time.HorizontalAlignment = HorizontalAlignment.Left;
 					m_UIHistory[i].time.VerticalAlignment   = VerticalAlignment.Center;
 

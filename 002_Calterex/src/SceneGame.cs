@@ -1575,7 +1575,7 @@ using Hound.Input;
             
             m_openBarCnt = System.Math.Max(0, m_openBarCnt - elapsedtime);
 
-            float amount = Sce.PlayStation.Core.FMath.Sin( 3.1415927F * m_openBarCnt / 1000F );
+            float amount = Sce.PlayStation.Core.FMath.Sin( Sce.PlayStation.Core.FMath.PI * m_openBarCnt / 1000F );
             m_SprLeftBar.Angle = -amount * Sce.PlayStation.Core.FMath.Radians(90);
             m_SprRightBar.Angle = amount * Sce.PlayStation.Core.FMath.Radians(90);
         }
@@ -3823,7 +3823,7 @@ using Hound.Input;
                         
                         float py = Amount01(m_EffectAnmCnt[ix], 0F, 40F);
                         float y = Lerp(py, m_EffectValue2[ix], 840F);
-                        float ny = y - (float)(Sce.PlayStation.Core.FMath.Sin(3.1415927F * py) * 175F);
+                        float ny = y - Sce.PlayStation.Core.FMath.Sin(Sce.PlayStation.Core.FMath.PI * py) * 175F;
 
                         m_SprEffect[ix].Position = new Vector2(nx, ny);
                         

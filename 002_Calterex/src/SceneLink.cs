@@ -263,14 +263,14 @@ namespace Calterex
 				m_UIUserID = PSMUITextView(m_UIScene, LocalScreen.Rect(this, 90.0f, 349.0f, 460.0f, 50.0f));
 				m_UIUserID.HorizontalAlignment = HorizontalAlignment.Center;
 				m_UIUserID.VerticalAlignment = VerticalAlignment.Middle;
-				m_UIUserID.Font.Size = (int)LocalScreen.FontSize(this, 32);
+				m_UIUserID.Font.Size = LocalScreen.FontSize(this, 32);
 				m_UIUserID.TextColor = new UIColor(0.0f, 0.0f, 0.0f, 1.0f);
 				m_UIUserID.Text = m_UserID;
 				// Password
 				m_UIPassword = PSMUITextView(m_UIScene, LocalScreen.Rect(this, 90.0f, 457.0f, 460.0f, 50.0f));
 				m_UIPassword.HorizontalAlignment = HorizontalAlignment.Center;
 				m_UIPassword.VerticalAlignment = VerticalAlignment.Middle;
-				m_UIPassword.Font.Size = (int)LocalScreen.FontSize(this, 32);
+				m_UIPassword.Font.Size = LocalScreen.FontSize(this, 32);
 				m_UIPassword.TextColor = new UIColor(0.0f, 0.0f, 0.0f, 1.0f);
 				m_UIPassword.Text = m_Password;
 				// Scroll panel
@@ -408,12 +408,12 @@ namespace Calterex
 					{
 					if (i == 0)
 						{
-						this.Sound().PlaySE((int)R.raw.se_button_ok);
+						this.Sound().PlaySE(R.raw.se_button_ok);
 						m_End = true;
 						}
 					else if (i == 1)
 						{
-						this.Sound().PlaySE((int)R.raw.se_button_ok);
+						this.Sound().PlaySE(R.raw.se_button_ok);
 						// Moving to phase 2 with step 0 starts the request on the next frame with
 						// the current field texts.
 						m_State = 2;

@@ -160,17 +160,17 @@ namespace Calterex
 
                 // 体力ゲージ
                 m_SprEiyou.Reset(Data().SpdMcEiyou);
-                m_SprEiyou.Position = new Vector2((float)320, (float)65);
+                m_SprEiyou.Position = new Vector2(320, 65);
                 m_SprEiyouStock[0] = new SpriteObjEX();
                 m_SprEiyouStock[1] = new SpriteObjEX();
                 BuildScoreSpriteRIGHT(340, 58, m_SprEiyouStock, 2, this.SaveData().GetBattleStock(), Data().SpdNums1, 0, 0.5f);
 
                 // 自分
                 m_SprOwnBoard.Reset(Data().SpdMcBG[0]);
-                m_SprOwnBoard.Position = new Vector2((float)320, (float)300);
+                m_SprOwnBoard.Position = new Vector2(320, 300);
 
                 m_SprOwnRensyou.Reset(Data().SpdMcRensyou[0]);
-                m_SprOwnRensyou.Position = new Vector2((float)(m_SprOwnBoard.Position.X + 220), (float)(m_SprOwnBoard.Position.Y + 50));
+                m_SprOwnRensyou.Position = new Vector2(m_SprOwnBoard.Position.X + 220, m_SprOwnBoard.Position.Y + 50);
 
                 m_SprOwnRenValue[0] = new SpriteObjEX();
                 m_SprOwnRenValue[1] = new SpriteObjEX();
@@ -187,7 +187,7 @@ namespace Calterex
                 m_SprOppBoard.Position = new Vector2(1110, 650);
 
                 m_SprOppRensyou.Reset(Data().SpdMcRensyou[1]);
-                m_SprOppRensyou.Position = new Vector2((float)(m_SprOppBoard.Position.X - 220), (float)(m_SprOppBoard.Position.Y - 50));
+                m_SprOppRensyou.Position = new Vector2(m_SprOppBoard.Position.X - 220, m_SprOppBoard.Position.Y - 50);
 
                 m_SprOppRenValue[0] = new SpriteObjEX();
                 m_SprOppRenValue[1] = new SpriteObjEX();
@@ -482,7 +482,7 @@ namespace Calterex
             else{
                 // 飾りと連勝数を設定する、位置も書き換える
                 m_SprOwnRensyou.Visible = true;
-                m_SprOwnRensyou.Position = new Vector2((float)(m_SprOwnBoard.Position.X + 220), (float)(m_SprOwnBoard.Position.Y + 90));
+                m_SprOwnRensyou.Position = new Vector2(m_SprOwnBoard.Position.X + 220, m_SprOwnBoard.Position.Y + 90);
                 BuildScoreSpriteRIGHT((int)(m_SprOwnBoard.Position.X+120), (int)(m_SprOwnBoard.Position.Y+40), m_SprOwnRenValue, 2, win, Data().SpdNums1, 0, 1.0f);
                 OriginCentering(m_SprOwnRenValue[0]);
                 OriginCentering(m_SprOwnRenValue[1]);
@@ -511,7 +511,7 @@ namespace Calterex
             else{
                 // 飾りと連勝数を設定する、位置も書き換える
                 m_SprOppRensyou.Visible = true;
-                m_SprOppRensyou.Position = new Vector2((float)(m_SprOppBoard.Position.X - 220), (float)(m_SprOppBoard.Position.Y - 90));
+                m_SprOppRensyou.Position = new Vector2(m_SprOppBoard.Position.X - 220, m_SprOppBoard.Position.Y - 90);
                 BuildScoreSpriteRIGHT((int)(m_SprOppBoard.Position.X-320), (int)(m_SprOppBoard.Position.Y-140), m_SprOppRenValue, 2, win, Data().SpdNums1, 0, 1.0f);
                 OriginCentering(m_SprOppRenValue[0]);
                 OriginCentering(m_SprOppRenValue[1]);
@@ -752,7 +752,7 @@ namespace Calterex
                     // 移動
                     m_Timer = Clamp(m_Timer+elapsedtime,0,250);
                     float amount = (((float)m_Timer)/250);
-                    float x = Lerp(amount,(float)(320+640),(float)(320));
+                    float x = Lerp(amount,320+640,320);
                     m_SprOppBoard.Position = new Vector2(x,m_SprOppBoard.Position.Y);
 
                     if( m_Timer >= 250 ){
@@ -764,7 +764,7 @@ namespace Calterex
                         m_SprOppLabo.FlipH(true);
 
                         // 仕切り直し
-                        m_Move = (int)(0);
+                        m_Move = 0;
                         m_Timer = 0;
                         m_Cnt = 2;
 
@@ -781,7 +781,7 @@ namespace Calterex
                 // on frame rate.
                 m_Timer = m_Timer + 1;
                 // 移動
-                m_Move = (int)(m_Move - ((1)*10));
+                m_Move = m_Move - 10;
                 Vector2 pos = m_SprOppLabo.Position();
                 pos.X += (m_Move); 
                 // 制限
@@ -912,7 +912,7 @@ namespace Calterex
                 m_SprOppLabo.Position(new Vector2(m_SprOppBoard.Position.X, m_SprOppBoard.Position.Y + 25));
                 m_SprOppLabo.FlipH(true);
 
-                m_SprOppRensyou.Position = new Vector2((float)(m_SprOppBoard.Position.X - 220), (float)(m_SprOppBoard.Position.Y - 50));
+                m_SprOppRensyou.Position = new Vector2(m_SprOppBoard.Position.X - 220, m_SprOppBoard.Position.Y - 50);
                 BuildScoreSpriteRIGHT((int)(m_SprOppBoard.Position.X-320), (int)(m_SprOppBoard.Position.Y-100), m_SprOppRenValue, 2, 99, Data().SpdNums1, 0, 1.0f);
 
                 // 表示枠を消去

@@ -464,11 +464,11 @@ namespace Calterex
 									// 表示更新.
 			public void Refresh()
 			{
-				// Counts are cast to int and drawn centred under each icon with two digits at 0.6
+				// Counts are drawn centred under each icon with two digits at 0.6
 				// scale.
-				me.BuildScoreSpriteCENTER(492,925,itemCount1,2,(int)(me.SaveData().GetItem1()),me.Data().SpdNums3,0,.6f);
-				me.BuildScoreSpriteCENTER(580,925,itemCount2,2,(int)(me.SaveData().GetItem2()),me.Data().SpdNums3,0,.6f);
-				me.BuildScoreSpriteCENTER(404,925,itemCount3,2,(int)(me.SaveData().GetItem3()),me.Data().SpdNums3,0,.6f);
+				me.BuildScoreSpriteCENTER(492,925,itemCount1,2,me.SaveData().GetItem1(),me.Data().SpdNums3,0,.6f);
+				me.BuildScoreSpriteCENTER(580,925,itemCount2,2,me.SaveData().GetItem2(),me.Data().SpdNums3,0,.6f);
+				me.BuildScoreSpriteCENTER(404,925,itemCount3,2,me.SaveData().GetItem3(),me.Data().SpdNums3,0,.6f);
 			}
 
 									// 追加時処理.
