@@ -1289,9 +1289,9 @@ namespace Calterex
                             {
                                 var id = Server.ToItemID(int.Parse(cut.get()));
                                 var cnt= int.Parse(cut.get());
-                                if(id == 3) m_argtopdata.ownitem1 = cnt;
-                                if(id == 4) m_argtopdata.ownitem2 = cnt;
-                                if(id == 5) m_argtopdata.ownitem3 = cnt;
+                                if(id == CalterexTypes.GAMEITEM_SLOW) m_argtopdata.ownitem1 = cnt;
+                                if(id == CalterexTypes.GAMEITEM_GROW) m_argtopdata.ownitem2 = cnt;
+                                if(id == CalterexTypes.GAMEITEM_LOCK) m_argtopdata.ownitem3 = cnt;
                             }
                         }
                         {
@@ -1427,11 +1427,11 @@ namespace Calterex
                             {
                                 var id = Server.ToItemID(int.Parse(cut.get()));
                                 var cnt= int.Parse(cut.get());
-                                if(id == 1) m_argplay.midorikabu = cnt;
-                                if(id == 2) m_argplay.eiyoustock = cnt;
-                                if(id == 3) m_argplay.item1 = cnt;
-                                if(id == 4) m_argplay.item2 = cnt;
-                                if(id == 5) m_argplay.item3 = cnt;
+                                if(id == CalterexTypes.GAMEITEM_MIDORI) m_argplay.midorikabu = cnt;
+                                if(id == CalterexTypes.GAMEITEM_TAIKETU) m_argplay.eiyoustock = cnt;
+                                if(id == CalterexTypes.GAMEITEM_SLOW) m_argplay.item1 = cnt;
+                                if(id == CalterexTypes.GAMEITEM_GROW) m_argplay.item2 = cnt;
+                                if(id == CalterexTypes.GAMEITEM_LOCK) m_argplay.item3 = cnt;
                             }
                         }
                         {
@@ -1694,19 +1694,19 @@ namespace Calterex
                                 {
                                     int id = Server.ToItemID(int.Parse(dat[idx++]));
                                     int item = int.Parse(dat[idx++]);
-                                    if (id == 2)
+                                    if (id == CalterexTypes.GAMEITEM_TAIKETU)
                                     {
                                         m_argmatching.ownitemT = item;
                                     }
-                                    else if (id == 3)
+                                    else if (id == CalterexTypes.GAMEITEM_SLOW)
                                     {
                                         m_argmatching.ownitem1 = item;
                                     }
-                                    else if (id == 4)
+                                    else if (id == CalterexTypes.GAMEITEM_GROW)
                                     {
                                         m_argmatching.ownitem2 = item;
                                     }
-                                    else if (id == 5)
+                                    else if (id == CalterexTypes.GAMEITEM_LOCK)
                                     {
                                         m_argmatching.ownitem3 = item;
                                     }
@@ -1841,19 +1841,19 @@ namespace Calterex
                             {
                                 var id = Server.ToItemID(int.Parse(dat[idx++]));
                                 var item = int.Parse(dat[idx++]);
-                                if (id == 2)
+                                if (id == CalterexTypes.GAMEITEM_TAIKETU)
                                 {
                                     m_argmatching.ownitemT = item;
                                 }
-                                else if (id == 3)
+                                else if (id == CalterexTypes.GAMEITEM_SLOW)
                                 {
                                     m_argmatching.ownitem1 = item;
                                 }
-                                else if (id == 4)
+                                else if (id == CalterexTypes.GAMEITEM_GROW)
                                 {
                                     m_argmatching.ownitem2 = item;
                                 }
-                                else if (id == 5)
+                                else if (id == CalterexTypes.GAMEITEM_LOCK)
                                 {
                                     m_argmatching.ownitem3 = item;
                                 }
@@ -1953,15 +1953,15 @@ namespace Calterex
                             {
                                 var id = Server.ToItemID(int.Parse(dat[idx++]));
                                 var item = int.Parse(dat[idx++]);
-                                if (id == 3)
+                                if (id == CalterexTypes.GAMEITEM_SLOW)
                                 {
                                     m_argbattle.ownitem1 = item;
                                 }
-                                else if (id == 4)
+                                else if (id == CalterexTypes.GAMEITEM_GROW)
                                 {
                                     m_argbattle.ownitem2 = item;
                                 }
-                                else if (id == 5)
+                                else if (id == CalterexTypes.GAMEITEM_LOCK)
                                 {
                                     m_argbattle.ownitem3 = item;
                                 }
@@ -2068,23 +2068,23 @@ namespace Calterex
                             {
                                 id = Server.ToItemID(int.Parse(dat[idx++]));
                                 num = int.Parse(dat[idx++]);
-                                if (id == 1)
+                                if (id == CalterexTypes.GAMEITEM_MIDORI)
                                 {
                                     m_argshop.itemM = num;
                                 }
-                                else if (id == 2)
+                                else if (id == CalterexTypes.GAMEITEM_TAIKETU)
                                 {
                                     m_argshop.itemT = num;
                                 }
-                                else if (id == 3)
+                                else if (id == CalterexTypes.GAMEITEM_SLOW)
                                 {
                                     m_argshop.item1 = num;
                                 }
-                                else if (id == 4)
+                                else if (id == CalterexTypes.GAMEITEM_GROW)
                                 {
                                     m_argshop.item2 = num;
                                 }
-                                else if (id == 5)
+                                else if (id == CalterexTypes.GAMEITEM_LOCK)
                                 {
                                     m_argshop.item3 = num;
                                 }
@@ -2104,7 +2104,7 @@ namespace Calterex
                                 id = Server.ToItemID(int.Parse(cut.get()));
                                 num2 = int.Parse(cut.get());
                                 num3 = int.Parse(cut.get());
-                                if (id == 1)
+                                if (id == CalterexTypes.GAMEITEM_MIDORI)
                                 {
                                     ArgShopSell val = new ArgShopSell();
                                     val.id = num;
@@ -2128,7 +2128,7 @@ namespace Calterex
                                 id = Server.ToItemID(int.Parse(cut.get()));
                                 num2 = int.Parse(cut.get());
                                 num3 = int.Parse(cut.get());
-                                if (id == 2)
+                                if (id == CalterexTypes.GAMEITEM_TAIKETU)
                                 {
                                     ArgShopSell val = new ArgShopSell();
                                     val.id = num;
@@ -2154,7 +2154,7 @@ namespace Calterex
                                 id = Server.ToItemID(int.Parse(cut.get()));
                                 num2 = int.Parse(cut.get());
                                 num3 = int.Parse(cut.get());
-                                if (id == 3)
+                                if (id == CalterexTypes.GAMEITEM_SLOW)
                                 {
                                     ArgShopSell val = new ArgShopSell();
                                     val.id = num;
@@ -2162,7 +2162,7 @@ namespace Calterex
                                     val.price = num3;
                                     m_argshop.sell1.Add(val);
                                 }
-                                else if (id == 4)
+                                else if (id == CalterexTypes.GAMEITEM_GROW)
                                 {
                                     ArgShopSell val = new ArgShopSell();
                                     val.id = num;
@@ -2170,7 +2170,7 @@ namespace Calterex
                                     val.price = num3;
                                     m_argshop.sell2.Add(val);
                                 }
-                                else if (id == 5)
+                                else if (id == CalterexTypes.GAMEITEM_LOCK)
                                 {
                                     ArgShopSell val = new ArgShopSell();
                                     val.id = num;
@@ -2234,23 +2234,23 @@ namespace Calterex
                                 {
                                     var id = Server.ToItemID(int.Parse(dat[idx++]));
                                     var item = int.Parse(dat[idx++]);
-                                    if (id == 1)
+                                    if (id == CalterexTypes.GAMEITEM_MIDORI)
                                     {
                                         m_argbuy.itemM = item;
                                     }
-                                    else if (id == 2)
+                                    else if (id == CalterexTypes.GAMEITEM_TAIKETU)
                                     {
                                         m_argbuy.itemT = item;
                                     }
-                                    else if (id == 3)
+                                    else if (id == CalterexTypes.GAMEITEM_SLOW)
                                     {
                                         m_argbuy.item1 = item;
                                     }
-                                    else if (id == 4)
+                                    else if (id == CalterexTypes.GAMEITEM_GROW)
                                     {
                                         m_argbuy.item2 = item;
                                     }
-                                    else if (id == 5)
+                                    else if (id == CalterexTypes.GAMEITEM_LOCK)
                                     {
                                         m_argbuy.item3 = item;
                                     }

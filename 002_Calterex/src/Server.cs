@@ -33,11 +33,11 @@ namespace Calterex
 		// アイテムIDを変換
 		public static int ToItemID(int id)
 		{
-			if (id == ITEMID_MIDORI) return 1;
-			else if (id == ITEMID_TAIKETU) return 2;
-			else if (id == ITEMID_SLOW) return 3;
-			else if (id == ITEMID_GROW) return 4;
-			else if (id == ITEMID_LOCK) return 5;
+			if (id == ITEMID_MIDORI) return CalterexTypes.GAMEITEM_MIDORI;
+			else if (id == ITEMID_TAIKETU) return CalterexTypes.GAMEITEM_TAIKETU;
+			else if (id == ITEMID_SLOW) return CalterexTypes.GAMEITEM_SLOW;
+			else if (id == ITEMID_GROW) return CalterexTypes.GAMEITEM_GROW;
+			else if (id == ITEMID_LOCK) return CalterexTypes.GAMEITEM_LOCK;
 			return 0;
 		}
 
