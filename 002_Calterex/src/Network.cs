@@ -246,34 +246,34 @@ namespace Calterex
             dic.Add("In05", "" + eiyouvalue);
 
             int cnt = 0;
-            string kkk = "";
+            string items = "";
             if (eiyoustock > 0) {
-                if (kkk != "") kkk += "@@";
-                kkk = kkk + "" + 201 + "@@" + eiyoustock;
+                if (items != "") items += "@@";
+                items = items + "" + Server.ITEMID_TAIKETU + "@@" + eiyoustock;
                 cnt++;
             }
             if (midorikabu > 0) {
-                if (kkk != "") kkk += "@@";
-                kkk = kkk + "" + 200 + "@@" + midorikabu;
+                if (items != "") items += "@@";
+                items = items + "" + Server.ITEMID_MIDORI + "@@" + midorikabu;
                 cnt++;
             }
             if (item1 > 0) {
-                if (kkk != "") kkk += "@@";
-                kkk = kkk + "" + 300 + "@@" + item1;
+                if (items != "") items += "@@";
+                items = items + "" + Server.ITEMID_SLOW + "@@" + item1;
                 cnt++;
             }
             if (item2 > 0) {
-                if (kkk != "") kkk += "@@";
-                kkk = kkk + "" + 301 + "@@" + item2;
+                if (items != "") items += "@@";
+                items = items + "" + Server.ITEMID_GROW + "@@" + item2;
                 cnt++;
             }
             if (item3 > 0) {
-                if (kkk != "") kkk += "@@";
-                kkk = kkk + "" + 302 + "@@" + item3;
+                if (items != "") items += "@@";
+                items = items + "" + Server.ITEMID_LOCK + "@@" + item3;
                 cnt++;
             }
             if (cnt > 0) {
-                dic.Add("In06", "" + cnt + "@@" + kkk);
+                dic.Add("In06", "" + cnt + "@@" + items);
             }
             m_Connect.Post(internalAPIURL, dic);
         }

@@ -2095,21 +2095,21 @@ namespace Calterex
                             JsonSplitStream cut = this._GetJsonSplitStream(jsonhash, arg);
                             m_argshop.sellM = new List<ArgShopSell>();
                             int id;
-                            int num;
-                            int num2;
-                            int num3;
+                            int sellid;
+                            int count;
+                            int price;
                             for (var i = 0; i < cut.count(); i++)
                             {
-                                num = int.Parse(cut.get());
+                                sellid = int.Parse(cut.get());
                                 id = Server.ToItemID(int.Parse(cut.get()));
-                                num2 = int.Parse(cut.get());
-                                num3 = int.Parse(cut.get());
+                                count = int.Parse(cut.get());
+                                price = int.Parse(cut.get());
                                 if (id == CalterexTypes.GAMEITEM_MIDORI)
                                 {
                                     ArgShopSell val = new ArgShopSell();
-                                    val.id = num;
-                                    val.cnt = num2;
-                                    val.price = num3;
+                                    val.id = sellid;
+                                    val.cnt = count;
+                                    val.price = price;
                                     m_argshop.sellM.Add(val);
                                 }
                             }
@@ -2119,21 +2119,21 @@ namespace Calterex
                             JsonSplitStream cut = this._GetJsonSplitStream(jsonhash, arg);
                             m_argshop.sellT = new List<ArgShopSell>();
                             int id;
-                            int num;
-                            int num2;
-                            int num3;
+                            int sellid;
+                            int count;
+                            int price;
                             for (var i = 0; i < cut.count(); i++)
                             {
-                                num = int.Parse(cut.get());
+                                sellid = int.Parse(cut.get());
                                 id = Server.ToItemID(int.Parse(cut.get()));
-                                num2 = int.Parse(cut.get());
-                                num3 = int.Parse(cut.get());
+                                count = int.Parse(cut.get());
+                                price = int.Parse(cut.get());
                                 if (id == CalterexTypes.GAMEITEM_TAIKETU)
                                 {
                                     ArgShopSell val = new ArgShopSell();
-                                    val.id = num;
-                                    val.cnt = num2;
-                                    val.price = num3;
+                                    val.id = sellid;
+                                    val.cnt = count;
+                                    val.price = price;
                                     m_argshop.sellT.Add(val);
                                 }
                             }
@@ -2145,37 +2145,37 @@ namespace Calterex
                             m_argshop.sell2 = new List<ArgShopSell>();
                             m_argshop.sell3 = new List<ArgShopSell>();
                             int id;
-                            int num;
-                            int num2;
-                            int num3;
+                            int sellid;
+                            int count;
+                            int price;
                             for (var i = 0; i < cut.count(); i++)
                             {
-                                num = int.Parse(cut.get());
+                                sellid = int.Parse(cut.get());
                                 id = Server.ToItemID(int.Parse(cut.get()));
-                                num2 = int.Parse(cut.get());
-                                num3 = int.Parse(cut.get());
+                                count = int.Parse(cut.get());
+                                price = int.Parse(cut.get());
                                 if (id == CalterexTypes.GAMEITEM_SLOW)
                                 {
                                     ArgShopSell val = new ArgShopSell();
-                                    val.id = num;
-                                    val.cnt = num2;
-                                    val.price = num3;
+                                    val.id = sellid;
+                                    val.cnt = count;
+                                    val.price = price;
                                     m_argshop.sell1.Add(val);
                                 }
                                 else if (id == CalterexTypes.GAMEITEM_GROW)
                                 {
                                     ArgShopSell val = new ArgShopSell();
-                                    val.id = num;
-                                    val.cnt = num2;
-                                    val.price = num3;
+                                    val.id = sellid;
+                                    val.cnt = count;
+                                    val.price = price;
                                     m_argshop.sell2.Add(val);
                                 }
                                 else if (id == CalterexTypes.GAMEITEM_LOCK)
                                 {
                                     ArgShopSell val = new ArgShopSell();
-                                    val.id = num;
-                                    val.cnt = num2;
-                                    val.price = num3;
+                                    val.id = sellid;
+                                    val.cnt = count;
+                                    val.price = price;
                                     m_argshop.sell3.Add(val);
                                 }
                             }
