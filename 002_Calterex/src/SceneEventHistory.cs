@@ -1,5 +1,4 @@
 using DaldaDor.Plugins;
-using DaldaDor.Plugins;
 using Sce.PlayStation.Core;
 using Sce.PlayStation.HighLevel.GameEngine2D;
 using Sce.PlayStation.HighLevel.GameEngine2D.Base;
