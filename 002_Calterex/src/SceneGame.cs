@@ -574,7 +574,7 @@ using Hound.Input;
                 m_SprStkArrw[ix].Position = new Vector2(55 + ix * STONE_SIZE, 701);
             }
 
-            if (GameMode() == 0) {
+            if (GameMode() == CalterexTypes.GAMEMODE_ONE) {
                 m_SprScoreBoard = new ScoreBoard();
                 m_SprScoreBoard.Reset();
             } else {
@@ -709,7 +709,7 @@ using Hound.Input;
             m_SprEiyouStock[0] = new SpriteObjEX();
             m_SprEiyouStock[1] = new SpriteObjEX();
 
-            if (GameMode() == 1) {
+            if (GameMode() == CalterexTypes.GAMEMODE_BATTLE) {
                 m_SprEiyou3.Reset(Data().SpdGmEiyou[3]);
                 m_SprEiyou3.Position = new Vector2(588F, 238F);
             }
@@ -946,7 +946,7 @@ using Hound.Input;
             m_SprBatch.Add( m_SprBonusPoint );
             
             // 対戦モード用UI
-            if (GameMode() == 1) {
+            if (GameMode() == CalterexTypes.GAMEMODE_BATTLE) {
                 m_UIBattle = PSMUIView( Game().GetLayout() );
 
                 m_UIBtlNameOwn = PSMUITextView( m_UIBattle, LocalScreen.Rect(this, 20F, 40F, 200F, 40F) );
@@ -1273,7 +1273,7 @@ using Hound.Input;
 
 
             //
-            if (GameMode() == 1) {
+            if (GameMode() == CalterexTypes.GAMEMODE_BATTLE) {
                 Main().GetLayout().RemoveChild( m_UIBattle );
                 m_UIBattle.Dispose();
                 m_UIBattle = null;
@@ -1547,7 +1547,7 @@ using Hound.Input;
         }
 
         private bool CheckGameOver(int elapsedtime) {
-            if (GameMode() == 1 && m_State != STATE_STARTUP) {
+            if (GameMode() == CalterexTypes.GAMEMODE_BATTLE && m_State != STATE_STARTUP) {
                 m_BattleTimelimit -= elapsedtime;
                 if (m_BattleTimelimit <= 0) {
                     m_BattleTimelimit = 0;
@@ -1559,7 +1559,7 @@ using Hound.Input;
             if (IsFullStoneParam()) {
                 return true;
             }
-            if (GameMode() == 1) {
+            if (GameMode() == CalterexTypes.GAMEMODE_BATTLE) {
                 if (m_BattleTimelimit <= 0) {
                     return true;
                 }
@@ -1680,7 +1680,7 @@ using Hound.Input;
         // level
         private void StartupScore()
         {
-            if (GameMode() == 0) {
+            if (GameMode() == CalterexTypes.GAMEMODE_ONE) {
                 BuildScoreSpriteRIGHT(295,  10, m_SprScoreBoard.hiScore, 7, SaveData().GetHiScore(), Data().SpdNums5, 0);
                 BuildScoreSpriteRIGHT(520,  10, m_SprScoreBoard.avgScore,7, SaveData().GetAverageScore(), Data().SpdNums5, 0);
                 BuildScoreSpriteRIGHT(555,  56, m_SprScoreBoard.level, 3, m_Level+1, Data().SpdNums3, 0);
@@ -1700,7 +1700,7 @@ using Hound.Input;
         //
         private void UpdateScore(int elapsedtime)
         {
-            if (GameMode() == 0) {
+            if (GameMode() == CalterexTypes.GAMEMODE_ONE) {
                 if ( m_DispScore != m_Score )
                 {
                     if (!Sound().IsPlaySe(CalterexTypes.Se.se_countup)) {
@@ -1785,7 +1785,7 @@ using Hound.Input;
         //
         private void FlushScore()
         {
-            if (GameMode() == 0) {
+            if (GameMode() == CalterexTypes.GAMEMODE_ONE) {
                 if ( m_DispScore != m_Score )
                 {
                     m_DispScore = m_Score;
@@ -2036,7 +2036,7 @@ using Hound.Input;
         //
         private void UpdateLevel()
         {
-            if (GameMode() == 0) {
+            if (GameMode() == CalterexTypes.GAMEMODE_ONE) {
                 int oldLevel = m_Level;
                 
                 int ix, iy;
@@ -2147,7 +2147,7 @@ using Hound.Input;
             }
             
             // 対戦モードだと、対戦相手の色補正あり
-            if (GameMode() == 1) {
+            if (GameMode() == CalterexTypes.GAMEMODE_BATTLE) {
                 // In battle mode every colour is rotated by a per-round offset. Results stay
                 // within 0 to 8, the range StoneSpriteReset accepts.
                 lotStone = (lotStone + m_BattleStoneOfs) % 9;
@@ -2201,7 +2201,7 @@ using Hound.Input;
                 }
                 
                 // 対戦モードだと、対戦相手の色補正あり
-                if (GameMode() == 1) {
+                if (GameMode() == CalterexTypes.GAMEMODE_BATTLE) {
                     lotStone = (lotStone + m_BattleStoneOfs) % 9;
                 }
 
@@ -4274,7 +4274,7 @@ using Hound.Input;
                     SaveData().SetPlayCount(SaveData().GetPlayCount() + 1);
                     SaveData().Save();
                     
-                    if (GameMode() == 0) {
+                    if (GameMode() == CalterexTypes.GAMEMODE_ONE) {
                         m_BtlGain = 0;
                         m_BattleEiyouValue = SaveData().GetBattleEiyou();
                         m_BattleEiyouStock = SaveData().GetBattleStock();
@@ -4289,7 +4289,7 @@ using Hound.Input;
                     m_ItemLog3 = 0;
                 }
                 
-                if (GameMode() == 1) {
+                if (GameMode() == CalterexTypes.GAMEMODE_BATTLE) {
                     // The battle colour offset is rolled again each round.
                     m_BattleStoneOfs = Random() % 9;
 
@@ -4402,7 +4402,7 @@ using Hound.Input;
             }
             
             // 
-            if (GameMode() == 0) {
+            if (GameMode() == CalterexTypes.GAMEMODE_ONE) {
                 // 
                 _StateStartup_ModeOne( elapsedtime );
             } else {
@@ -4804,7 +4804,7 @@ using Hound.Input;
                     // Battle mode halves it. Chains of 3 or more add 10 per link beyond 2, capped
                     // at 50. Example: 9 stones in a 3-chain gives 27 + 10 = 37.
                     int eiyouValue = m_BtlGain * m_RensaCount;
-                    if (GameMode() == 1) {
+                    if (GameMode() == CalterexTypes.GAMEMODE_BATTLE) {
                         eiyouValue = (int)(eiyouValue * 0.5F);
                     }
                     if (m_RensaCount >= 3) {
@@ -4812,7 +4812,7 @@ using Hound.Input;
                     }
                     
                     // 難易度補正
-                    if (GameMode() == 0) {
+                    if (GameMode() == CalterexTypes.GAMEMODE_ONE) {
                         float hosei = GameHosei() > 0 ? (float)GameHosei() / 100F : 1F;
                         eiyouValue = (int)((float)eiyouValue * hosei);
                     }
@@ -4922,7 +4922,7 @@ using Hound.Input;
             if (m_Cnt == 0)
             {
                 Sound().StopSe(CalterexTypes.Se.se_alert);
-                if (GameMode() == 0) {
+                if (GameMode() == CalterexTypes.GAMEMODE_ONE) {
                     Sound().PlayBGM((int)CalterexTypes.Bgm.bgm_result, true);
                 }
 
@@ -4930,7 +4930,7 @@ using Hound.Input;
                 m_SprFade.Color.A(0);
 
                 // 画像
-                if (GameMode() == 0) {
+                if (GameMode() == CalterexTypes.GAMEMODE_ONE) {
                     m_SprLogo.Attach( Data().SpdFont[ 68 ] );
                     m_SprLogo.Position = new Vector2(320F, 370F);
                 } else {
@@ -4972,7 +4972,7 @@ using Hound.Input;
             m_SprFade.Color.A(alpha);
             
             //
-            if (GameMode() == 0) {
+            if (GameMode() == CalterexTypes.GAMEMODE_ONE) {
                 _StateGameOver_ModeOne(g, elapsedtime);
             } else {
                 _StateGameOver_ModeBattle(g, elapsedtime);
@@ -4999,7 +4999,7 @@ using Hound.Input;
             
             if (m_Cnt == 0) {
                 // 通信開始
-                if (GameMode() == 1) {
+                if (GameMode() == CalterexTypes.GAMEMODE_BATTLE) {
                     int eiyou = m_BattleEiyouStock * 100 + m_BattleEiyouValue;
                     // 0 is sent when the board is not full, meaning the round ended on time. 1 is
                     // sent when the board filled.
@@ -5179,7 +5179,7 @@ using Hound.Input;
         // 
         private void StateResult(object g, int elapsedtime)
         {
-            if (GameMode() == 0) {
+            if (GameMode() == CalterexTypes.GAMEMODE_ONE) {
                 _StateResult_ModeOne(g, elapsedtime);
             } else {
                 _StateResult_ModeBattle(g, elapsedtime);

@@ -852,7 +852,7 @@ namespace Calterex
                             m_Cnt = 7;
                         }
                         else if(arg.ready == 1){
-                            GameMode(1);
+                            GameMode(CalterexTypes.GAMEMODE_BATTLE);
                             GameLevel(0);
                             GameHosei(100);
                             SceneManager().NextScene(CalterexTypes.SCENE_MAIN);
