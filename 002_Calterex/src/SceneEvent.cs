@@ -220,12 +220,12 @@ namespace Calterex
 				// later frames stay in the no-op step 3 and do not rebuild the widgets.
 				m_Cnt = 3;
 
-				System.Collections.Generic.Dictionary<int, string> candies = Data().Mods.LoadString(Game(), 5);
-				System.Collections.Generic.Dictionary<int, string> serifu = Data().Mods.LoadString(Game(), 1);
-				System.Collections.Generic.Dictionary<int, string> girls = Data().Mods.LoadString(Game(), 2);
-				System.Collections.Generic.Dictionary<int, string> candiesitem = Data().Mods.LoadString(Game(), 7);
-				System.Collections.Generic.Dictionary<int, string> girlsname = Data().Mods.LoadString(Game(), 8);
-				System.Collections.Generic.Dictionary<int, string> musics = Data().Mods.LoadString(Game(), 9);
+				System.Collections.Generic.Dictionary<int, string> kabunames = Data().Mods.LoadString(Game(), 5);
+				System.Collections.Generic.Dictionary<int, string> avatarnames = Data().Mods.LoadString(Game(), 1);
+				System.Collections.Generic.Dictionary<int, string> avatarseries = Data().Mods.LoadString(Game(), 2);
+				System.Collections.Generic.Dictionary<int, string> stampnames = Data().Mods.LoadString(Game(), 7);
+				System.Collections.Generic.Dictionary<int, string> stampseries = Data().Mods.LoadString(Game(), 8);
+				System.Collections.Generic.Dictionary<int, string> itemnames = Data().Mods.LoadString(Game(), 9);
 
 				m_UIScene = PSMUIView(Game().GetLayout());
 
@@ -256,27 +256,27 @@ namespace Calterex
 					int item_id_w = m_EventList.wkitemid;
 					int item_ser_w = m_EventList.wkitemseries;
 					string item_name_w = "";
-					// Item kind selects the name table: 1 music, 2 candies, 3 serifu, 4 candy
-					// items; any other kind, or a missing id, leaves the name empty.
+					// Item kind selects the name table: 1 item, 2 kabu icon, 3 avatar, 4 stamp;
+					// any other kind, or a missing id, leaves the name empty.
 					if (item_kind_w == 1)
 					{
-						if (musics.ContainsKey(item_id_w))
-							item_name_w = musics[item_id_w];
+						if (itemnames.ContainsKey(item_id_w))
+							item_name_w = itemnames[item_id_w];
 					}
 					else if (item_kind_w == 2)
 					{
-						if (candies.ContainsKey(item_id_w))
-							item_name_w = candies[item_id_w];
+						if (kabunames.ContainsKey(item_id_w))
+							item_name_w = kabunames[item_id_w];
 					}
 					else if (item_kind_w == 3)
 					{
-						if (serifu.ContainsKey(item_id_w))
-							item_name_w = serifu[item_id_w];
+						if (avatarnames.ContainsKey(item_id_w))
+							item_name_w = avatarnames[item_id_w];
 					}
 					else if (item_kind_w == 4)
 					{
-						if (candiesitem.ContainsKey(item_id_w))
-							item_name_w = candiesitem[item_id_w];
+						if (stampnames.ContainsKey(item_id_w))
+							item_name_w = stampnames[item_id_w];
 					}
 					m_UIBd1Name = PSMUITextView(m_UIPanel1, LocalScreen.Rect(this, 169, 97, 400, 40));
 					m_UIBd1Name.Text = item_name_w;
@@ -291,13 +291,13 @@ namespace Calterex
 						string item_series_w = "";
 						if (item_kind_w == 3)
 						{
-							if (girls.ContainsKey(item_ser_w))
-								item_series_w = girls[item_ser_w];
+							if (avatarseries.ContainsKey(item_ser_w))
+								item_series_w = avatarseries[item_ser_w];
 						}
 						else
 						{
-							if (girlsname.ContainsKey(item_ser_w))
-								item_series_w = girlsname[item_ser_w];
+							if (stampseries.ContainsKey(item_ser_w))
+								item_series_w = stampseries[item_ser_w];
 						}
 						m_UIBd1Series = PSMUITextView(m_UIPanel1, LocalScreen.Rect(this, 129, 136, 240, 40));
 						m_UIBd1Series.Text = item_series_w;
@@ -322,23 +322,23 @@ namespace Calterex
 					m_UIBd2Time.HorizontalAlignment = Sce.PlayStation.HighLevel.UI.HorizontalAlignment.Center;
 					m_UIBd2Time.VerticalAlignment = Sce.PlayStation.HighLevel.UI.VerticalAlignment.Center;
 					// As with the weekly lookups, an unknown mtitemseries leaves the name empty.
-					string girlname = "";
-					if (girls.ContainsKey(m_EventList.mtitemseries))
-						girlname = girls[m_EventList.mtitemseries];
+					string seriesname = "";
+					if (avatarseries.ContainsKey(m_EventList.mtitemseries))
+						seriesname = avatarseries[m_EventList.mtitemseries];
 					m_UIBd2Name1 = PSMUITextView(m_UIScrlInner, LocalScreen.Rect(this, 210, 201, 390, 40));
-					m_UIBd2Name1.Text = StringTable.GetString("EVENTGET1", girlname);
+					m_UIBd2Name1.Text = StringTable.GetString("EVENTGET1", seriesname);
 					m_UIBd2Name1.TextColor = new Sce.PlayStation.HighLevel.UI.UIColor(0, 0, 0, 1);
 					m_UIBd2Name1.Font.Size = LocalScreen.FontSize(this, 24);
 					m_UIBd2Name1.HorizontalAlignment = Sce.PlayStation.HighLevel.UI.HorizontalAlignment.Left;
 					m_UIBd2Name1.VerticalAlignment = Sce.PlayStation.HighLevel.UI.VerticalAlignment.Center;
 					m_UIBd2Name2 = PSMUITextView(m_UIScrlInner, LocalScreen.Rect(this, 210, 228, 390, 40));
-					m_UIBd2Name2.Text = StringTable.GetString("EVENTGET2", girlname);
+					m_UIBd2Name2.Text = StringTable.GetString("EVENTGET2", seriesname);
 					m_UIBd2Name2.TextColor = new Sce.PlayStation.HighLevel.UI.UIColor(0, 0, 0, 1);
 					m_UIBd2Name2.Font.Size = LocalScreen.FontSize(this, 20);
 					m_UIBd2Name2.HorizontalAlignment = Sce.PlayStation.HighLevel.UI.HorizontalAlignment.Left;
 					m_UIBd2Name2.VerticalAlignment = Sce.PlayStation.HighLevel.UI.VerticalAlignment.Center;
 					m_UIBd2Name3 = PSMUITextView(m_UIScrlInner, LocalScreen.Rect(this, 210, 253, 390, 40));
-					m_UIBd2Name3.Text = StringTable.GetString("EVENTGET3", girlname);
+					m_UIBd2Name3.Text = StringTable.GetString("EVENTGET3", seriesname);
 					m_UIBd2Name3.TextColor = new Sce.PlayStation.HighLevel.UI.UIColor(0, 0, 0, 1);
 					m_UIBd2Name3.Font.Size = LocalScreen.FontSize(this, 20);
 					m_UIBd2Name3.HorizontalAlignment = Sce.PlayStation.HighLevel.UI.HorizontalAlignment.Left;
