@@ -50,22 +50,22 @@ namespace Calterex
 				if (this.type==0)
 				{
 					avatar = mods.LoadIcon(scene, 2, this.id);
-					avatarstring = scene.Data().Mods.LoadString(scene.Game(),5);
+					avatarstring = scene.Data().Mods.LoadString(scene.Game(),Server.STRINGS_KABUNAME);
 				}
 				else if (this.type==1)
 				{
 					avatar = mods.LoadIcon(scene, 3, this.id);
-					avatarstring = scene.Data().Mods.LoadString(scene.Game(),1);
+					avatarstring = scene.Data().Mods.LoadString(scene.Game(),Server.STRINGS_AVATARNAME);
 				}
 				else if (this.type==2)
 				{
 					avatar = mods.LoadIcon(scene, 3, this.id);
-					avatarstring = scene.Data().Mods.LoadString(scene.Game(),1);
+					avatarstring = scene.Data().Mods.LoadString(scene.Game(),Server.STRINGS_AVATARNAME);
 				}
 				else if (this.type==3)
 				{
 					avatar = mods.LoadIcon(scene, 3, this.id);
-					avatarstring = scene.Data().Mods.LoadString(scene.Game(),1);
+					avatarstring = scene.Data().Mods.LoadString(scene.Game(),Server.STRINGS_AVATARNAME);
 				}
 
 				this.avatarimage = avatar;

@@ -166,7 +166,7 @@ namespace Calterex
 		{
 			// Only entry 1 of string table 10 is used. It is split on CRLF, so lines separated by
 			// a bare LF stay joined.
-			string str = Data().Mods.LoadString(Game(),10)[1];
+			string str = Data().Mods.LoadString(Game(),Server.STRINGS_RULE)[1];
 			string[] strs = str.Split(new string[]{"\r\n"},StringSplitOptions.None);
 			float fontsize = LocalScreen.FontSize(this,21);
 

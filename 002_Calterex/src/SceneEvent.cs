@@ -220,12 +220,12 @@ namespace Calterex
 				// later frames stay in the no-op step 3 and do not rebuild the widgets.
 				m_Cnt = 3;
 
-				System.Collections.Generic.Dictionary<int, string> kabunames = Data().Mods.LoadString(Game(), 5);
-				System.Collections.Generic.Dictionary<int, string> avatarnames = Data().Mods.LoadString(Game(), 1);
-				System.Collections.Generic.Dictionary<int, string> avatarseries = Data().Mods.LoadString(Game(), 2);
-				System.Collections.Generic.Dictionary<int, string> stampnames = Data().Mods.LoadString(Game(), 7);
-				System.Collections.Generic.Dictionary<int, string> stampseries = Data().Mods.LoadString(Game(), 8);
-				System.Collections.Generic.Dictionary<int, string> itemnames = Data().Mods.LoadString(Game(), 9);
+				System.Collections.Generic.Dictionary<int, string> kabunames = Data().Mods.LoadString(Game(), Server.STRINGS_KABUNAME);
+				System.Collections.Generic.Dictionary<int, string> avatarnames = Data().Mods.LoadString(Game(), Server.STRINGS_AVATARNAME);
+				System.Collections.Generic.Dictionary<int, string> avatarseries = Data().Mods.LoadString(Game(), Server.STRINGS_AVATARSERIES);
+				System.Collections.Generic.Dictionary<int, string> stampnames = Data().Mods.LoadString(Game(), Server.STRINGS_STAMPNAME);
+				System.Collections.Generic.Dictionary<int, string> stampseries = Data().Mods.LoadString(Game(), Server.STRINGS_STAMPSERIES);
+				System.Collections.Generic.Dictionary<int, string> itemnames = Data().Mods.LoadString(Game(), Server.STRINGS_ITEMNAME);
 
 				m_UIScene = PSMUIView(Game().GetLayout());
 

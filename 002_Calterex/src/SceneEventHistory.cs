@@ -159,13 +159,13 @@ namespace Calterex
 				//MESSAGE
 				Dictionary< int, string >	all = null;
 
-				// The name table depends on EventHistory(): table 4 when it is 0, otherwise table
-				// 3. Event ids are looked up in whichever table is loaded.
+				// The name table depends on EventHistory(): the weekly event names when it is 0,
+				// otherwise the monthly ones. Event ids are looked up in whichever table is loaded.
 				if( 0 == this.EventHistory() ){
-					all = Data().Mods.LoadString( this.Game(), 4 );
+					all = Data().Mods.LoadString( this.Game(), Server.STRINGS_EVENTWEEK );
 
 				}else{
-					all = Data().Mods.LoadString( this.Game(), 3 );
+					all = Data().Mods.LoadString( this.Game(), Server.STRINGS_EVENTMONTH );
 				}
 
 

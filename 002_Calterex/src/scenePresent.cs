@@ -222,15 +222,15 @@ namespace Calterex
 				m_State = STATE_MAIN;
 				m_Cnt = 0;
 				
-				Dictionary<int,String>  text_tournament   = Data().Mods.LoadString(Game(), 3);
-				Dictionary<int,String>  text_activity     = Data().Mods.LoadString(Game(), 4);
-				Dictionary<int,String>  text_present_kind = Data().Mods.LoadString(Game(), 6);
-				Dictionary<int,String>  text_pet_name     = Data().Mods.LoadString(Game(), 5);
-				Dictionary<int,String>  text_pet3_name    = Data().Mods.LoadString(Game(), 1);
-				Dictionary<int,String>  text_pet3_series  = Data().Mods.LoadString(Game(), 2);
-				Dictionary<int,String>  text_item_name    = Data().Mods.LoadString(Game(), 7);
-				Dictionary<int,String>  text_item_series  = Data().Mods.LoadString(Game(), 8);
-				Dictionary<int,String>  text_prize        = Data().Mods.LoadString(Game(), 9);
+				Dictionary<int,String>  text_tournament   = Data().Mods.LoadString(Game(), Server.STRINGS_EVENTMONTH);
+				Dictionary<int,String>  text_activity     = Data().Mods.LoadString(Game(), Server.STRINGS_EVENTWEEK);
+				Dictionary<int,String>  text_present_kind = Data().Mods.LoadString(Game(), Server.STRINGS_PRESENTTYPE);
+				Dictionary<int,String>  text_pet_name     = Data().Mods.LoadString(Game(), Server.STRINGS_KABUNAME);
+				Dictionary<int,String>  text_pet3_name    = Data().Mods.LoadString(Game(), Server.STRINGS_AVATARNAME);
+				Dictionary<int,String>  text_pet3_series  = Data().Mods.LoadString(Game(), Server.STRINGS_AVATARSERIES);
+				Dictionary<int,String>  text_item_name    = Data().Mods.LoadString(Game(), Server.STRINGS_STAMPNAME);
+				Dictionary<int,String>  text_item_series  = Data().Mods.LoadString(Game(), Server.STRINGS_STAMPSERIES);
+				Dictionary<int,String>  text_prize        = Data().Mods.LoadString(Game(), Server.STRINGS_ITEMNAME);
 
 				// UIシーン
 				m_UIScene = PSMUIView(Game().GetLayout());
