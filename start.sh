@@ -6,14 +6,14 @@ root=$(cd "$(dirname "$0")" && pwd)
 port=${CALTEREX_PORT:-18080}
 # The host's sandbox: /Application is the game's folder, /Documents and /Temp are writable folders git ignores.
 mkdir -p "$root/run/Documents" "$root/run/Temp"
-ln -sfn "$root/002_Calterex" /Application
+ln -sfn "$root/Calterex" /Application
 ln -sfn "$root/run/Documents" /Documents
 ln -sfn "$root/run/Temp" /Temp
-dotnet build "$root/002_Calterex/Calterex.csproj" -nologo -v q
+dotnet build "$root/Calterex/Calterex.csproj" -nologo -v q
 dotnet build "$root/stubs/GameServer/GameServer.csproj" -nologo -v q
 dotnet "$root/stubs/GameServer/bin/Debug/net10.0/GameServer.dll" "$port" &
 server=$!
 trap 'kill $server 2>/dev/null' EXIT
 export CALTEREX_SERVERURL="http://127.0.0.1:$port/portal/entry.php"
 if [ $# -gt 0 ]; then export PSM_SCRIPT=$(realpath "$1"); fi
-dotnet "$root/002_Calterex/bin/Debug/net10.0/Calterex.dll"
+dotnet "$root/Calterex/bin/Debug/net10.0/Calterex.dll"

@@ -10,7 +10,7 @@ using Sce.PlayStation.Core.Environment;
 namespace Tests
 {
 	/// <summary>
-	/// Runs the game as the start command does: /Application is 002_Calterex, /Documents and /Temp are
+	/// Runs the game as the start command does: /Application is Calterex, /Documents and /Temp are
 	/// writable folders under run/ (git ignores it), input comes from a script.
 	/// </summary>
 	public static class Host
@@ -43,7 +43,7 @@ namespace Tests
 		{
 			Directory.CreateDirectory(Path.Combine(Root, "run/test/Documents"));
 			Directory.CreateDirectory(Path.Combine(Root, "run/test/Temp"));
-			Link("/Application", Path.Combine(Root, "002_Calterex"));
+			Link("/Application", Path.Combine(Root, "Calterex"));
 			Link("/Documents", Path.Combine(Root, "run/test/Documents"));
 			Link("/Temp", Path.Combine(Root, "run/test/Temp"));
 		}
