@@ -31,7 +31,7 @@ namespace Hound.Storage
 		/// </summary>
 		private string Temp
 		{
-			get { int slash = name.LastIndexOf('/'); return "/Documents/" + name.Substring(0, slash + 1) + "~" + name.Substring(slash + 1) + ".tmp"; }
+			get { return StorageService._getCachePath(name, StorageService.AccessType.Document); }
 		}
 		/// <summary>
 		/// ファイルパス
@@ -138,13 +138,9 @@ namespace Hound.Storage
 				string name1 = FName;
 				System.IO.File.Delete(name1);
 				System.IO.File.Move(tempName, name1);
-				byte[] data = stream.ToArray();
-				stream.Dispose();
 				// After a save the old stream is closed, so a fresh one holding the saved bytes
 				// replaces it, rewound so the next reads and writes start from position 0.
-				stream = new MemoryStream(data.Length);
-				stream.Write(data, 0, data.Length);
-				stream.Position = 0;
+				Reopen(0);
 				this.dirty = false;
 			}
 			catch (Exception ex)
@@ -152,14 +148,21 @@ namespace Hound.Storage
 				Console.WriteLine(ex.ToString());
 				if (!stream.CanWrite)
 				{
-					byte[] data = stream.ToArray();
-					stream = new MemoryStream(data.Length);
-					stream.Write(data, 0, data.Length);
-					stream.Position = position;
+					Reopen(position);
 				}
 				return SaveResult.Failed;
 			}
 			return SaveResult.Success;
+		}
+		/// <summary>
+		/// Replaces the closed stream with an open one holding the same bytes, at position.
+		/// </summary>
+		private void Reopen(long position)
+		{
+			byte[] data = stream.ToArray();
+			stream = new MemoryStream(data.Length);
+			stream.Write(data, 0, data.Length);
+			stream.Position = position;
 		}
 		/// <summary>
 		/// 読込

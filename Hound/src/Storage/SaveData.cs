@@ -27,7 +27,7 @@ namespace Hound.Storage
 
         private string Temp
         {
-            get { int slash = name.LastIndexOf('/'); return string.Format("{0}/{1}~{2}.tmp", Location, name.Substring(0, slash + 1), name.Substring(slash + 1)); }
+            get { return StorageService._getCachePath(name, StorageService.AccessType.Document); }
         }
         protected string name;
         protected string secret;

@@ -53,7 +53,7 @@ namespace Hound.Storage
 			return string.Format("{0}/{1}", dir, name);
 		}
 
-		private static string _getCachePath(string name, AccessType type) {
+		internal static string _getCachePath(string name, AccessType type) {
 			var dir = _getDirectory(type);
 			// Cache name for "save.dat" under Document is "/Documents/~save.dat.tmp", next to the
 			// target file.
