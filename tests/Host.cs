@@ -52,7 +52,7 @@ namespace Tests
 		{
 			if (Directory.Exists(path) || File.Exists(path))
 			{
-				Directory.Delete(path);
+				File.Delete(path);
 			}
 			Directory.CreateSymbolicLink(path, target);
 		}
