@@ -50,10 +50,7 @@ namespace Tests
 
 		private static void Link(string path, string target)
 		{
-			if (Directory.Exists(path) || File.Exists(path))
-			{
-				File.Delete(path);
-			}
+			File.Delete(path);
 			Directory.CreateSymbolicLink(path, target);
 		}
 
