@@ -477,7 +477,7 @@ namespace Tests
 		public void LocalizeTextReadsTheFileOfTheLocaleOrItsLanguage()
 		{
 			string dir = HoundFiles.TempDir("text");
-			System.IO.File.WriteAllText(Path.Combine(dir, "text.ja.txt"), "hello=こんにちは\nscore=@点 @位\nlines=一\\n二\n", Encoding.Unicode);
+			System.IO.File.WriteAllText(Path.Combine(dir, "text.ja.txt"), "hello=こんにちは\n\nscore=@点 @位\nlines=一\\n二\n", Encoding.Unicode);
 			System.IO.File.WriteAllText(Path.Combine(dir, "text.en.txt"), "hello=Hello\nscore=@ points, rank @\n", Encoding.Unicode);
 
 			LocalizeText.Setup(dir + "/text", "ja-JP");

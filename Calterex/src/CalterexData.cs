@@ -676,9 +676,9 @@ namespace Calterex
 			SpdFont[91] = new SpriteData(TexFont[9], 0, 333, 135, 384);
 			SpdFont[92] = new SpriteData(TexFont[9], 136, 333, 271, 384);
 			SpdFont[93] = new SpriteData(TexFont[9], 272, 333, 407, 384);
-			SpdFont[94] = new SpriteData(TexFont[9], 0, 385, 135, 346);
-			SpdFont[95] = new SpriteData(TexFont[9], 136, 385, 271, 346);
-			SpdFont[96] = new SpriteData(TexFont[9], 272, 385, 407, 346);
+			SpdFont[94] = new SpriteData(TexFont[9], 0, 385, 135, 436);
+			SpdFont[95] = new SpriteData(TexFont[9], 136, 385, 271, 436);
+			SpdFont[96] = new SpriteData(TexFont[9], 272, 385, 407, 436);
 			SpdFont[97] = new SpriteData(TexFont[9], 170, 222, 339, 332);
 			SpdFont[98] = new SpriteData(TexFont[9], 340, 222, 509, 332);
 			SpdFont[99] = new SpriteData(TexFont[10], 0, 0, 255, 143);

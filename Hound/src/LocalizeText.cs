@@ -80,6 +80,7 @@ namespace Hound
 				while ( ( row = reader.ReadLine() ) != null )
 				{
 					string[] columns = row.Split( new char[] { '=' }, 2 );
+					if ( columns.Length < 2 ) continue;
 
 					string id = columns[ 0 ];
 					string text = columns[ 1 ].Replace( "\\n", "\n" );
